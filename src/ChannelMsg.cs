@@ -16,6 +16,13 @@ namespace LiveSupport
 
         private List<TypingEntry> lastMessageList = new List<TypingEntry>();
 
+        public ChannelMsg()
+        {
+            InitializeComponent();
+            chatFont = new ChatFont();
+            Localizer.Instance.Register(this);
+        }
+
 
 
         [Category("Chat")]
@@ -745,7 +752,7 @@ namespace LiveSupport
             this.mnuNudge,
             this.mnuConnect});
             this.mnuChat.ForeColor = System.Drawing.SystemColors.ControlText;
-            this.mnuChat.Image = global::Properties.Resources.option;
+            this.mnuChat.Image = global::LiveSupport.Properties.Resources.option;
             this.mnuChat.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.mnuChat.Name = "mnuChat";
             this.mnuChat.Size = new System.Drawing.Size(61, 22);
@@ -794,7 +801,7 @@ namespace LiveSupport
             // 
             // mnuSmiley
             // 
-            this.mnuSmiley.Image = global::Properties.Resources.emotion;
+            this.mnuSmiley.Image = global::LiveSupport.Properties.Resources.emotion;
             this.mnuSmiley.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.mnuSmiley.Name = "mnuSmiley";
             this.mnuSmiley.Size = new System.Drawing.Size(152, 22);
@@ -805,7 +812,7 @@ namespace LiveSupport
             // mnuBold
             // 
             this.mnuBold.CheckOnClick = true;
-            this.mnuBold.Image = global::Properties.Resources.bold;
+            this.mnuBold.Image = global::LiveSupport.Properties.Resources.bold;
             this.mnuBold.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
             this.mnuBold.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.mnuBold.Name = "mnuBold";
@@ -817,7 +824,7 @@ namespace LiveSupport
             // mnuItalic
             // 
             this.mnuItalic.CheckOnClick = true;
-            this.mnuItalic.Image = global::Properties.Resources.italic;
+            this.mnuItalic.Image = global::LiveSupport.Properties.Resources.italic;
             this.mnuItalic.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
             this.mnuItalic.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.mnuItalic.Name = "mnuItalic";
@@ -829,7 +836,7 @@ namespace LiveSupport
             // mnuUnderline
             // 
             this.mnuUnderline.CheckOnClick = true;
-            this.mnuUnderline.Image = global::Properties.Resources.underline;
+            this.mnuUnderline.Image = global::LiveSupport.Properties.Resources.underline;
             this.mnuUnderline.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.mnuUnderline.Name = "mnuUnderline";
             this.mnuUnderline.Size = new System.Drawing.Size(152, 22);
@@ -839,7 +846,7 @@ namespace LiveSupport
             // 
             // mnuFont
             // 
-            this.mnuFont.Image = global::Properties.Resources.font;
+            this.mnuFont.Image = global::LiveSupport.Properties.Resources.font;
             this.mnuFont.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.mnuFont.Name = "mnuFont";
             this.mnuFont.Size = new System.Drawing.Size(152, 22);
@@ -848,7 +855,7 @@ namespace LiveSupport
             // 
             // mnuFontColor
             // 
-            this.mnuFontColor.Image = global::Properties.Resources.fontcolor;
+            this.mnuFontColor.Image = global::LiveSupport.Properties.Resources.fontcolor;
             this.mnuFontColor.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.mnuFontColor.Name = "mnuFontColor";
             this.mnuFontColor.Size = new System.Drawing.Size(152, 22);
@@ -857,7 +864,7 @@ namespace LiveSupport
             // 
             // mnuSave
             // 
-            this.mnuSave.Image = global::Properties.Resources.save;
+            this.mnuSave.Image = global::LiveSupport.Properties.Resources.save;
             this.mnuSave.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.mnuSave.Name = "mnuSave";
             this.mnuSave.Size = new System.Drawing.Size(152, 22);
@@ -867,7 +874,7 @@ namespace LiveSupport
             // mnuSendFile
             // 
             this.mnuSendFile.Alignment = System.Windows.Forms.ToolStripItemAlignment.Right;
-            this.mnuSendFile.Image = global::Properties.Resources.icon_file;
+            this.mnuSendFile.Image = global::LiveSupport.Properties.Resources.icon_file;
             this.mnuSendFile.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.mnuSendFile.Name = "mnuSendFile";
             this.mnuSendFile.Size = new System.Drawing.Size(152, 22);
@@ -877,7 +884,7 @@ namespace LiveSupport
             // 
             // mnuNudge
             // 
-            this.mnuNudge.Image = global::Properties.Resources.nudge;
+            this.mnuNudge.Image = global::LiveSupport.Properties.Resources.nudge;
             this.mnuNudge.Name = "mnuNudge";
             this.mnuNudge.Size = new System.Drawing.Size(152, 22);
             this.mnuNudge.Text = "发送窗口抖动";
@@ -885,7 +892,7 @@ namespace LiveSupport
             // 
             // mnuConnect
             // 
-            this.mnuConnect.Image = global::Properties.Resources.connect2;
+            this.mnuConnect.Image = global::LiveSupport.Properties.Resources.connect2;
             this.mnuConnect.Name = "mnuConnect";
             this.mnuConnect.Size = new System.Drawing.Size(152, 22);
             this.mnuConnect.Text = "Connect(&N)";
@@ -909,7 +916,7 @@ namespace LiveSupport
             // mnuListView
             // 
             this.mnuListView.ForeColor = System.Drawing.Color.Black;
-            this.mnuListView.Image = global::Properties.Resources.users;
+            this.mnuListView.Image = global::LiveSupport.Properties.Resources.users;
             this.mnuListView.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.mnuListView.Name = "mnuListView";
             this.mnuListView.Size = new System.Drawing.Size(85, 22);

@@ -3,7 +3,6 @@ using System.IO;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using CSharpControls;
 using System.Windows.Forms;
 using System.Diagnostics;
 
@@ -132,6 +131,15 @@ namespace LiveSupport
         private DateTime m_typeDelay;
 
         public event EventHandler Connected;
+
+        public ChatClient(string url, string clientType)
+            : base(url, clientType)
+        {
+            waitsend = new ArrayList();
+            m_messages = new Queue<ChatMessage>();
+            m_property = new NameValueCollection();
+            _ClearChatCache();
+        }
 
         public event EventHandler Disconected;
 
@@ -698,10 +706,7 @@ namespace LiveSupport
                 case ChatMessageTypes.IncomingItemRemove:
                 case ChatMessageTypes.IncomingItemClear:
                     {
-                        // The first five characters of the message id are dropped before the item
-                        // handler. An id shorter than five characters makes Substring throw, which
-                        // the caller reports through OnError.
-                        this._HandleChatItem(msgid.Substring(5), args, nvc);
+                        this._HandleChatItem(msgid, args, nvc);
                         break;
                     }
                 case ChatMessageTypes.IncomingGroupMessage:
@@ -812,7 +817,7 @@ namespace LiveSupport
                         }
 
                         this._InvokeChatEvent(
-                            "",
+                            ChatEvents.FeedbackUpdated,
                             "",
                             fb,
                             null);

@@ -5,7 +5,6 @@ using System.Web;
 using System.Drawing;
 using System.Drawing.Imaging;
 
-using xpc = XPCommonControls;
 
 namespace LiveSupport
 {

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using SteepValley.Windows.Forms.ThemedControls;
-using Properties;
+using LiveSupport.Properties;
 using LiveSupport.Forms;
 
 namespace LiveSupport
@@ -268,19 +268,19 @@ namespace LiveSupport
             toolStrip1.Size = new System.Drawing.Size(739, 25);
             toolStrip1.TabIndex = 3;
             toolStrip1.Text = "toolStrip1";
-            toolbuttonNotice.Image = global::Properties.Resources.note;
+            toolbuttonNotice.Image = global::LiveSupport.Properties.Resources.note;
             toolbuttonNotice.ImageTransparentColor = System.Drawing.Color.Magenta;
             toolbuttonNotice.Name = "toolbuttonNotice";
             toolbuttonNotice.Size = new System.Drawing.Size(76, 22);
             toolbuttonNotice.Text = "Ablagebuch";
             toolbuttonNotice.Click += new System.EventHandler(toolbuttonNotice_Click);
-            toolbuttonSession.Image = global::Properties.Resources.note;
+            toolbuttonSession.Image = global::LiveSupport.Properties.Resources.note;
             toolbuttonSession.ImageTransparentColor = System.Drawing.Color.Magenta;
             toolbuttonSession.Name = "toolbuttonSession";
             toolbuttonSession.Size = new System.Drawing.Size(76, 22);
             toolbuttonSession.Text = "Ansicht öffnen";
             toolbuttonSession.Click += new System.EventHandler(toolbuttonSession_Click);
-            toolbuttonSendMail.Image = global::Properties.Resources.mail;
+            toolbuttonSendMail.Image = global::LiveSupport.Properties.Resources.mail;
             toolbuttonSendMail.ImageTransparentColor = System.Drawing.Color.Magenta;
             toolbuttonSendMail.Name = "toolbuttonSendMail";
             toolbuttonSendMail.Size = new System.Drawing.Size(85, 22);

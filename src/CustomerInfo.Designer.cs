@@ -277,7 +277,7 @@ namespace LiveSupport
 			this.departmentTextBox.TabIndex = 19;
 			this.departmentTextBox.Text = "";
 			this.btnMore.BackColor = global::System.Drawing.SystemColors.Control;
-			this.btnMore.Image = global::Properties.Resources.profile;
+			this.btnMore.Image = global::LiveSupport.Properties.Resources.profile;
 			this.btnMore.Location = new global::System.Drawing.Point(66, 346);
 			this.btnMore.Name = "btnMore";
 			this.btnMore.Size = new global::System.Drawing.Size(128, 21);

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 using LiveSupport;
-using Properties;
+using LiveSupport.Properties;
 #pragma warning disable 1591
 
 namespace LiveSupport
@@ -53,6 +53,11 @@ namespace LiveSupport
 
 	public partial class CustomerInfo
 	{
+		public CustomerInfo()
+		{
+			this.InitializeComponent();
+		}
+
 		private void btnMore_Click(object sender, EventArgs e)
 		{
 		}

@@ -33,6 +33,36 @@ namespace LiveSupport
             _country = "";
             _position = "";
         }
+
+        /// <summary>
+        /// Looks the address up once: a later instance for the same address shares the first
+        /// one's lookup through the cache. The lookup runs on a pool thread.
+        /// </summary>
+        public IPInfo(string ip)
+            : this()
+        {
+            _ip = ip ?? "";
+            info2 = this;
+            IPInfo info;
+            lock (addressCache)
+            {
+                if (!addressCache.TryGetValue(_ip, out info))
+                {
+                    addressCache[_ip] = this;
+                }
+            }
+            if (info != null)
+            {
+                InfoCopier copier = new InfoCopier();
+                copier.info = info;
+                copier.target = this;
+                info.RunUpdateHandler(copier.OnInfoUpdated);
+            }
+            else
+            {
+                System.Threading.ThreadPool.QueueUserWorkItem(StartCalc);
+            }
+        }
         public void AddUpdateHandler(EventHandler handler)
         {
             if (handler == null)
@@ -153,12 +183,12 @@ namespace LiveSupport
                     this._country = message;
                     this._city = message;
                     this._position = "";
-                    this.RaiseUpdate();
+                    AsyncManager.AddCallback(this.RaiseUpdate);
                 }
                 else
                 {
                     this._loaded = true;
-                    this.RaiseUpdate();
+                    AsyncManager.AddCallback(this.RaiseUpdate);
                 }
             }
             catch (Exception)

@@ -46,6 +46,13 @@ namespace LiveSupport
 		private TextBox txtUrl;
 		public string UrlFormatMessage;
 		public string UrlFormatTitle;
+
+		public ImagesForm()
+		{
+			InitComponents();
+			Localizer.Instance.Register(this);
+		}
+
 		/// <summary>
 		/// add an image to the list
 		/// </summary>

@@ -35,7 +35,7 @@ namespace LiveSupport
         public string ServerSideError;
         public string VerifyingServiceStatus;
 
-        string regpath = "Software\\Mivania\\yuepro\\SaveLogin";
+        string regpath = "HKEY_CURRENT_USER\\Software\\Mivania\\yuepro\\SaveLogin";
         System.ComponentModel.IContainer components;
 
         ButtonEx btnLogon;
@@ -58,6 +58,7 @@ namespace LiveSupport
 
             cbSaveLogin.BaseColor = Color.FromArgb(51, 161, 224);
             cbSaveLogin.ForeColor = Color.FromArgb(30, 61, 84);
+            Localizer.Instance.Register(this);
 
             // Runs from the constructor, so the remembered values are in the controls before the
             // form is shown.
@@ -232,7 +233,7 @@ namespace LiveSupport
         {
             string siteUrl = cbDomain.Text.Trim();
             try {
-                if (siteUrl.ToLower().StartsWith("http") && siteUrl.ToLower().StartsWith("http://"))
+                if (siteUrl.ToLower().StartsWith("http") && !siteUrl.ToLower().StartsWith("http://") && !siteUrl.ToLower().StartsWith("https://"))
                 {
                     throw new Exception(InvalidUrl);
                 }
@@ -305,9 +306,9 @@ namespace LiveSupport
                     else
                     {
                         //如果原账户为记住登录状态，则清空登录信息
-                        string regUserName = UnprotectSetting((string)Registry.GetValue(regpath, "LogonName", ""));
-                        // The stored entries are cleared only when the value read back from
-                        // "LogonName" equals the current name box text.
+                        string regUserName = (string)Registry.GetValue(regpath, "Host", "");
+                        // The stored entries are cleared only when the remembered name ("Host")
+                        // equals the current name box text.
                         if (regUserName == cbLogonName.Text)
                         {
                             clearsUser();

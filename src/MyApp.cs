@@ -57,6 +57,16 @@ namespace LiveSupport
         /// </summary>
         public static Boolean Logoff = false;
 
+        /// <summary>
+        /// 服务器设置名：共享的常用语（SnippetsForm 导出/导入），也是导入回应 "data" 事件的名称。
+        /// </summary>
+        public const string SETKEY_EXPSNIPPETS = "expsnippets";
+
+        /// <summary>
+        /// 导出常用语后服务器确认的 "data" 事件名称。
+        /// </summary>
+        public const string SETKEY_SAVESNIPPETS = "savesnippets";
+
         static MyApp()
         {
             clientTime = DateTime.Now;
@@ -303,6 +313,7 @@ namespace LiveSupport
                 MyUtility.PlaySound(sound);
             }
         }
+        public static String Prompt(Control ctrl, String message, String title) { return Prompt(ctrl, message, title, null); }
         public static String Prompt(Control ctrl, String message, String title, String defaultVal, params String[] defaultValues)
         {
             using (LiveSupport.Forms.PromptForm dlg = new LiveSupport.Forms.PromptForm())

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Net;
 using System.Windows.Forms;
-using XPCommonControls.CommonControls;
 
 namespace LiveSupport
 {

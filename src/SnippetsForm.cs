@@ -167,6 +167,12 @@ namespace LiveSupport
 
         // Instance methods and properties.
 
+        public SnippetsForm()
+        {
+            InitializeComponent();
+            Localizer.Instance.Register(this);
+        }
+
         private string _selectedSnippetHtml;
         public string SelectedSnippetHtml
         {

@@ -1,10 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Microsoft.Win32;
-using CSharpWin.User;
-using NetSpell.SpellChecker;
-using CSharpWin;
-using CSharpWin.MediaManager;
 
 namespace LiveSupport
 {

@@ -165,7 +165,7 @@ namespace LiveSupport.Controls
             // 
             // addDepartmentToolStripMenuItem
             // 
-            this.addDepartmentToolStripMenuItem.Image = global::Properties.Resources.group;
+            this.addDepartmentToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.group;
             this.addDepartmentToolStripMenuItem.Name = "addDepartmentToolStripMenuItem";
             this.addDepartmentToolStripMenuItem.Size = new System.Drawing.Size(152, 22);
             this.addDepartmentToolStripMenuItem.Text = "创建客服部门";
@@ -174,7 +174,7 @@ namespace LiveSupport.Controls
             // 
             // addAgentToolStripMenuItem
             // 
-            this.addAgentToolStripMenuItem.Image = global::Properties.Resources.group_add;
+            this.addAgentToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.group_add;
             this.addAgentToolStripMenuItem.Name = "addAgentToolStripMenuItem";
             this.addAgentToolStripMenuItem.Size = new System.Drawing.Size(250, 22);
             this.addAgentToolStripMenuItem.Text = "添加客服";
@@ -183,7 +183,7 @@ namespace LiveSupport.Controls
             // 
             // removeAgentToolStripMenuItem
             // 
-            this.removeAgentToolStripMenuItem.Image = global::Properties.Resources.agent_delete;
+            this.removeAgentToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.agent_delete;
             this.removeAgentToolStripMenuItem.Name = "removeAgentToolStripMenuItem";
             this.removeAgentToolStripMenuItem.Size = new System.Drawing.Size(160, 22);
             this.removeAgentToolStripMenuItem.Text = "删除客服";
@@ -191,7 +191,7 @@ namespace LiveSupport.Controls
             // 
             // renameDepartmentToolStripMenuItem
             // 
-            this.renameDepartmentToolStripMenuItem.Image = global::Properties.Resources.group_edit;
+            this.renameDepartmentToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.group_edit;
             this.renameDepartmentToolStripMenuItem.Name = "renameDepartmentToolStripMenuItem";
             this.renameDepartmentToolStripMenuItem.Size = new System.Drawing.Size(250, 22);
             this.renameDepartmentToolStripMenuItem.Text = "重命名客服部门";
@@ -200,7 +200,7 @@ namespace LiveSupport.Controls
             // 
             // removeDepartmentToolStripMenuItem
             // 
-            this.removeDepartmentToolStripMenuItem.Image = global::Properties.Resources.group_delete;
+            this.removeDepartmentToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.group_delete;
             this.removeDepartmentToolStripMenuItem.Name = "removeDepartmentToolStripMenuItem";
             this.removeDepartmentToolStripMenuItem.Size = new System.Drawing.Size(250, 22);
             this.removeDepartmentToolStripMenuItem.Text = "删除客服部门";
@@ -209,7 +209,7 @@ namespace LiveSupport.Controls
             // 
             // sendMessageToolStripMenuItem
             // 
-            this.sendMessageToolStripMenuItem.Image = global::Properties.Resources.agent_chat;
+            this.sendMessageToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.agent_chat;
             this.sendMessageToolStripMenuItem.Name = "sendMessageToolStripMenuItem";
             this.sendMessageToolStripMenuItem.Size = new System.Drawing.Size(160, 22);
             this.sendMessageToolStripMenuItem.Text = "查看聊天记录";
@@ -217,7 +217,7 @@ namespace LiveSupport.Controls
             // 
             // detailtoolStripMenuItem
             // 
-            this.detailtoolStripMenuItem.Image = global::Properties.Resources.option;
+            this.detailtoolStripMenuItem.Image = global::LiveSupport.Properties.Resources.option;
             this.detailtoolStripMenuItem.Name = "detailtoolStripMenuItem";
             this.detailtoolStripMenuItem.Size = new System.Drawing.Size(124, 22);
             this.detailtoolStripMenuItem.Text = "个人资料(&V)";
@@ -225,7 +225,7 @@ namespace LiveSupport.Controls
             // 
             // chatWithToolStripMenuItem
             // 
-            this.chatWithToolStripMenuItem.Image = global::Properties.Resources.icon_members;
+            this.chatWithToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.icon_members;
             this.chatWithToolStripMenuItem.Name = "chatWithToolStripMenuItem";
             this.chatWithToolStripMenuItem.Size = new System.Drawing.Size(124, 22);
             this.chatWithToolStripMenuItem.Text = "查看会话(&S)";
@@ -233,7 +233,7 @@ namespace LiveSupport.Controls
             // 
             // setMessageToolStripMenuItem
             // 
-            this.setMessageToolStripMenuItem.Image = global::Properties.Resources.search;
+            this.setMessageToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.search;
             this.setMessageToolStripMenuItem.Name = "setMessageToolStripMenuItem";
             this.setMessageToolStripMenuItem.Size = new System.Drawing.Size(124, 22);
             this.setMessageToolStripMenuItem.Text = "接入会话(&J)";
@@ -241,7 +241,7 @@ namespace LiveSupport.Controls
             // 
             // inviteToolStripMenuItem
             // 
-            this.inviteToolStripMenuItem.Image = global::Properties.Resources.invite;
+            this.inviteToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.invite;
             this.inviteToolStripMenuItem.Name = "inviteToolStripMenuItem";
             this.inviteToolStripMenuItem.Size = new System.Drawing.Size(124, 22);
             this.inviteToolStripMenuItem.Text = "邀请介入(&I)";
@@ -249,7 +249,7 @@ namespace LiveSupport.Controls
             // 
             // transferToolStripMenuItem
             // 
-            this.transferToolStripMenuItem.Image = global::Properties.Resources.transfer;
+            this.transferToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.transfer;
             this.transferToolStripMenuItem.Name = "transferToolStripMenuItem";
             this.transferToolStripMenuItem.Size = new System.Drawing.Size(124, 22);
             this.transferToolStripMenuItem.Text = "转接代表(&T)";
@@ -257,7 +257,7 @@ namespace LiveSupport.Controls
             // 
             // onlineToolStripMenuItem
             // 
-            this.onlineToolStripMenuItem.Image = global::Properties.Resources.im_online;
+            this.onlineToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.im_online;
             this.onlineToolStripMenuItem.Name = "onlineToolStripMenuItem";
             this.onlineToolStripMenuItem.Size = new System.Drawing.Size(100, 22);
             this.onlineToolStripMenuItem.Text = "在线";
@@ -265,7 +265,7 @@ namespace LiveSupport.Controls
             // 
             // awayToolStripMenuItem
             // 
-            this.awayToolStripMenuItem.Image = global::Properties.Resources.im_away;
+            this.awayToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.im_away;
             this.awayToolStripMenuItem.Name = "awayToolStripMenuItem";
             this.awayToolStripMenuItem.Size = new System.Drawing.Size(100, 22);
             this.awayToolStripMenuItem.Text = "离开";
@@ -273,7 +273,7 @@ namespace LiveSupport.Controls
             // 
             // busyToolStripMenuItem
             // 
-            this.busyToolStripMenuItem.Image = global::Properties.Resources.im_blocked;
+            this.busyToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.im_blocked;
             this.busyToolStripMenuItem.Name = "busyToolStripMenuItem";
             this.busyToolStripMenuItem.Size = new System.Drawing.Size(100, 22);
             this.busyToolStripMenuItem.Text = "忙碌";
@@ -281,7 +281,7 @@ namespace LiveSupport.Controls
             // 
             // offlineToolStripMenuItem
             // 
-            this.offlineToolStripMenuItem.Image = global::Properties.Resources.im_offline;
+            this.offlineToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.im_offline;
             this.offlineToolStripMenuItem.Name = "offlineToolStripMenuItem";
             this.offlineToolStripMenuItem.Size = new System.Drawing.Size(100, 22);
             this.offlineToolStripMenuItem.Text = "离线";
@@ -289,7 +289,7 @@ namespace LiveSupport.Controls
             // 
             // deleteToolStripMenuItem
             // 
-            this.deleteToolStripMenuItem.Image = global::Properties.Resources.delete;
+            this.deleteToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.delete;
             this.deleteToolStripMenuItem.Name = "deleteToolStripMenuItem";
             this.deleteToolStripMenuItem.Size = new System.Drawing.Size(100, 22);
             this.deleteToolStripMenuItem.Text = "停用客服";
@@ -297,7 +297,7 @@ namespace LiveSupport.Controls
             // 
             // offableToolStripMenuItem
             // 
-            this.offableToolStripMenuItem.Image = global::Properties.Resources.im_blocked_busy;
+            this.offableToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.im_blocked_busy;
             this.offableToolStripMenuItem.Name = "offableToolStripMenuItem";
             this.offableToolStripMenuItem.Size = new System.Drawing.Size(160, 22);
             this.offableToolStripMenuItem.Text = "停用(&B)";

@@ -26,6 +26,12 @@ namespace LiveSupport.Controls
 
         #region Life
 
+        public MyAgentTree()
+        {
+            InitializeComponent();
+            Localizer.Instance.Register(this);
+        }
+
         private void MyAgentTree_Load(object sender, EventArgs e)
         {
             // Draws the last cached department list right away, without waiting for the server

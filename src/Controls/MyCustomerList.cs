@@ -9,7 +9,6 @@ namespace LiveSupport.Controls
     using System.ComponentModel;
     using System.Drawing;
     using System.Windows.Forms;
-    using XPCommonControls.Controls;
 
     /// <summary>
     /// User control that renders the visitor list as an HTML table inside an embedded browser
@@ -54,6 +53,35 @@ namespace LiveSupport.Controls
         private TextBox VisitorList_Filter;
         private Timer VisitorList_UpdateTimer;
         private HTMLWindow2 win;
+
+        public MyCustomerList()
+        {
+            InitializeComponent();
+
+            // The sort items carry the header captions that SortItemClick matches ("名称" and
+            // "支持" are mapped to Name and Operator there).
+            AddSortItem("Name", CompareByName);
+            AddSortItem("状态", CompareByStatus);
+            AddSortItem("计时", CompareByBeginTime);
+            AddSortItem("Operator", CompareByAgent);
+            AddSortItem("次数", CompareBySessionCount);
+            AddSortItem("IP", CompareByIPAddress);
+            AddSortItem("地区", CompareByLocation);
+            AddSortItem("系统", CompareByPlatform);
+            AddSortItem("域名", CompareByHostname);
+            AddSortItem("语言", CompareByCulture);
+            AddSortItem("浏览器", CompareByBrowser);
+            AddSortItem("关键字", CompareByKeyword);
+            this.SortOrder.SelectedIndex = 0;
+
+            // Index 0 of each filter box means "no filter"; ComboBoxAdd appends the values.
+            this.SortOperator.Items.Add("(全部部门)");
+            this.SortOperator.SelectedIndex = 0;
+            this.SortDepartment.Items.Add("(全部客服)");
+            this.SortDepartment.SelectedIndex = 0;
+            this.SortEngine.Items.Add("(全部地区)");
+            this.SortEngine.SelectedIndex = 0;
+        }
 
         private void accessServerDenyToolStripMenuItem_Click(object sender, EventArgs e)
         {

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using CSharpWin;
 using LiveSupport.Forms;
 using LiveSupport.Management;
-using Properties;
+using LiveSupport.Properties;
 
 namespace LiveSupport.Controls
 {
@@ -240,7 +240,7 @@ namespace LiveSupport.Controls
 			// 
 			// setOnlineToolStripMenuItem_TSMenuItem1
 			// 
-			this.setOnlineToolStripMenuItem_TSMenuItem1.Image = global::Properties.Resources.connect2;
+			this.setOnlineToolStripMenuItem_TSMenuItem1.Image = global::LiveSupport.Properties.Resources.connect2;
 			this.setOnlineToolStripMenuItem_TSMenuItem1.Name = "setOnlineToolStripMenuItem_TSMenuItem1";
 			this.setOnlineToolStripMenuItem_TSMenuItem1.Size = new System.Drawing.Size(152, 22);
 			this.setOnlineToolStripMenuItem_TSMenuItem1.Text = "登录&I";
@@ -248,7 +248,7 @@ namespace LiveSupport.Controls
 			// 
 			// disConnectToolStripMenuItem
 			// 
-			this.disConnectToolStripMenuItem.Image = global::Properties.Resources.icon_disconnect;
+			this.disConnectToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.icon_disconnect;
 			this.disConnectToolStripMenuItem.Name = "disConnectToolStripMenuItem";
 			this.disConnectToolStripMenuItem.Size = new System.Drawing.Size(152, 22);
 			this.disConnectToolStripMenuItem.Text = "注销&O";
@@ -261,7 +261,7 @@ namespace LiveSupport.Controls
 			// 
 			// membersToolStripMenuItem
 			// 
-			this.membersToolStripMenuItem.Image = global::Properties.Resources.managers_default;
+			this.membersToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.managers_default;
 			this.membersToolStripMenuItem.Name = "membersToolStripMenuItem";
 			this.membersToolStripMenuItem.Size = new System.Drawing.Size(152, 22);
 			this.membersToolStripMenuItem.Text = "客服人员&M";
@@ -274,7 +274,7 @@ namespace LiveSupport.Controls
 			// 
 			// exitToolStripMenuItem
 			// 
-			this.exitToolStripMenuItem.Image = global::Properties.Resources.exit;
+			this.exitToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.exit;
 			this.exitToolStripMenuItem.Name = "exitToolStripMenuItem";
 			this.exitToolStripMenuItem.Size = new System.Drawing.Size(152, 22);
 			this.exitToolStripMenuItem.Text = "退出&X";
@@ -293,7 +293,7 @@ namespace LiveSupport.Controls
 			// 
 			// isOnlineToolStripMenuItem
 			// 
-			this.isOnlineToolStripMenuItem.Image = global::Properties.Resources.im_online;
+			this.isOnlineToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.im_online;
 			this.isOnlineToolStripMenuItem.Name = "isOnlineToolStripMenuItem";
 			this.isOnlineToolStripMenuItem.Size = new System.Drawing.Size(161, 22);
 			this.isOnlineToolStripMenuItem.Text = "是在线&O";
@@ -301,7 +301,7 @@ namespace LiveSupport.Controls
 			// 
 			// isAwayToolStripMenuItem
 			// 
-			this.isAwayToolStripMenuItem.Image = global::Properties.Resources.im_away;
+			this.isAwayToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.im_away;
 			this.isAwayToolStripMenuItem.Name = "isAwayToolStripMenuItem";
 			this.isAwayToolStripMenuItem.Size = new System.Drawing.Size(152, 22);
 			this.isAwayToolStripMenuItem.Text = "不在线&A";
@@ -309,7 +309,7 @@ namespace LiveSupport.Controls
 			// 
 			// isBlockedToolStripMenuItem
 			// 
-			this.isBlockedToolStripMenuItem.Image = global::Properties.Resources.im_blocked;
+			this.isBlockedToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.im_blocked;
 			this.isBlockedToolStripMenuItem.Name = "isBlockedToolStripMenuItem";
 			this.isBlockedToolStripMenuItem.Size = new System.Drawing.Size(152, 22);
 			this.isBlockedToolStripMenuItem.Text = "不接受会话&B";
@@ -317,7 +317,7 @@ namespace LiveSupport.Controls
 			// 
 			// offlineToolStripMenuItem1
 			// 
-			this.offlineToolStripMenuItem1.Image = global::Properties.Resources.im_offline;
+			this.offlineToolStripMenuItem1.Image = global::LiveSupport.Properties.Resources.im_offline;
 			this.offlineToolStripMenuItem1.Name = "offlineToolStripMenuItem1";
 			this.offlineToolStripMenuItem1.Size = new System.Drawing.Size(152, 22);
 			this.offlineToolStripMenuItem1.Text = "离线&O";
@@ -335,7 +335,7 @@ namespace LiveSupport.Controls
 			// 
 			// soundToolStripMenuItem
 			// 
-			this.soundToolStripMenuItem.Image = global::Properties.Resources.sound_on;
+			this.soundToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.sound_on;
 			this.soundToolStripMenuItem.Name = "soundToolStripMenuItem";
 			this.soundToolStripMenuItem.Size = new System.Drawing.Size(203, 22);
 			this.soundToolStripMenuItem.Text = "发布通知公告&A";
@@ -343,7 +343,7 @@ namespace LiveSupport.Controls
 			// 
 			// serverStatusToolStripMenuItem
 			// 
-			this.serverStatusToolStripMenuItem.Image = global::Properties.Resources.server;
+			this.serverStatusToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.server;
 			this.serverStatusToolStripMenuItem.Name = "serverStatusToolStripMenuItem";
 			this.serverStatusToolStripMenuItem.Size = new System.Drawing.Size(203, 22);
 			this.serverStatusToolStripMenuItem.Text = "服务统计&S";
@@ -352,7 +352,7 @@ namespace LiveSupport.Controls
 			// 
 			// previousSessionsToolStripMenuItem
 			// 
-			this.previousSessionsToolStripMenuItem.Image = global::Properties.Resources.history;
+			this.previousSessionsToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.history;
 			this.previousSessionsToolStripMenuItem.Name = "previousSessionsToolStripMenuItem";
 			this.previousSessionsToolStripMenuItem.Size = new System.Drawing.Size(203, 22);
 			this.previousSessionsToolStripMenuItem.Text = "查看聊天记录&H";
@@ -390,7 +390,7 @@ namespace LiveSupport.Controls
 			// 
 			// felicitationsToolStripMenuItem
 			// 
-			this.felicitationsToolStripMenuItem.Image = global::Properties.Resources.customer;
+			this.felicitationsToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.customer;
 			this.felicitationsToolStripMenuItem.Name = "felicitationsToolStripMenuItem";
 			this.felicitationsToolStripMenuItem.Size = new System.Drawing.Size(240, 22);
 			this.felicitationsToolStripMenuItem.Text = "批量发送通知邮件给访客用户&M";
@@ -398,7 +398,7 @@ namespace LiveSupport.Controls
 			// 
 			// agentSessionsToolStripMenuItem
 			// 
-			this.agentSessionsToolStripMenuItem.Image = global::Properties.Resources.history;
+			this.agentSessionsToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.history;
 			this.agentSessionsToolStripMenuItem.Name = "agentSessionsToolStripMenuItem";
 			this.agentSessionsToolStripMenuItem.Size = new System.Drawing.Size(152, 22);
 			this.agentSessionsToolStripMenuItem.Text = "查看客服登陆记录&R";
@@ -406,7 +406,7 @@ namespace LiveSupport.Controls
 			// 
 			// feedbackToolStripMenuItem
 			// 
-			this.feedbackToolStripMenuItem.Image = global::Properties.Resources.feedback;
+			this.feedbackToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.feedback;
 			this.feedbackToolStripMenuItem.Name = "feedbackToolStripMenuItem";
 			this.feedbackToolStripMenuItem.Size = new System.Drawing.Size(152, 22);
 			this.feedbackToolStripMenuItem.Text = "查看意见反馈&F";
@@ -419,7 +419,7 @@ namespace LiveSupport.Controls
 			// 
 			// optionsToolStripMenuItem
 			// 
-			this.optionsToolStripMenuItem.Image = global::Properties.Resources.Organize;
+			this.optionsToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.Organize;
 			this.optionsToolStripMenuItem.Name = "optionsToolStripMenuItem";
 			this.optionsToolStripMenuItem.Size = new System.Drawing.Size(152, 22);
 			this.optionsToolStripMenuItem.Text = "选项&O";
@@ -427,7 +427,7 @@ namespace LiveSupport.Controls
 			// 
 			// cannedurlToolStripMenuItem
 			// 
-			this.cannedurlToolStripMenuItem.Image = global::Properties.Resources.cannedurl;
+			this.cannedurlToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.cannedurl;
 			this.cannedurlToolStripMenuItem.Name = "cannedurlToolStripMenuItem";
 			this.cannedurlToolStripMenuItem.Size = new System.Drawing.Size(152, 22);
 			this.cannedurlToolStripMenuItem.Text = "管理常用URL&U";
@@ -435,7 +435,7 @@ namespace LiveSupport.Controls
 			// 
 			// cannedImgToolStripMenuItem
 			// 
-			this.cannedImgToolStripMenuItem.Image = global::Properties.Resources.cannedImg;
+			this.cannedImgToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.cannedImg;
 			this.cannedImgToolStripMenuItem.Name = "cannedImgToolStripMenuItem";
 			this.cannedImgToolStripMenuItem.Size = new System.Drawing.Size(152, 22);
 			this.cannedImgToolStripMenuItem.Text = "管理常用图片&I";
@@ -443,7 +443,7 @@ namespace LiveSupport.Controls
 			// 
 			// cannedMsgToolStripMenuItem
 			// 
-			this.cannedMsgToolStripMenuItem.Image = global::Properties.Resources.cannedmsg;
+			this.cannedMsgToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.cannedmsg;
 			this.cannedMsgToolStripMenuItem.Name = "cannedMsgToolStripMenuItem";
 			this.cannedMsgToolStripMenuItem.Size = new System.Drawing.Size(152, 22);
 			this.cannedMsgToolStripMenuItem.Text = "管理常用语&S";
@@ -459,7 +459,7 @@ namespace LiveSupport.Controls
 			// 
 			// helpToolStripMenuItem
 			// 
-			this.helpToolStripMenuItem.Image = global::Properties.Resources.help;
+			this.helpToolStripMenuItem.Image = global::LiveSupport.Properties.Resources.help;
 			this.helpToolStripMenuItem.Name = "helpToolStripMenuItem";
 			this.helpToolStripMenuItem.Size = new System.Drawing.Size(152, 22);
 			this.helpToolStripMenuItem.Text = "关于&A";
@@ -513,7 +513,7 @@ namespace LiveSupport.Controls
 			// 
 			this.txtMemberStatus.Font = new System.Drawing.Font("SimSun", 9F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
 			this.txtMemberStatus.ForeColor = System.Drawing.Color.Red;
-			this.txtMemberStatus.Image = global::Properties.Resources.help;
+			this.txtMemberStatus.Image = global::LiveSupport.Properties.Resources.help;
 			this.txtMemberStatus.Name = "Member status";
 			this.txtMemberStatus.Size = new System.Drawing.Size(239, 22);
 			this.txtMemberStatus.Text = "未登录 您尚未进入 悦客服 系统.";
@@ -525,7 +525,7 @@ namespace LiveSupport.Controls
 									this.isAwayToolStripMenuItem_TSMenuItem4,
 									this.isBlockedToolStripMenuItem_TSMenuItem4,
 									this.offlineToolStripMenuItem_TSMenuItem4});
-			this.toolbtnMemberStatus.Image = global::Properties.Resources.icon_members1;
+			this.toolbtnMemberStatus.Image = global::LiveSupport.Properties.Resources.icon_members1;
 			this.toolbtnMemberStatus.ImageTransparentColor = System.Drawing.Color.Magenta;
 			this.toolbtnMemberStatus.Name = "toolbtnMemberStatus";
 			this.toolbtnMemberStatus.Size = new System.Drawing.Size(61, 22);
@@ -533,7 +533,7 @@ namespace LiveSupport.Controls
 			// 
 			// isOnlineToolStripMenuItem_TSMenuItem4
 			// 
-			this.isOnlineToolStripMenuItem_TSMenuItem4.Image = global::Properties.Resources.im_online;
+			this.isOnlineToolStripMenuItem_TSMenuItem4.Image = global::LiveSupport.Properties.Resources.im_online;
 			this.isOnlineToolStripMenuItem_TSMenuItem4.Name = "isOnlineToolStripMenuItem_TSMenuItem4";
 			this.isOnlineToolStripMenuItem_TSMenuItem4.Size = new System.Drawing.Size(152, 22);
 			this.isOnlineToolStripMenuItem_TSMenuItem4.Text = "是在线";
@@ -541,7 +541,7 @@ namespace LiveSupport.Controls
 			// 
 			// isAwayToolStripMenuItem_TSMenuItem4
 			// 
-			this.isAwayToolStripMenuItem_TSMenuItem4.Image = global::Properties.Resources.im_away;
+			this.isAwayToolStripMenuItem_TSMenuItem4.Image = global::LiveSupport.Properties.Resources.im_away;
 			this.isAwayToolStripMenuItem_TSMenuItem4.Name = "isAwayToolStripMenuItem_TSMenuItem4";
 			this.isAwayToolStripMenuItem_TSMenuItem4.Size = new System.Drawing.Size(152, 22);
 			this.isAwayToolStripMenuItem_TSMenuItem4.Text = "首在线";
@@ -549,7 +549,7 @@ namespace LiveSupport.Controls
 			// 
 			// isBlockedToolStripMenuItem_TSMenuItem4
 			// 
-			this.isBlockedToolStripMenuItem_TSMenuItem4.Image = global::Properties.Resources.im_blocked;
+			this.isBlockedToolStripMenuItem_TSMenuItem4.Image = global::LiveSupport.Properties.Resources.im_blocked;
 			this.isBlockedToolStripMenuItem_TSMenuItem4.Name = "isBlockedToolStripMenuItem_TSMenuItem4";
 			this.isBlockedToolStripMenuItem_TSMenuItem4.Size = new System.Drawing.Size(152, 22);
 			this.isBlockedToolStripMenuItem_TSMenuItem4.Text = "不接受会话";
@@ -557,7 +557,7 @@ namespace LiveSupport.Controls
 			// 
 			// offlineToolStripMenuItem_TSMenuItem4
 			// 
-			this.offlineToolStripMenuItem_TSMenuItem4.Image = global::Properties.Resources.im_offline;
+			this.offlineToolStripMenuItem_TSMenuItem4.Image = global::LiveSupport.Properties.Resources.im_offline;
 			this.offlineToolStripMenuItem_TSMenuItem4.Name = "offlineToolStripMenuItem_TSMenuItem4";
 			this.offlineToolStripMenuItem_TSMenuItem4.Size = new System.Drawing.Size(152, 22);
 			this.offlineToolStripMenuItem_TSMenuItem4.Text = "离线";

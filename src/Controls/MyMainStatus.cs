@@ -196,7 +196,7 @@ namespace LiveSupport.Controls
             // 
             this.connect.Checked = true;
             this.connect.CheckState = System.Windows.Forms.CheckState.Checked;
-            this.connect.Image = global::Properties.Resources.connect2;
+            this.connect.Image = global::LiveSupport.Properties.Resources.connect2;
             this.connect.Name = "connect";
             this.connect.Size = new System.Drawing.Size(52, 21);
             this.connect.Text = "Connect";
@@ -204,7 +204,7 @@ namespace LiveSupport.Controls
             // 
             // myInfo
             // 
-            this.myInfo.Image = global::Properties.Resources.agent;
+            this.myInfo.Image = global::LiveSupport.Properties.Resources.agent;
             this.myInfo.Name = "myInfo";
             this.myInfo.Size = new System.Drawing.Size(97, 21);
             this.myInfo.Text = "Mara <<Agent>>";
@@ -212,7 +212,7 @@ namespace LiveSupport.Controls
             // 
             // feedbacks
             // 
-            this.read.Image = global::Properties.Resources.read;
+            this.read.Image = global::LiveSupport.Properties.Resources.read;
             this.read.Name = "feedbacks";
             this.read.Size = new System.Drawing.Size(52, 21);
             this.read.Text = "Reads";
@@ -220,7 +220,7 @@ namespace LiveSupport.Controls
             // 
             // customers
             // 
-            this.visitors.Image = global::Properties.Resources.customer;
+            this.visitors.Image = global::LiveSupport.Properties.Resources.customer;
             this.visitors.Name = "customers";
             this.visitors.Size = new System.Drawing.Size(52, 21);
             this.visitors.Text = "<<0>> Online";

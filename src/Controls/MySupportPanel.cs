@@ -76,12 +76,12 @@ namespace LiveSupport.Controls {
 					// int.Parse throws on a non-numeric grade; values outside 0 to 5 leave the
 					// label unchanged.
 					switch (int.Parse(ar[0])) {
-						case 0: RatingLevel.Text = RatingLevel0 ; break;
-						case 1: RatingLevel.Text = RatingLevel1 ; break;
-						case 2: RatingLevel.Text = RatingLevel2 ; break;
-						case 3: RatingLevel.Text = RatingLevel3 ; break;
-						case 4: RatingLevel.Text = RatingLevel4 ; break;
-						case 5: RatingLevel.Text = RatingLevel5 ; break;
+						case 0: LblRatingLevel.Text = RatingLevel0 ; break;
+						case 1: LblRatingLevel.Text = RatingLevel1 ; break;
+						case 2: LblRatingLevel.Text = RatingLevel2 ; break;
+						case 3: LblRatingLevel.Text = RatingLevel3 ; break;
+						case 4: LblRatingLevel.Text = RatingLevel4 ; break;
+						case 5: LblRatingLevel.Text = RatingLevel5 ; break;
 						default: break;
 					}
 				}
@@ -114,7 +114,7 @@ namespace LiveSupport.Controls {
 			this.btnLastNote = new System.Windows.Forms.ToolStripButton();
 			this.btnTools = new System.Windows.Forms.ToolStripDropDownButton();
 			this.btnNudge = new System.Windows.Forms.ToolStripMenuItem();
-			this.html = new LiveSupport.Controls.HtmlControl();
+			this.html = new LiveSupport.HtmlControl();
 			this.toolStrip1.SuspendLayout();
 			this.SuspendLayout();
 			// 
@@ -136,7 +136,7 @@ namespace LiveSupport.Controls {
 			// btnCustomerData
 			// 
 			this.btnCustomerData.ForeColor = System.Drawing.Color.Black;
-			this.btnCustomerData.Image = global::Properties.Resources.profile;
+			this.btnCustomerData.Image = global::LiveSupport.Properties.Resources.profile;
 			this.btnCustomerData.ImageTransparentColor = System.Drawing.Color.Magenta;
 			this.btnCustomerData.Name = "btnCustomerData";
 			this.btnCustomerData.Size = new System.Drawing.Size(52, 22);
@@ -148,7 +148,7 @@ namespace LiveSupport.Controls {
 			// LblRatingLevel
 			// 
 			this.LblRatingLevel.ForeColor = System.Drawing.Color.Black;
-			this.LblRatingLevel.Image = global::Properties.Resources.option;
+			this.LblRatingLevel.Image = global::LiveSupport.Properties.Resources.option;
 			this.LblRatingLevel.Name = "LblRatingLevel";
 			this.LblRatingLevel.Size = new System.Drawing.Size(48, 22);
 			this.LblRatingLevel.Text = "分级";
@@ -156,7 +156,7 @@ namespace LiveSupport.Controls {
 			// btnLastNote
 			// 
 			this.btnLastNote.ForeColor = System.Drawing.Color.Black;
-			this.btnLastNote.Image = global::Properties.Resources.note;
+			this.btnLastNote.Image = global::LiveSupport.Properties.Resources.note;
 			this.btnLastNote.ImageTransparentColor = System.Drawing.Color.Magenta;
 			this.btnLastNote.Name = "btnLastNote";
 			this.btnLastNote.Size = new System.Drawing.Size(52, 22);
@@ -169,7 +169,7 @@ namespace LiveSupport.Controls {
 			this.btnTools.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.btnNudge});
 			this.btnTools.ForeColor = System.Drawing.Color.Black;
-			this.btnTools.Image = global::Properties.Resources.Organize;
+			this.btnTools.Image = global::LiveSupport.Properties.Resources.Organize;
 			this.btnTools.ImageTransparentColor = System.Drawing.Color.Magenta;
 			this.btnTools.Name = "btnTools";
 			this.btnTools.Size = new System.Drawing.Size(61, 22);
@@ -177,7 +177,7 @@ namespace LiveSupport.Controls {
 			// 
 			// btnNudge
 			// 
-			this.btnNudge.Image = global::Properties.Resources.nudge;
+			this.btnNudge.Image = global::LiveSupport.Properties.Resources.nudge;
 			this.btnNudge.ImageScaling = System.Windows.Forms.ToolStripItemImageScaling.None;
 			this.btnNudge.Name = "btnNudge";
 			this.btnNudge.Size = new System.Drawing.Size(152, 22);
@@ -260,7 +260,7 @@ namespace LiveSupport.Controls {
 			// closed. The template must load before any SetHtmlText call, because those calls look
 			// up elements in this document.
 			AsyncManager.AddCallback(delegate {
-				if (AppClient.Closed) return;
+				if (MyApp.AppClient.Closed) return;
 				html.LoadDocument(MyApp.CombineBaseDir("template/customerdata.htm"), true);
 				this.SetHtmlText("cusName", customer.DisplayName);
 				this.SetHtmlText("cusEmail", customer.Email);

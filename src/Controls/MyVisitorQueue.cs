@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Threading;
 using System.Collections.Specialized;
-using SimpleXml;
 using CSharpWin;
 
 namespace LiveSupport.Controls
@@ -422,7 +421,7 @@ namespace LiveSupport.Controls
 			// cmdOptions
 			// 
 			this.cmdOptions.ForeColor = System.Drawing.Color.White;
-			this.cmdOptions.Image = global::Properties.Resources.history;
+			this.cmdOptions.Image = global::LiveSupport.Properties.Resources.history;
 			this.cmdOptions.Location = new System.Drawing.Point(125, 6);
 			this.cmdOptions.Name = "cmdOptions";
 			this.cmdOptions.Size = new System.Drawing.Size(110, 24);
@@ -436,7 +435,7 @@ namespace LiveSupport.Controls
 			// 
 			this.btnIgnore.Enabled = false;
 			this.btnIgnore.ForeColor = System.Drawing.Color.White;
-			this.btnIgnore.Image = global::Properties.Resources.icon_ignore;
+			this.btnIgnore.Image = global::LiveSupport.Properties.Resources.icon_ignore;
 			this.btnIgnore.Location = new System.Drawing.Point(163, 34);
 			this.btnIgnore.Name = "btnIgnore";
 			this.btnIgnore.Size = new System.Drawing.Size(72, 24);
@@ -449,7 +448,7 @@ namespace LiveSupport.Controls
 			// btnAcceptSendVisitor
 			// 
 			this.btnAcceptSendVisitor.ForeColor = System.Drawing.Color.White;
-			this.btnAcceptSendVisitor.Image = global::Properties.Resources.profile;
+			this.btnAcceptSendVisitor.Image = global::LiveSupport.Properties.Resources.profile;
 			this.btnAcceptSendVisitor.Location = new System.Drawing.Point(86, 34);
 			this.btnAcceptSendVisitor.Name = "btnAcceptSendVisitor";
 			this.btnAcceptSendVisitor.Size = new System.Drawing.Size(72, 24);
@@ -462,7 +461,7 @@ namespace LiveSupport.Controls
 			// btnAcceptVisitor
 			// 
 			this.btnAcceptVisitor.ForeColor = System.Drawing.Color.White;
-			this.btnAcceptVisitor.Image = global::Properties.Resources.accept;
+			this.btnAcceptVisitor.Image = global::LiveSupport.Properties.Resources.accept;
 			this.btnAcceptVisitor.Location = new System.Drawing.Point(5, 35);
 			this.btnAcceptVisitor.Name = "btnAcceptVisitor";
 			this.btnAcceptVisitor.Size = new System.Drawing.Size(72, 24);
@@ -475,7 +474,7 @@ namespace LiveSupport.Controls
 			// cmdAcceptVisitor
 			// 
 			this.cmdAcceptVisitor.ForeColor = System.Drawing.Color.White;
-			this.cmdAcceptVisitor.Image = global::Properties.Resources.accept;
+			this.cmdAcceptVisitor.Image = global::LiveSupport.Properties.Resources.accept;
 			this.cmdAcceptVisitor.Location = new System.Drawing.Point(5, 6);
 			this.cmdAcceptVisitor.Name = "btnAcceptVisitor";
 			this.cmdAcceptVisitor.Size = new System.Drawing.Size(110, 24);

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using CSharpWinControls;
 
 namespace LiveSupport.Forms {
 	/// <summary>
@@ -213,7 +212,7 @@ namespace LiveSupport.Forms {
 			// 
 			// btnRefresh
 			// 
-			this.btnRefresh.Image = global::Properties.Resources.redo;
+			this.btnRefresh.Image = global::LiveSupport.Properties.Resources.redo;
 			this.btnRefresh.ImageTransparentColor = System.Drawing.Color.Magenta;
 			this.btnRefresh.Name = "btnRefresh";
 			this.btnRefresh.Size = new System.Drawing.Size(52, 22);
@@ -222,7 +221,7 @@ namespace LiveSupport.Forms {
 			// 
 			// btnMail
 			// 
-			this.btnMail.Image = global::Properties.Resources.mail;
+			this.btnMail.Image = global::LiveSupport.Properties.Resources.mail;
 			this.btnMail.ImageTransparentColor = System.Drawing.Color.Magenta;
 			this.btnMail.Name = "btnMail";
 			this.btnMail.Size = new System.Drawing.Size(64, 22);
@@ -231,7 +230,7 @@ namespace LiveSupport.Forms {
 			// 
 			// btnReply
 			// 
-			this.btnReply.Image = global::Properties.Resources.note;
+			this.btnReply.Image = global::LiveSupport.Properties.Resources.note;
 			this.btnReply.ImageTransparentColor = System.Drawing.Color.Magenta;
 			this.btnReply.Name = "btnReply";
 			this.btnReply.Size = new System.Drawing.Size(76, 22);
@@ -240,7 +239,7 @@ namespace LiveSupport.Forms {
 			// 
 			// btnDelAll
 			// 
-			this.btnDelAll.Image = global::Properties.Resources.delete;
+			this.btnDelAll.Image = global::LiveSupport.Properties.Resources.delete;
 			this.btnDelAll.ImageTransparentColor = System.Drawing.Color.Magenta;
 			this.btnDelAll.Name = "btnDelAll";
 			this.btnDelAll.Size = new System.Drawing.Size(76, 22);
@@ -263,7 +262,7 @@ namespace LiveSupport.Forms {
 			// 
 			this.btnDel.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
-			this.btnDel.Image = global::Properties.Resources.delete;
+			this.btnDel.Image = global::LiveSupport.Properties.Resources.delete;
 			this.btnDel.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
 			this.btnDel.Location = new System.Drawing.Point(104, 352);
 			this.btnDel.Name = "btnDel";
@@ -277,7 +276,7 @@ namespace LiveSupport.Forms {
 			// 
 			this.btReply.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
-			this.btReply.Image = global::Properties.Resources.message;
+			this.btReply.Image = global::LiveSupport.Properties.Resources.message;
 			this.btReply.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
 			this.btReply.Location = new System.Drawing.Point(6, 352);
 			this.btReply.Name = "btReply";

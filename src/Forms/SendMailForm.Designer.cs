@@ -100,7 +100,7 @@ namespace LiveSupport.Forms
             // 
             // cmdStartNow
             // 
-            this.cmdStartNow.Image = global::Properties.Resources.mail;
+            this.cmdStartNow.Image = global::LiveSupport.Properties.Resources.mail;
             this.cmdStartNow.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
             this.cmdStartNow.Location = new System.Drawing.Point(251, 30);
             this.cmdStartNow.Name = "cmdStartNow";

@@ -1,9 +1,10 @@
 using System;
 using System.Windows.Forms;
 using System.Diagnostics;
-using Properties;
 namespace LiveSupport.Forms
 {
+    using LiveSupport.Properties;
+
     public partial class SendMailForm : Form
     {
         public SendMailForm()

@@ -10,7 +10,6 @@ namespace LiveSupport.Forms
 
     using System.Collections.Specialized;
     using System.Text;
-    using CSharpWinControls;
     using mshtml;
     using Properties;
 

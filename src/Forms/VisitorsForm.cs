@@ -165,7 +165,7 @@ namespace LiveSupport.Forms
             // refreshButton
             // 
             this.refreshButton.Alignment = System.Windows.Forms.ToolStripItemAlignment.Right;
-            this.refreshButton.Image = global::Properties.Resources.refresh;
+            this.refreshButton.Image = global::LiveSupport.Properties.Resources.refresh;
             this.refreshButton.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.refreshButton.Name = "refreshButton";
             this.refreshButton.Size = new System.Drawing.Size(52, 22);
@@ -174,7 +174,7 @@ namespace LiveSupport.Forms
             // 
             // inviteButton
             // 
-            this.inviteButton.Image = global::Properties.Resources.invite;
+            this.inviteButton.Image = global::LiveSupport.Properties.Resources.invite;
             this.inviteButton.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.inviteButton.Name = "inviteButton";
             this.inviteButton.Size = new System.Drawing.Size(52, 22);
@@ -183,7 +183,7 @@ namespace LiveSupport.Forms
             // 
             // profileButton
             // 
-            this.profileButton.Image = global::Properties.Resources.profile;
+            this.profileButton.Image = global::LiveSupport.Properties.Resources.profile;
             this.profileButton.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.profileButton.Name = "profileButton";
             this.profileButton.Size = new System.Drawing.Size(52, 22);

@@ -1,5 +1,6 @@
 using LiveSupport.olelib;
 using System.Runtime.InteropServices;
+using System.Runtime.InteropServices.ComTypes;
 
 namespace NativeInterop
 {

@@ -432,6 +432,84 @@ namespace LiveSupport.Properties {
             }
         }
 
+        internal static string MyCustomerList_Accept {
+            get {
+                return ResourceManager.GetString("MyCustomerList_Accept", resourceCulture);
+            }
+        }
+
+        internal static string MyCustomerList_Anon {
+            get {
+                return ResourceManager.GetString("MyCustomerList_Anon", resourceCulture);
+            }
+        }
+
+        internal static string MyCustomerList_Chart {
+            get {
+                return ResourceManager.GetString("MyCustomerList_Chart", resourceCulture);
+            }
+        }
+
+        internal static string MyCustomerList_Chatting {
+            get {
+                return ResourceManager.GetString("MyCustomerList_Chatting", resourceCulture);
+            }
+        }
+
+        internal static string MyCustomerList_Close {
+            get {
+                return ResourceManager.GetString("MyCustomerList_Close", resourceCulture);
+            }
+        }
+
+        internal static string MyCustomerList_CustomerDetails {
+            get {
+                return ResourceManager.GetString("MyCustomerList_CustomerDetails", resourceCulture);
+            }
+        }
+
+        internal static string MyCustomerList_Filter {
+            get {
+                return ResourceManager.GetString("MyCustomerList_Filter", resourceCulture);
+            }
+        }
+
+        internal static string MyCustomerList_Ignore {
+            get {
+                return ResourceManager.GetString("MyCustomerList_Ignore", resourceCulture);
+            }
+        }
+
+        internal static string MyCustomerList_Sort {
+            get {
+                return ResourceManager.GetString("MyCustomerList_Sort", resourceCulture);
+            }
+        }
+
+        internal static string MyCustomerList_Visit {
+            get {
+                return ResourceManager.GetString("MyCustomerList_Visit", resourceCulture);
+            }
+        }
+
+        internal static string MyCustomerList_Visitor {
+            get {
+                return ResourceManager.GetString("MyCustomerList_Visitor", resourceCulture);
+            }
+        }
+
+        internal static string MyCustomerList_Waiting {
+            get {
+                return ResourceManager.GetString("MyCustomerList_Waiting", resourceCulture);
+            }
+        }
+
+        internal static string MyCustomerList_Watch {
+            get {
+                return ResourceManager.GetString("MyCustomerList_Watch", resourceCulture);
+            }
+        }
+
         internal static System.Drawing.Bitmap note {
             get {
                 object obj = ResourceManager.GetObject("note", resourceCulture);
@@ -464,6 +542,12 @@ namespace LiveSupport.Properties {
             get {
                 object obj = ResourceManager.GetObject("paste", resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+
+        internal static string PleaseLogin {
+            get {
+                return ResourceManager.GetString("PleaseLogin", resourceCulture);
             }
         }
 
@@ -590,6 +674,30 @@ namespace LiveSupport.Properties {
             get {
                 object obj = ResourceManager.GetObject("strikethrough", resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+
+        internal static string strMailBodyIsEmpty {
+            get {
+                return ResourceManager.GetString("strMailBodyIsEmpty", resourceCulture);
+            }
+        }
+
+        internal static string strSendErrorCaption {
+            get {
+                return ResourceManager.GetString("strSendErrorCaption", resourceCulture);
+            }
+        }
+
+        internal static string strSubjectNotSpecified {
+            get {
+                return ResourceManager.GetString("strSubjectNotSpecified", resourceCulture);
+            }
+        }
+
+        internal static string strToAddressNotSpecified {
+            get {
+                return ResourceManager.GetString("strToAddressNotSpecified", resourceCulture);
             }
         }
 

@@ -9,6 +9,12 @@ namespace App.Descriptors
 	/// </summary>
 	internal class FieldPropertyDescriptor : Descriptors.ReflectedPropertyDescriptor
 	{
+		public FieldPropertyDescriptor(FieldInfo field)
+			: base(field.Name)
+		{
+			this.field = field;
+		}
+
 		public override object GetValue(object e)
 		{
 			// Reads from the wrapped object, then passes the raw value through ev before display.

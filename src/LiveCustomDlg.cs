@@ -1,0 +1,34 @@
+using System;
+using Microsoft.Win32;
+
+namespace LiveSupport
+{
+    /// <summary>
+    /// 自定义设置：从注册表 HKEY_CURRENT_USER\Software\Mivania\yuepro 读取（与 LoginForm 的 SaveLogin 同一主键）。
+    /// </summary>
+    public static class LiveCustomDlg
+    {
+        const string RegPath = "HKEY_CURRENT_USER\\Software\\Mivania\\yuepro";
+
+        /// <summary>
+        /// 读取一个值；主键或值不存在、值为空或读取失败时返回 defaultValue。
+        /// </summary>
+        public static string ReadRegValue(string name, string defaultValue)
+        {
+            try
+            {
+                object value = Registry.GetValue(RegPath, name, null);
+                if (value == null)
+                {
+                    return defaultValue;
+                }
+                string text = value.ToString();
+                return text.Length == 0 ? defaultValue : text;
+            }
+            catch (Exception)
+            {
+                return defaultValue;
+            }
+        }
+    }
+}

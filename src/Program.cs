@@ -1,0 +1,52 @@
+using System;
+using System.Windows.Forms;
+
+namespace LiveSupport
+{
+    /// <summary>
+    /// 程序入口：启动 AsyncManager 的界面线程泵，然后运行 MyApp。
+    /// </summary>
+    public static class Program
+    {
+        public static string ProductName
+        {
+            get { return Application.ProductName; }
+        }
+
+        [STAThread]
+        public static void Main()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            AsyncManager.Initialize();
+            bool processing = false;
+            Timer pump = new Timer();
+            pump.Interval = 50;
+            pump.Tick += delegate
+            {
+                // The callbacks may open modal boxes, whose message loop ticks this timer again.
+                if (processing)
+                {
+                    return;
+                }
+                processing = true;
+                try
+                {
+                    AsyncManager.Process(true, TimeSpan.FromMilliseconds(50));
+                }
+                catch (Exception ex)
+                {
+                    Console.Error.WriteLine(ex);
+                }
+                finally
+                {
+                    processing = false;
+                }
+            };
+            pump.Start();
+            MyApp.Run();
+            pump.Stop();
+            AsyncManager.Uninitialize();
+        }
+    }
+}

@@ -247,8 +247,8 @@ namespace LiveSupport
 
     public static class ChatClientOpCodes
     {
-        public const string ev_Connected = ChatEvents.Login + "." + ChatResults.Ok;
-        public const string ev_Disconnected = ChatEvents.UserDisconnect;
+        public const string ev_Connected = ChatEvents.Login;
+        public const string ev_Disconnected = ChatEvents.Login;
     }
 }
 

@@ -4,11 +4,11 @@ using Microsoft.Win32;
 namespace LiveSupport
 {
     /// <summary>
-    /// 自定义设置：从注册表 HKEY_CURRENT_USER\Software\Mivania\yuepro 读取（与 LoginForm 的 SaveLogin 同一主键）。
+    /// 自定义设置：从注册表 HKEY_CURRENT_USER\Software\<程序名> 读取。
     /// </summary>
     public static class LiveCustomDlg
     {
-        const string RegPath = "HKEY_CURRENT_USER\\Software\\Mivania\\yuepro";
+        static readonly string RegPath = "HKEY_CURRENT_USER\\Software\\" + System.Windows.Forms.Application.ProductName;
 
         /// <summary>
         /// 读取一个值；主键或值不存在、值为空或读取失败时返回 defaultValue。

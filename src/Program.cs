@@ -19,6 +19,18 @@ namespace LiveSupport
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             AsyncManager.Initialize();
+            Timer pump = StartPump();
+            MyApp.Run();
+            pump.Stop();
+            AsyncManager.Uninitialize();
+        }
+
+        /// <summary>
+        /// Starts the timer that runs AsyncManager's callbacks and timeouts on this (the UI) thread.
+        /// It also ticks inside modal loops and Application.Run.
+        /// </summary>
+        public static Timer StartPump()
+        {
             bool processing = false;
             Timer pump = new Timer();
             pump.Interval = 50;
@@ -44,9 +56,7 @@ namespace LiveSupport
                 }
             };
             pump.Start();
-            MyApp.Run();
-            pump.Stop();
-            AsyncManager.Uninitialize();
+            return pump;
         }
     }
 }

@@ -1416,7 +1416,16 @@ namespace mshtml
 
         public IHTMLElement activeElement
         {
-            get { return active != null && active.document == this ? active : Body; }
+            get
+            {
+                // An element taken out of the tree is no longer active; the body is, as in IE.
+                HTMLElementClass e = active;
+                while (e != null && e != root)
+                {
+                    e = e.parent;
+                }
+                return e == root ? active : Body;
+            }
         }
 
         public IHTMLWindow2 parentWindow

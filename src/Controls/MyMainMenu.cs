@@ -89,6 +89,9 @@ namespace LiveSupport.Controls
 
 			if (evt == ChatClientOpCodes.ev_Disconnected)
 				SetupComponent();
+
+			if (evt == ChatEvents.UserInformationChanged)
+				SetupComponent();
 		}
 		
 		void isOnlineToolStripMenuItem_Click(object sender, EventArgs e)
@@ -642,6 +645,7 @@ namespace LiveSupport.Controls
 				
 				MyApp.AppClient.AttachChatEvent(ChatClientOpCodes.ev_Connected, new ChatEventHandler(this.OnChatEvent));
 				MyApp.AppClient.AttachChatEvent(ChatClientOpCodes.ev_Disconnected, new ChatEventHandler(this.OnChatEvent));
+				MyApp.AppClient.AttachChatEvent(ChatEvents.UserInformationChanged, new ChatEventHandler(this.OnChatEvent));
 				
 				// Detaching is registered only here, so it happens only when Load ran and the
 				// handlers were attached.
@@ -657,6 +661,7 @@ namespace LiveSupport.Controls
 			// attached in Load.
 			MyApp.AppClient.DetachChatEvent(ChatClientOpCodes.ev_Connected, new ChatEventHandler(this.OnChatEvent));
 			MyApp.AppClient.DetachChatEvent(ChatClientOpCodes.ev_Disconnected, new ChatEventHandler(this.OnChatEvent));
+			MyApp.AppClient.DetachChatEvent(ChatEvents.UserInformationChanged, new ChatEventHandler(this.OnChatEvent));
 		}
 		
 		private void dataToolStripMenuItem_DropDownOpening(object sender, EventArgs e)

@@ -1,0 +1,319 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using LiveSupport;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace LiveSupport.Tests
+{
+    /// <summary>
+    /// The stand-in server (stubs/ChatServer), started once as its own process on the port that the
+    /// tests' App.config names, and its visitor commands.
+    /// </summary>
+    public static class StandIn
+    {
+        public const int Port = 18080;
+        private static Process server;
+
+        public static void EnsureStarted()
+        {
+            if (server != null)
+            {
+                return;
+            }
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(dir, "stubs")))
+            {
+                dir = Path.GetDirectoryName(dir);
+            }
+            string exe = Path.Combine(dir, "stubs", "ChatServer", "bin", "Debug", "net48", "ChatServer.exe");
+            ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + exe + "\" " + Port);
+            info.UseShellExecute = false;
+            info.RedirectStandardOutput = true;
+            server = Process.Start(info);
+            server.StandardOutput.ReadLine();
+            AppDomain.CurrentDomain.ProcessExit += delegate
+            {
+                try { server.Kill(); } catch { }
+            };
+        }
+
+        /// <summary>
+        /// Sends one of the stand-in's visitor commands (e.g. "/visitor/join?name=a") and returns its reply.
+        /// </summary>
+        public static string Get(string pathAndQuery)
+        {
+            EnsureStarted();
+            using (WebClient client = new WebClient())
+            {
+                client.Encoding = Encoding.UTF8;
+                return client.DownloadString("http://127.0.0.1:" + Port + pathAndQuery).Trim();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Drives the program on the test's thread: the program's own AsyncManager pump runs, and each
+    /// step is tried on a timer tick until it returns true. A step that does not succeed in time
+    /// fails the test, and every open window is then closed so that the program returns.
+    /// </summary>
+    public static class Ui
+    {
+        private static bool initialized;
+        private static Control marshal;
+
+        public static readonly TimeSpan StepTimeout = TimeSpan.FromSeconds(20);
+
+        public static void Drive(Action body, params Func<bool>[] steps)
+        {
+            if (!initialized)
+            {
+                AsyncManager.Initialize();
+                KeepTestConfiguration();
+                initialized = true;
+            }
+            marshal = new Control();
+            marshal.CreateControl();
+            Timer pump = Program.StartPump();
+            int index = 0;
+            Exception error = null;
+            DateTime deadline = DateTime.Now + StepTimeout;
+            Timer driver = new Timer();
+            driver.Interval = 100;
+            driver.Tick += delegate
+            {
+                if (index >= steps.Length)
+                {
+                    return;
+                }
+                try
+                {
+                    if (steps[index]())
+                    {
+                        index++;
+                        deadline = DateTime.Now + StepTimeout;
+                    }
+                    else if (DateTime.Now > deadline)
+                    {
+                        throw new TimeoutException("step " + index + " did not succeed");
+                    }
+                }
+                catch (Exception ex)
+                {
+                    error = ex;
+                    index = steps.Length;
+                    CloseAll();
+                }
+            };
+            driver.Start();
+            try
+            {
+                body();
+            }
+            finally
+            {
+                driver.Stop();
+                driver.Dispose();
+                pump.Stop();
+                pump.Dispose();
+                marshal.Dispose();
+            }
+            if (error != null)
+            {
+                throw new Exception("UI step failed: " + error.Message, error);
+            }
+        }
+
+        /// <summary>
+        /// Under Mono, the first SOAP proxy made in a process without an entry assembly (the test
+        /// host) swaps the configuration system for System.Web's, after which appSettings reads
+        /// come back empty. The swap happens once; the original system is put back after it, so the
+        /// program keeps reading the tests' App.config as it reads its own.
+        /// </summary>
+        private static void KeepTestConfiguration()
+        {
+            FieldInfo system = typeof(System.Configuration.ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);
+            object original = system.GetValue(null);
+            new LiveSupport.ZalroRioService.SupportService().Dispose();
+            system.SetValue(null, original);
+        }
+
+        /// <summary>
+        /// Runs the action from the message loop, after the current step: a click that opens a modal
+        /// box must not run inside the driver's tick, or the driver could not go on while it is open.
+        /// </summary>
+        public static void Later(Action action)
+        {
+            marshal.BeginInvoke(action);
+        }
+
+        /// <summary>
+        /// Clicks a menu item, tool-strip item or button that the owner keeps in a field.
+        /// </summary>
+        public static void Click(object owner, string field)
+        {
+            object item = Field<object>(owner, field);
+            Later(() =>
+            {
+                if (item is ToolStripItem)
+                {
+                    ((ToolStripItem)item).PerformClick();
+                }
+                else
+                {
+                    ((Button)item).PerformClick();
+                }
+            });
+        }
+
+        /// <summary>
+        /// Runs the program from its start (MyApp.Run, as Program.Main does), logs in with the given
+        /// account through the login window, runs the steps in the main window and exits.
+        /// </summary>
+        public static void RunLoggedIn(string user, string password, params Func<bool>[] steps)
+        {
+            StandIn.EnsureStarted();
+            List<Func<bool>> all = new List<Func<bool>>();
+            all.Add(() => Login(user, password, false));
+            all.Add(() => MyApp.MainForm != null && MyApp.MainForm.Visible && MyApp.AppClient.IsConnected()
+                && MyApp.AppClient.MyInfo.UserId == user && MyApp.ChatTabGroup != null);
+            all.AddRange(steps);
+            all.Add(() => { MyApp.MainForm.CloseAndExit(); return true; });
+            Drive(MyApp.Run, all.ToArray());
+        }
+
+        /// <summary>
+        /// Fills the open login window and presses its login button.
+        /// </summary>
+        public static bool Login(string user, string password, bool remember)
+        {
+            LoginForm form = Find<LoginForm>();
+            if (form == null || !form.Visible || MessageBoxText() != null)
+            {
+                return false;
+            }
+            Field<Control>(form, "cbLogonName").Text = user;
+            Field<TextBox>(form, "tbLogonPassword").Text = password;
+            Field<CheckBox>(form, "cbSaveLogin").Checked = remember;
+            Click(form, "btnLogon");
+            return true;
+        }
+
+        public static T Find<T>() where T : Form
+        {
+            foreach (Form form in OpenForms())
+            {
+                if (form is T)
+                {
+                    return (T)form;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The text of the open message box, or null when none is open.
+        /// </summary>
+        public static string MessageBoxText()
+        {
+            foreach (Form form in OpenForms())
+            {
+                FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+                if (text != null)
+                {
+                    return (string)text.GetValue(form);
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Answers the open message box.
+        /// </summary>
+        public static void AnswerMessageBox(DialogResult result)
+        {
+            foreach (Form form in OpenForms())
+            {
+                if (form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic) != null)
+                {
+                    form.DialogResult = result;
+                }
+            }
+        }
+
+        public static T Field<T>(object owner, string name)
+        {
+            for (Type type = owner.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
+                if (field != null)
+                {
+                    return (T)field.GetValue(owner);
+                }
+            }
+            throw new MissingFieldException(owner.GetType().Name, name);
+        }
+
+        /// <summary>
+        /// The first control of type T under parent (depth first).
+        /// </summary>
+        public static T Child<T>(Control parent) where T : Control
+        {
+            foreach (Control child in parent.Controls)
+            {
+                if (child is T)
+                {
+                    return (T)child;
+                }
+                T found = Child<T>(child);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
+        public static List<Form> OpenForms()
+        {
+            List<Form> forms = new List<Form>();
+            foreach (Form form in Application.OpenForms)
+            {
+                forms.Add(form);
+            }
+            return forms;
+        }
+
+        private static void CloseAll()
+        {
+            foreach (Form form in OpenForms())
+            {
+                try
+                {
+                    if (form is MainForm)
+                    {
+                        ((MainForm)form).CloseAndExit();
+                    }
+                    else if (form.Modal)
+                    {
+                        form.DialogResult = DialogResult.Cancel;
+                    }
+                    else
+                    {
+                        form.Close();
+                    }
+                }
+                catch
+                {
+                }
+            }
+        }
+    }
+}

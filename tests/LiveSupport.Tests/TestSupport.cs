@@ -19,7 +19,10 @@ namespace LiveSupport.Tests
     /// </summary>
     public static class StandIn
     {
-        public const int Port = 18080;
+        /// <summary>
+        /// The port of the site address in the tests' App.config.
+        /// </summary>
+        public static readonly int Port = new Uri(System.Configuration.ConfigurationManager.AppSettings["siteurl"]).Port;
         private static Process server;
 
         public static void EnsureStarted()
@@ -28,12 +31,17 @@ namespace LiveSupport.Tests
             {
                 return;
             }
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "stubs")))
+            // CHATSERVER_EXE names another build of the stand-in (e.g. one made with --artifacts-path).
+            string exe = Environment.GetEnvironmentVariable("CHATSERVER_EXE");
+            if (string.IsNullOrEmpty(exe))
             {
-                dir = Path.GetDirectoryName(dir);
+                string dir = AppDomain.CurrentDomain.BaseDirectory;
+                while (!Directory.Exists(Path.Combine(dir, "stubs")))
+                {
+                    dir = Path.GetDirectoryName(dir);
+                }
+                exe = Path.Combine(dir, "stubs", "ChatServer", "bin", "Debug", "net48", "ChatServer.exe");
             }
-            string exe = Path.Combine(dir, "stubs", "ChatServer", "bin", "Debug", "net48", "ChatServer.exe");
             ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + exe + "\" " + Port);
             info.UseShellExecute = false;
             info.RedirectStandardOutput = true;

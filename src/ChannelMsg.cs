@@ -138,20 +138,20 @@ namespace LiveSupport
                     else
                     {
                         StringBuilder html = new StringBuilder();
-                        html.Append("<font");
+                        html.Append("<font style='");
                         if (mnuBold.Checked)
                         {
-                            html.Append(" style='font-weight:Bold'");
+                            html.Append("font-weight:Bold;");
                         }
                         if (mnuItalic.Checked)
                         {
-                            html.Append(" style='font-style:Italic'");
+                            html.Append("font-style:Italic;");
                         }
                         if (mnuUnderline.Checked)
                         {
-                            html.Append(" style='text-decoration:Underline'");
+                            html.Append("text-decoration:Underline;");
                         }
-                        html.Append(">");
+                        html.Append("'>");
                         html.Append("<font style='font-family:").Append(((DispHTMLDocument)htmlBox.Document).body.style.fontFamily).Append("'>");
                         html.Append("<font style='font-size:").Append(((DispHTMLDocument)htmlBox.Document).body.style.fontSize).Append("'>");
                         html.Append("<font style='color:").Append(((DispHTMLDocument)htmlBox.Document).body.style.color).Append("'>");
@@ -333,11 +333,11 @@ namespace LiveSupport
                 {
                     txt = "";
                 }
-                txt = _findLine.Replace(txt, "<br>");
+                txt = _findLine.Replace(txt, "\n");
                 text = HtmlEncode(txt);
             }
-            text = _findBold.Replace(text, "<b>");
-            text = _findItalics.Replace(text, "<i>");
+            text = _findBold.Replace(text, "<b>$1</b>");
+            text = _findItalics.Replace(text, "<i>$1</i>");
             StringBuilder html = new StringBuilder();
             switch (message.Type)
             {
@@ -434,7 +434,7 @@ namespace LiveSupport
                             html.Append("</br>");
                         }
                         html.Append("<div class='info'>");
-                        html.Append(message.Type + ":" + text);
+                        html.Append(text);
                         html.Append("</br>");
                         break;
                     }
@@ -450,7 +450,7 @@ namespace LiveSupport
             string portrait;
             if (image == null)
             {
-                portrait = "img/unload.bmp";
+                portrait = "<img src='img/unload.bmp'>";
             }
             else
             {
@@ -1063,8 +1063,8 @@ namespace LiveSupport
                     switch (climain.MyInfo.OnlineStatus)
                     {
                         case OnlineStatus.Online:
-                            mnumsbq.Checked = true;
-                            mnuStatus.Text = mnumsbq.Text;
+                            mnuOnline.Checked = true;
+                            mnuStatus.Text = mnuOnline.Text;
                             break;
                         case OnlineStatus.Busy:
                             mnuBusy.Checked = true;
@@ -1109,7 +1109,7 @@ namespace LiveSupport
 
         private void Screen_Click(object sender, EventArgs e)
         {
-            climain.SetOnlineStatus(OnlineStatus.Online);
+            climain.SetOnlineStatus(OnlineStatus.Busy);
         }
 
         private void SetUserInfo(ChatUser user, ToolStripMenuItem item)

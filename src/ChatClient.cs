@@ -787,8 +787,8 @@ namespace LiveSupport
                         SupportFeedback fb = new SupportFeedback();
                         fb.FromArgs(args);
 
-                        // A full-feedback message always appends, so receiving the same id twice
-                        // leaves two entries.
+                        // A full-feedback message appends; the list is emptied when a full list
+                        // begins (IncomingFeedbackBegin), so a reload does not repeat entries.
                         m_feedbacks.Add(fb);
 
                         this._InvokeChatEvent(
@@ -829,6 +829,7 @@ namespace LiveSupport
                     {
                         SupportFeedback fb = new SupportFeedback();
                         fb.FromArgs(args);
+                        m_feedbacks.Add(fb);
 
                         this._InvokeChatEvent(
                             ChatEvents.FeedbackReceived,
@@ -840,6 +841,7 @@ namespace LiveSupport
 
                 case ChatMessageTypes.IncomingFeedbackBegin:
                     {
+                        m_feedbacks.Clear();
                         this._InvokeChatEvent(
                             ChatEvents.FeedbackCleared,
                             "",
@@ -862,6 +864,7 @@ namespace LiveSupport
                     {
                         SupportFeedback fb = new SupportFeedback();
                         fb.FromArgs(args);
+                        m_feedbacks.RemoveAll(item => item.FeedbackId == fb.FeedbackId);
 
                         this._InvokeChatEvent(
                             ChatEvents.FeedbackDeleted,

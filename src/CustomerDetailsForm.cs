@@ -90,6 +90,8 @@ namespace LiveSupport
         {
             MyApp.AppClient.AttachChatEvent("Session.AddSession", new ChatEventHandler(AppClient_ChatEvents));
             MyApp.AppClient.AttachChatEvent("Chat.AddMessage", new ChatEventHandler(AppClient_ChatEvents));
+            MyApp.AppClient.AttachChatEvent("Session.Clear", new ChatEventHandler(AppClient_ChatEvents));
+            MyApp.AppClient.AttachChatEvent("Chat.Clear", new ChatEventHandler(AppClient_ChatEvents));
             Disposed += new EventHandler(CustomerDetailsForm_Disposed);
 
             customerInfo.SetCustomer(customer);
@@ -149,7 +151,7 @@ namespace LiveSupport
                     htmlCell = (mshtml.HTMLTableCell)row.insertCell(-1);
                     htmlCell.innerText = message.ClientTime.ToString("g");
                     htmlCell = (mshtml.HTMLTableCell)row.insertCell(-1);
-                    htmlCell.innerText = message.Sender.DisplayName;
+                    htmlCell.innerText = message.Sender != null ? message.Sender.DisplayName : "";
                     htmlCell = (mshtml.HTMLTableCell)row.insertCell(-1);
                     htmlCell.innerHTML = message.Html;
                 }
@@ -287,6 +289,8 @@ namespace LiveSupport
             toolbuttonSendMail.Text = "Send e-mail";
             toolbuttonSendMail.DropDownOpening += new System.EventHandler(toolbuttonSendMail_DropDownOpening);
             toolbuttonSendMail.Click += new System.EventHandler(toolbuttonSendMail_Click);
+            AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
+            AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             ClientSize = new System.Drawing.Size(739, 425);
             Controls.Add(groupBoxChat);
             Controls.Add(groupBoxSessions);
@@ -379,7 +383,6 @@ namespace LiveSupport
         private void toolbuttonSendMail_Click(object sender, EventArgs e)
         {
             string[] customermail = GetCustomerMails();
-            toolbuttonSendMail.DropDownItems.Clear();
 
             if (customermail.Length < 2)
             {
@@ -444,6 +447,8 @@ namespace LiveSupport
         {
             MyApp.AppClient.DetachChatEvent("Session.AddSession", new ChatEventHandler(AppClient_ChatEvents));
             MyApp.AppClient.DetachChatEvent("Chat.AddMessage", new ChatEventHandler(AppClient_ChatEvents));
+            MyApp.AppClient.DetachChatEvent("Session.Clear", new ChatEventHandler(AppClient_ChatEvents));
+            MyApp.AppClient.DetachChatEvent("Chat.Clear", new ChatEventHandler(AppClient_ChatEvents));
         }
 
         private void toolbuttonNotice_Click(object sender, EventArgs e)

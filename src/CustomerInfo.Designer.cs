@@ -119,7 +119,7 @@ namespace LiveSupport
 			this.label15.Name = "label15";
 			this.label15.Size = new global::System.Drawing.Size(71, 12);
 			this.label15.TabIndex = 15;
-			this.label15.Text = "UserAgent";
+			this.label15.Text = "Duration";
 			this.label15.TextAlign = global::System.Drawing.ContentAlignment.MiddleRight;
 			this.referrerTextBox.Location = new global::System.Drawing.Point(71, 301);
 			this.referrerTextBox.Multiline = true;
@@ -131,7 +131,7 @@ namespace LiveSupport
 			this.label14.Name = "label14";
 			this.label14.Size = new global::System.Drawing.Size(71, 12);
 			this.label14.TabIndex = 14;
-			this.label14.Text = "Comment";
+			this.label14.Text = "Referrer";
 			this.label14.TextAlign = global::System.Drawing.ContentAlignment.MiddleRight;
 			this.urlTextBox.Location = new global::System.Drawing.Point(71, 280);
 			this.urlTextBox.Name = "textBox20";
@@ -191,7 +191,7 @@ namespace LiveSupport
 			this.label5.Name = "label5";
 			this.label5.Size = new global::System.Drawing.Size(71, 12);
 			this.label5.TabIndex = 8;
-			this.label5.Text = "Platform";
+			this.label5.Text = "Browser";
 			this.label5.TextAlign = global::System.Drawing.ContentAlignment.MiddleRight;
 			this.browserTextBox.Location = new global::System.Drawing.Point(71, 175);
 			this.browserTextBox.Name = "textBox12";
@@ -202,7 +202,7 @@ namespace LiveSupport
 			this.label2.Name = "label2";
 			this.label2.Size = new global::System.Drawing.Size(71, 12);
 			this.label2.TabIndex = 7;
-			this.label2.Text = "Browser";
+			this.label2.Text = "Platform";
 			this.label2.TextAlign = global::System.Drawing.ContentAlignment.MiddleRight;
 			this.emailTextBox.Location = new global::System.Drawing.Point(71, 133);
 			this.emailTextBox.Name = "textBox11";
@@ -213,7 +213,7 @@ namespace LiveSupport
 			this.label4.Name = "label4";
 			this.label4.Size = new global::System.Drawing.Size(71, 12);
 			this.label4.TabIndex = 6;
-			this.label4.Text = "Url";
+			this.label4.Text = "Email";
 			this.label4.TextAlign = global::System.Drawing.ContentAlignment.MiddleRight;
 			this.questionTextBox.Location = new global::System.Drawing.Point(71, 91);
 			this.questionTextBox.Name = "textBox9";
@@ -263,13 +263,13 @@ namespace LiveSupport
 			this.label13.Name = "label13";
 			this.label13.Size = new global::System.Drawing.Size(71, 12);
 			this.label13.TabIndex = 4;
-			this.label13.Text = "Phone";
+			this.label13.Text = "Question";
 			this.label13.TextAlign = global::System.Drawing.ContentAlignment.MiddleRight;
 			this.label16.Location = new global::System.Drawing.Point(0, 283);
 			this.label16.Name = "label16";
 			this.label16.Size = new global::System.Drawing.Size(71, 12);
 			this.label16.TabIndex = 13;
-			this.label16.Text = "Name";
+			this.label16.Text = "Url";
 			this.label16.TextAlign = global::System.Drawing.ContentAlignment.MiddleRight;
 			this.departmentTextBox.Location = new global::System.Drawing.Point(71, 70);
 			this.departmentTextBox.Name = "textBox6";
@@ -290,7 +290,7 @@ namespace LiveSupport
 			this.label7.Name = "label7";
 			this.label7.Size = new global::System.Drawing.Size(71, 12);
 			this.label7.TabIndex = 5;
-			this.label7.Text = "Email";
+			this.label7.Text = "Custom Data";
 			this.label7.TextAlign = global::System.Drawing.ContentAlignment.MiddleRight;
 			this.customDataTextBox.Location = new global::System.Drawing.Point(71, 112);
 			this.customDataTextBox.Name = "textBox19";

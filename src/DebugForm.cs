@@ -60,7 +60,7 @@ namespace LiveSupport
             this.Disposed += new EventHandler(
                 delegate(object c, EventArgs d)
                 {
-                    MyApp.AppClient.AttachAllEvent(new ChatEventHandler(OnEvent));
+                    MyApp.AppClient.DetachAllEvent(new ChatEventHandler(OnEvent));
                 }
                 );
         }
@@ -212,18 +212,19 @@ namespace LiveSupport
             string rcode =
             string.Format(@"namespace LiveSupport.Scripts
 {{
-public class Program: IDebugClass
+public class {0}: IDebugClass
 {{
 public void Run()
 {{
-	{0}
+	{1}
 }}}}}}
 ", classname, code);
 
 
 
             System.Reflection.Assembly a = null;
-            string compiledPath = System.Environment.ExpandEnvironmentVariables(@"%APPDATA%\." + Program.ProductName + @"\code");
+            // %APPDATA% on Windows; the same folder through the framework elsewhere.
+            string compiledPath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "." + Program.ProductName, "code");
             if (!System.IO.Directory.Exists(compiledPath))
             {
                 System.IO.Directory.CreateDirectory(compiledPath);
@@ -239,14 +240,19 @@ public void Run()
 
                     // References every assembly already loaded, so typed-in code can use the
                     // application's own types, such as IDebugClass. Dynamic assemblies have no
-                    // Location.
+                    // Location, so they are left out.
                     foreach (System.Reflection.Assembly l in System.AppDomain.CurrentDomain.GetAssemblies())
                     {
-                        sysReferences.Add(l.Location);
+                        if (!l.IsDynamic && l.Location.Length > 0)
+                        {
+                            sysReferences.Add(l.Location);
+                        }
                     }
 
                     System.CodeDom.Compiler.CompilerParameters cp = new System.CodeDom.Compiler.CompilerParameters((string[])sysReferences.ToArray(typeof(string)), "C" + classname, true);
                     cp.IncludeDebugInformation = false;
+                    // Only errors stop the run below, so warnings are not asked for.
+                    cp.WarningLevel = 0;
                     cp.GenerateExecutable = false;
                     cp.GenerateInMemory = true;
                     // Temporary files go in the per-product folder, so the finally block can
@@ -261,7 +267,8 @@ public void Run()
                         string err = cr.Errors[0].ToString();
                         try
                         {
-                            err = "Error at line " + code.Split('\n')[cr.Errors[0].Line - 1] + " description: " + err;
+                            // The typed code starts on line 7 of the generated source.
+                            err = "Error at line " + code.Split('\n')[cr.Errors[0].Line - 7] + " description: " + err;
                         }
                         catch
                         {
@@ -276,7 +283,7 @@ public void Run()
                 (
                     (IDebugClass)(
                     System.Activator.CreateInstance(
-                        a.GetType(classname, true, true))))
+                        a.GetType("LiveSupport.Scripts." + classname, true, true))))
                         .Run();
             }
             finally

@@ -25,7 +25,7 @@ namespace LiveSupport
         private event EventHandler eventEndCalc;
         private static Dictionary<string, IPInfo> addressCache;
         private static string googleMapApiKey;
-        public static IPInfo info2;
+        public static IPInfo info2 = new IPInfo();
 
         public IPInfo()
         {

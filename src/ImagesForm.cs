@@ -312,7 +312,7 @@ namespace LiveSupport
 			this.btnUse.TabIndex = 0x13;
 			this.btnUse.Text = "Preview";
 			this.btnUse.UseVisualStyleBackColor = true;
-			this.btnUse.Click += new EventHandler(this.btnOK_Click);
+			this.btnUse.Click += new EventHandler(this.btnPreview_Click);
 			this.label1.AutoSize = true;
 			this.label1.Location = new Point(12, 0x121);
 			this.label1.Name = "label1";
@@ -381,9 +381,9 @@ namespace LiveSupport
 			this.btnCancel.Name = "btnCancel";
 			this.btnCancel.Size = new Size(0x4b, 0x15);
 			this.btnCancel.TabIndex = 0x11;
-			this.btnCancel.Text = "Cancel";
+			this.btnCancel.Text = "Add";
 			this.btnCancel.UseVisualStyleBackColor = true;
-			this.btnCancel.Click += new EventHandler(this.btnPreview_Click);
+			this.btnCancel.Click += new EventHandler(this.btnOK_Click);
 			this.btnHistory.ForeColor = Color.Black;
 			this.btnHistory.Image = Properties.Resources.up;
 			this.btnHistory.Location = new Point(0x1f3, 0xf8);
@@ -499,6 +499,8 @@ namespace LiveSupport
 			// Does nothing until Doc has loaded the document at least once.
 			if (_doc != null)
 			{
+				// The chatfiles folder does not come with the program; it is made on the first save.
+				Directory.CreateDirectory(MyApp.CombineBaseDir("chatfiles"));
 				_doc.Save(Path);
 			}
 		}

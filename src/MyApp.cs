@@ -63,9 +63,9 @@ namespace LiveSupport
         public const string SETKEY_EXPSNIPPETS = "expsnippets";
 
         /// <summary>
-        /// 导出常用语后服务器确认的 "data" 事件名称。
+        /// 导出常用语后服务器确认的 "data" 事件名称（服务器回应 "data.&lt;设置名&gt;.saved"）。
         /// </summary>
-        public const string SETKEY_SAVESNIPPETS = "savesnippets";
+        public const string SETKEY_SAVESNIPPETS = SETKEY_EXPSNIPPETS + ".saved";
 
         static MyApp()
         {

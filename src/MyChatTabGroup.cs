@@ -84,7 +84,43 @@ namespace LiveSupport
             channel.LoadChannel(client, true);
             channel.SetCustomer(customer);
             panel.SetInfo(customer, client, channel);
+            panel.CoBrowseClick += delegate { ShowCoBrowse(page, customer); };
             this.SelectedTab = page;
+        }
+
+        /// <summary>
+        /// 在会话标签上方显示同步浏览，打开访客所在的页面；取消时关闭。
+        /// </summary>
+        private void ShowCoBrowse(TabPage page, ChatCustomer customer)
+        {
+            CoBrowseCtrl coBrowse = null;
+            foreach (Control child in page.Controls)
+            {
+                if (child is CoBrowseCtrl)
+                {
+                    coBrowse = (CoBrowseCtrl)child;
+                }
+            }
+            if (coBrowse == null)
+            {
+                coBrowse = new CoBrowseCtrl();
+                coBrowse.Dock = DockStyle.Top;
+                coBrowse.Height = page.ClientSize.Height / 2;
+                Splitter splitter = new Splitter { Dock = DockStyle.Top };
+                page.Controls.Add(splitter);
+                page.Controls.Add(coBrowse);
+                coBrowse.CancelCoBrowse += delegate
+                {
+                    coBrowse.CoStop();
+                    page.Controls.Remove(splitter);
+                    splitter.Dispose();
+                    coBrowse.Dispose();
+                };
+            }
+            // The agents' client keeps the visitor's latest page; the tab's copy is from the accept.
+            ChatCustomer latest = MyApp.AppClient.FindCustomer(customer.UserId);
+            coBrowse.Url = (latest ?? customer).Url;
+            coBrowse.CoStart();
         }
 
         /// <summary>
@@ -110,7 +146,7 @@ namespace LiveSupport
             TabPage page = new TabPage(AgentsChatTitle);
             page.Name = "agentsPage";
             page.Controls.Add(channel);
-            this.TabPages.Insert(0, page);
+            this.TabPages.Add(page);
             agentsPage = page;
             // The agents' client belongs to the application: the channel only detaches from it.
             channel.LoadChannel(MyApp.AppClient, false);
@@ -138,6 +174,12 @@ namespace LiveSupport
             if (userId != null)
             {
                 customerPages.Remove(userId);
+            }
+            if (page.ContainsFocus)
+            {
+                // Mono moves the focus while the page is being removed and then reads the
+                // removed tab; the focus goes to the tabs first.
+                this.Focus();
             }
             this.TabPages.Remove(page);
             // Disposing the page disposes its ChannelMsg, which disconnects a customer's client.

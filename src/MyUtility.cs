@@ -13,33 +13,11 @@ namespace LiveSupport
 {
     public class MyUtility
     {
-        [DllImport("user32.dll")]
-        static extern int GetForegroundWindow();
 
         public class MCI
         {
-            [DllImport("kernel32.dll", CharSet = CharSet.Auto)]
-            static extern int GetShortPathName(string longname, System.Text.StringBuilder shortname, int bufsize);
-            [DllImport("winmm.dll", CharSet = CharSet.Auto)]
-            static extern int mciSendString(string command, System.Text.StringBuilder retValue, int retLen, int callback);
-            // Convert the long path of a file passed in to the short path for use in the wave player function
-            static string pathToShortPath(string longpath)
-            {
-                System.Text.StringBuilder shortpath = new System.Text.StringBuilder();
-                shortpath.EnsureCapacity(256);
-                // The short path contains no spaces, which keeps the unquoted filename in the MCI
-                // command string as a single token.
-                GetShortPathName(longpath, shortpath, shortpath.Capacity);
-                return shortpath.ToString();
-            }
-            // Use the MCI functions in winmm.dll to send a command string to the MCI
-            static string MCISendString(string command)
-            {
-                System.Text.StringBuilder result = new System.Text.StringBuilder();
-                result.EnsureCapacity(1000); ;
-                mciSendString(command, result, result.Capacity, 0);
-                return result.ToString();
-            }
+            // One managed player is kept, so each new sound replaces the one already playing.
+            static System.Media.SoundPlayer player;
             static DateTime prevtime = DateTime.Now;
             public static void Play(string filename)
             {
@@ -49,13 +27,25 @@ namespace LiveSupport
                     return;
                 prevtime = DateTime.Now;
 
-                filename = pathToShortPath(filename);
-
-                // The alias is closed before it is reopened, so each new sound replaces the one
-                // already playing under the same alias.
-                MCISendString("Close LiveSupportWAVE");
-                MCISendString("Open " + filename + " type WaveAudio alias LiveSupportWAVE");
-                MCISendString("Play " + filename);
+                // Without the file nothing plays.
+                if (!File.Exists(filename))
+                    return;
+                try
+                {
+                    if (player != null)
+                    {
+                        player.Stop();
+                    }
+                    player = new System.Media.SoundPlayer(filename);
+                    // Loaded here, so an unreadable file fails on this thread and not on the
+                    // player's.
+                    player.Load();
+                    player.Play();
+                }
+                catch (Exception)
+                {
+                    // No sound device or a bad file: nothing plays.
+                }
             }
         }
         protected MyUtility() { }
@@ -95,8 +85,8 @@ namespace LiveSupport
         }
         public static bool IsActiveForm(Form form)
         {
-            // This compares the handle as a 32-bit integer against the foreground window.
-            return form.Handle.ToInt32() == GetForegroundWindow();
+            // The application's active form stands for the foreground window.
+            return Form.ActiveForm == form;
         }
         public static bool IsDesignMode(Control ctrl)
         {

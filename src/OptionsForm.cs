@@ -102,17 +102,17 @@ namespace LiveSupport
                                                this.cb_p_responseAlertPanelVisible.Checked.ToString());
             if (this.oldT == 0)
             {
-                this.SetNewProperty("p_Accpet");
+                this.SetNewProperty("AppClient.AcceptMode.");
             }
             if (this.oldT == 1)
             {
-                this.SetNewProperty("p_Invite");
+                this.SetNewProperty("AppClient.InviteMode.");
             }
             // Every accept and invite key in the copy is written back, not just the changed ones.
             // Keys for the mode that was never shown keep their loaded values.
             foreach (string str in this.oldProperties.AllKeys)
             {
-                if (str.StartsWith("p_Accpet") || str.StartsWith("p_Invite"))
+                if (str.StartsWith("AppClient.AcceptMode.") || str.StartsWith("AppClient.InviteMode."))
                 {
                     MyApp.AppClient.SetPrivateProperty(str, this.oldProperties[str]);
                 }
@@ -152,22 +152,22 @@ namespace LiveSupport
         {
             if (this.oldT == 0)
             {
-                this.SetNewProperty("p_Accpet");
+                this.SetNewProperty("AppClient.AcceptMode.");
             }
             if (this.oldT == 1)
             {
-                this.SetNewProperty("p_Invite");
+                this.SetNewProperty("AppClient.InviteMode.");
             }
             // oldT starts at -1, so the first selection made in Load saves nothing and only loads
-            // p_Accpet.
+            // the accept mode.
             this.oldT = this.comTariffType.SelectedIndex;
             if (this.oldT == 0)
             {
-                this.InitSettings("p_Accpet");
+                this.InitSettings("AppClient.AcceptMode.");
             }
             if (this.oldT == 1)
             {
-                this.InitSettings("p_Invite");
+                this.InitSettings("AppClient.InviteMode.");
             }
         }
 
@@ -435,24 +435,25 @@ namespace LiveSupport
 
         /// <summary>
         /// This reads and writes the same suffixes as SetNewProperty. The pairs must stay matched,
-        /// including SoftPhoneSize with txt_p_userPushURL.
+        /// including UrlMatch with txt_p_userPushURL.
         /// </summary>
         private void InitSettings(string key)
         {
-            string str = this.oldProperties[key + "Weight"];
+            string str = this.oldProperties[key + "ElapsedSeconds"];
             if (string.IsNullOrEmpty(str))
             {
-                // A missing weight shows as 1.
-                str = "1";
+                // A missing interval shows as 0, which leaves the queue's timed rule off.
+                str = "0";
             }
             // This throws on non-numeric text, and on values outside numE's range of 0 to 1000.
             this.numE.Value = int.Parse(str);
-            this.txt_p_title.Text = this.oldProperties[key + "Title"];
+            this.txt_p_title.Text = this.oldProperties[key + "TextMatch"];
             this.txt_p_userPushText.Text = this.oldProperties[key + "UserPushText"];
-            this.txt_p_userPushURL.Text = this.oldProperties[key + "SoftPhoneSize"];
-            // Flags are stored with bool.ToString, so only the exact text "True" reads as checked.
-            this.cb_p_userPushEnabled.Checked = "True".Equals(this.oldProperties[key + "UserPushEnabled"]);
-            this.cb_p_broadcastVisitorsCount.Checked = "True".Equals(this.oldProperties[key + "BroadcastVisitorsCount"]);
+            this.txt_p_userPushURL.Text = this.oldProperties[key + "UrlMatch"];
+            // Flags are stored in lower case, as the queue compares them, so only the exact text
+            // "true" reads as checked.
+            this.cb_p_userPushEnabled.Checked = "true".Equals(this.oldProperties[key + "Enabled"]);
+            this.cb_p_broadcastVisitorsCount.Checked = "true".Equals(this.oldProperties[key + "VisitorOnly"]);
         }
 
         private void OptionsForm_Load(object sender, EventArgs e)
@@ -470,20 +471,24 @@ namespace LiveSupport
             this.comTariffType.Items.Add(this.AutoInviteItem);
             // Setting the index raises SelectedIndexChanged, which fills the mode fields.
             this.comTariffType.SelectedIndex = 0;
-            // Mode settings are editable only by administrators.
-            this.tabPage_p_connection.Visible = MyApp.AppClient.MyInfo.IsAdmin;
+            // Mode settings are editable only by administrators; a hidden TabPage still shows its
+            // tab, so the page is removed.
+            if (!MyApp.AppClient.MyInfo.IsAdmin)
+            {
+                this.tabcontrol.TabPages.Remove(this.tabPage_p_connection);
+            }
             this.tabcontrol.TabPages.Remove(this.tabPage_p_property_lang);
         }
 
         private void SetNewProperty(string key)
         {
-            // The weight is whole-numbered, because numE has no decimal places.
-            this.oldProperties[key + "Weight"] = Convert.ToInt32(this.numE.Value).ToString();
-            this.oldProperties[key + "Title"] = this.txt_p_title.Text;
+            // The interval is in whole seconds, because numE has no decimal places.
+            this.oldProperties[key + "ElapsedSeconds"] = Convert.ToInt32(this.numE.Value).ToString();
+            this.oldProperties[key + "TextMatch"] = this.txt_p_title.Text;
             this.oldProperties[key + "UserPushText"] = this.txt_p_userPushText.Text;
-            this.oldProperties[key + "SoftPhoneSize"] = this.txt_p_userPushURL.Text;
-            this.oldProperties[key + "UserPushEnabled"] = this.cb_p_userPushEnabled.Checked.ToString();
-            this.oldProperties[key + "BroadcastVisitorsCount"] = this.cb_p_broadcastVisitorsCount.Checked.ToString();
+            this.oldProperties[key + "UrlMatch"] = this.txt_p_userPushURL.Text;
+            this.oldProperties[key + "Enabled"] = this.cb_p_userPushEnabled.Checked.ToString().ToLower();
+            this.oldProperties[key + "VisitorOnly"] = this.cb_p_broadcastVisitorsCount.Checked.ToString().ToLower();
         }
 
         public void SetTabPageIndex(string index)

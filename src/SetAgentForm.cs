@@ -38,9 +38,9 @@ namespace LiveSupport
             }
             else
             {
-                // The limit is sent as a public agent property under the key "MaxSessionCnt", the
-                // same key SetAgent reads back.
-                MyApp.AppClient.SetAgentPublicProperty(userid, "MaxSessionCnt", num.ToString());
+                // The limit is sent as a public agent property under the key "MaxCustomers", the
+                // same key SetAgent reads back and MyApp.CanHandleMoreCustomer checks.
+                MyApp.AppClient.SetAgentPublicProperty(userid, "MaxCustomers", num.ToString());
                 this.Close();
             }
         }
@@ -90,7 +90,7 @@ namespace LiveSupport
             btnCancel.TabIndex = 1;
             btnCancel.Text = "取消(&C)";
             btnCancel.UseVisualStyleBackColor = true;
-            btnCancel.Click += new EventHandler(this.btnOK_Click);
+            btnCancel.Click += new EventHandler(this.btnCancel_Click);
             btnOK.ForeColor = Color.Black;
             btnOK.Location = new Point(0x157, 0x91);
             btnOK.Name = "btnOK";
@@ -98,7 +98,7 @@ namespace LiveSupport
             btnOK.TabIndex = 2;
             btnOK.Text = "确定(&O)";
             btnOK.UseVisualStyleBackColor = true;
-            btnOK.Click += new EventHandler(this.btnCancel_Click);
+            btnOK.Click += new EventHandler(this.btnOK_Click);
 
             base.ClientSize = new Size(0x1af, 0xb6);
             base.Controls.Add(this.btnOK);
@@ -126,7 +126,7 @@ namespace LiveSupport
             // If the user is not known to the client, the text box keeps its current text.
             if (user != null)
             {
-                txtMaxCount.Text = user.PublicProperties["MaxSessionCnt"];
+                txtMaxCount.Text = user.PublicProperties["MaxCustomers"];
             }
         }
     }

@@ -1484,7 +1484,8 @@ namespace mshtml
 
         /// <summary>
         /// Editing commands on the selection: Bold, Italic, Underline, StrikeThrough, Subscript, Superscript and
-        /// CreateLink (with the address as value) wrap the selected text; Cut, Copy, Paste (plain text through
+        /// CreateLink (with the address as value, or asked for in a dialog with showUI) wrap the selected text,
+        /// and CreateLink without a selection inserts the address as a link; Cut, Copy, Paste (plain text through
         /// the clipboard), Delete, Undo and Redo. Returns false for a command it does not carry out.
         /// </summary>
         public bool execCommand(string cmdID, bool showUI = false, object value = null)
@@ -1509,9 +1510,19 @@ namespace mshtml
                     return Wrap(start, end, "<sup>", "</sup>");
                 case "createlink":
                     string url = value as string;
+                    if (url == null && showUI)
+                    {
+                        url = HyperlinkDialog.Ask();
+                    }
                     if (string.IsNullOrEmpty(url))
                     {
                         return false;
+                    }
+                    if (end == start)
+                    {
+                        int linkEnd = ReplaceRange(start, end, "<a href=\"" + HtmlText.Encode(url, true) + "\">" + HtmlText.EncodeText(url) + "</a>");
+                        SetSelection(linkEnd, 0);
+                        return true;
                     }
                     return Wrap(start, end, "<a href=\"" + HtmlText.Encode(url, true) + "\">", "</a>");
                 case "copy":
@@ -1943,6 +1954,43 @@ namespace mshtml
     /// <summary>
     /// A small tolerant HTML reader and writer.
     /// </summary>
+    /// <summary>
+    /// IE's hyperlink dialog for CreateLink with showUI: asks for the address; null when cancelled.
+    /// </summary>
+    internal sealed class HyperlinkDialog : Form
+    {
+        private readonly TextBox address = new TextBox();
+
+        private HyperlinkDialog()
+        {
+            Text = "超链接";
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            MinimizeBox = false;
+            MaximizeBox = false;
+            ShowInTaskbar = false;
+            StartPosition = FormStartPosition.CenterScreen;
+            ClientSize = new System.Drawing.Size(360, 76);
+            Label label = new Label { Text = "URL:", Location = new System.Drawing.Point(10, 14), AutoSize = true };
+            address.Text = "http://";
+            address.Location = new System.Drawing.Point(50, 10);
+            address.Width = 300;
+            Button ok = new Button { Text = "确定", DialogResult = DialogResult.OK, Location = new System.Drawing.Point(194, 44) };
+            Button cancel = new Button { Text = "取消", DialogResult = DialogResult.Cancel, Location = new System.Drawing.Point(275, 44) };
+            Controls.AddRange(new Control[] { label, address, ok, cancel });
+            AcceptButton = ok;
+            CancelButton = cancel;
+        }
+
+        internal static string Ask()
+        {
+            using (HyperlinkDialog dialog = new HyperlinkDialog())
+            {
+                string url = dialog.ShowDialog() == DialogResult.OK ? dialog.address.Text.Trim() : null;
+                return url == "http://" ? null : url;
+            }
+        }
+    }
+
     internal static class HtmlText
     {
         private static readonly string[] VoidTags = { "br", "img", "hr", "input", "meta", "link", "base", "area", "col", "param", "wbr", "embed" };

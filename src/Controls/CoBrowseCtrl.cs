@@ -167,6 +167,7 @@ namespace LiveSupport.Controls
                 if (_url != value)
                 {
                     _url = value;
+                    _edtUrl.Text = value;
                     if (_wb != null)
                     {
                         _wb.Navigate(_url);

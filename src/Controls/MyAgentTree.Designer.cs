@@ -99,6 +99,7 @@ namespace LiveSupport.Controls
             this.countryStateCityPicker.Size = new System.Drawing.Size(307, 309);
             this.countryStateCityPicker.TabIndex = 0;
             this.countryStateCityPicker.DoubleClick += new System.EventHandler(this.countryStateCityPicker_DoubleClick);
+            this.countryStateCityPicker.MouseDown += new System.Windows.Forms.MouseEventHandler(this.countryStateCityPicker_MouseDoubleClick);
             // 
             // departmentContextMenuStrip
             // 

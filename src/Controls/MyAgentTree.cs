@@ -118,6 +118,8 @@ namespace LiveSupport.Controls
             doc.LoadXml(xml);
 
             countryStateCityPicker.BeginUpdate();
+            // Mono collapses the selected node when it is removed, which would lose its state.
+            countryStateCityPicker.SelectedNode = null;
             countryStateCityPicker.Nodes.Clear();
 
             SetDepartment(doc.DocumentElement, countryStateCityPicker.Nodes, lastDepartment);
@@ -299,17 +301,17 @@ namespace LiveSupport.Controls
         }
 
         /// <summary>
-        /// Finds department nodes whose "id" equals the customer's AgentUserId, ignoring case, and
-        /// adds or refreshes the customer node there. Copies of this customer under any other
-        /// department, or under every department when removing, are deleted. Non-department nodes
-        /// are only searched for nested departments.
+        /// Finds agent ("user") nodes whose "userid" equals the customer's AgentUserId, ignoring
+        /// case, and adds or refreshes the customer node there. Copies of this customer under any
+        /// other agent, or under every agent when removing, are deleted. Other nodes (departments,
+        /// nested departments) are only searched for agents.
         /// </summary>
         private void FindDepartment(ChatCustomer customer, bool remove, TreeNode node)
         {
             XmlElement department = node.Tag as XmlElement;
-            if (department != null && department.LocalName == "department")
+            if (department != null && department.LocalName == "user")
             {
-                string id = department.GetAttribute("id");
+                string id = department.GetAttribute("userid");
                 bool isMine = string.Equals(customer.AgentUserId, id, StringComparison.InvariantCultureIgnoreCase);
                 TreeNode foundNode = null;
 
@@ -344,7 +346,7 @@ namespace LiveSupport.Controls
                     foundNode.ContextMenuStrip = allContextMenuStrip;
                     node.Nodes.Add(foundNode);
 
-                    // Expands a department only when this customer is its first child, so a branch
+                    // Expands an agent only when this customer is its first child, so a branch
                     // the user collapsed is not reopened by later arrivals.
                     if (node.Nodes.Count == 1)
                         node.Expand();

@@ -42,7 +42,7 @@ namespace LiveSupport.Controls
         private Dictionary<string, CustomerRow> m_CustomerRows = new Dictionary<string, CustomerRow>();
         private HTMLDocument m_doc;
         private HtmlControl m_wb;
-        private int nSecondRow = 7;
+        private int nSecondRow = 1;
         private ToolStripMenuItem 监视ToolStripMenuItem;
         private ToolStripMenuItem 打开用户资料ToolStripMenuItem1;
         private Label SortFilterLabel;
@@ -114,11 +114,11 @@ namespace LiveSupport.Controls
                 {
                     this.bAdmin = bval;
                     HTMLTableCell cell = (HTMLTableCell)this.HTMLTableRow_Header.cells.item(8, 0);
-                    cell.style.display = this.bAdmin ? "block" : "";
+                    cell.style.display = this.bAdmin ? "" : "none";
                     foreach (CustomerRow row in this.m_CustomerRows.Values)
                     {
                         cell = (HTMLTableCell)row.TableRow.cells.item(8, 0);
-                        cell.style.display = this.bAdmin ? "block" : "";
+                        cell.style.display = this.bAdmin ? "" : "none";
                     }
                 }
             }
@@ -173,22 +173,23 @@ namespace LiveSupport.Controls
             }
             else
             {
-                // Accept is enabled only for Waiting customers, and the next item only for
-                // Chatting ones, matching the status strings used in Update.
-                if (this.currentrow.Customer.Status == "Waiting")
+                // Invite is enabled only for Browsing customers, Accept only for Waiting ones, and
+                // watching only for Accepted ones, matching the status strings used in Update.
+                if (this.currentrow.Customer.Status == "Browsing")
                     this.通过ToolStripMenuItem.Enabled = true;
                 else
                     this.通过ToolStripMenuItem.Enabled = false;
 
                 this.打开用户资料ToolStripMenuItem1.Enabled = true;
 
-                if (this.currentrow.Customer.Status == "Chatting")
+                if (this.currentrow.Customer.Status == "Waiting")
                     this.accessServerDenyToolStripMenuItem.Enabled = true;
                 else
                     this.accessServerDenyToolStripMenuItem.Enabled = false;
-                if (this.currentrow.Customer.Status == "Chatting")
+                if (this.currentrow.Customer.Status == "Accepted")
                 {
                     this.监视ToolStripMenuItem.Enabled = true;
+                    this.高级访问ToolStripMenuItem.Enabled = true;
                     if (MyApp.AppClient.MyInfo.IsAdmin)
                         this.高级访问ToolStripMenuItem.Visible = true;
                     else
@@ -600,7 +601,7 @@ namespace LiveSupport.Controls
             // MyInfoChanged.
             this.bAdmin = Convert.ToBoolean(MyApp.AppClient.MyInfo.PrivateProperties["IsAdmin"]);
             HTMLTableCell cell = (HTMLTableCell)this.HTMLTableRow_Header.cells.item(8, 0);
-            cell.style.display = this.bAdmin ? "block" : "";
+            cell.style.display = this.bAdmin ? "" : "none";
 
             this.Reload();
         }
@@ -654,7 +655,7 @@ namespace LiveSupport.Controls
             div.attachEvent("onclick", new DelegateDispatcher(new MethodInvoker(delegate()
             {
                 this.SortItemClick(name);
-            }), new object[2]));
+            }), new object[0]));
             div.style.cursor = "pointer";
             div.style.textDecoration = "underline";
         }
@@ -882,12 +883,12 @@ namespace LiveSupport.Controls
             CustomerRow row;
 
             var ele = this.m_doc.activeElement;
-            // Walks up from the focused element to the nearest TABLE that carries a
+            // Walks up from the focused element to the nearest TR that carries a
             // data-customerid attribute. It returns null when the walk reaches HTML without
             // finding one, and also when the id is no longer in the dictionary.
             while (ele.tagName != "HTML")
             {
-                if (ele.tagName == "TABLE")
+                if (ele.tagName == "TR")
                 {
                     object attr = ele.getAttribute("data-customerid", 0);
                     if (attr != null)
@@ -940,7 +941,7 @@ namespace LiveSupport.Controls
                         // Cell 8 follows the same admin display rule as header cell 8, so the
                         // columns stay aligned when the admin flag changes.
                         HTMLTableCell td = (HTMLTableCell)row.TableRow.cells.item(8, 0);
-                        td.style.display = this.bAdmin ? "block" : "";
+                        td.style.display = this.bAdmin ? "" : "none";
                     }
 
 
@@ -1070,7 +1071,7 @@ namespace LiveSupport.Controls
                     string bcolor = "white";
                     switch (this.Customer.Status)
                     {
-                        case "Visiting":
+                        case "Browsing":
                             fcolor = "#00FF00";
                             bcolor = "gray";
                             break;
@@ -1078,7 +1079,7 @@ namespace LiveSupport.Controls
                             fcolor = "blue";
                             bcolor = "yellow";
                             break;
-                        case "Chatting":
+                        case "Accepted":
                             fcolor = "red";
                             bcolor = "pink";
                             break;
@@ -1266,7 +1267,7 @@ namespace LiveSupport.Controls
                     {
                         return true;
                     }
-                    if (this.Parent.showWaiting.Checked && (this.Customer.Status == "Chatting"))
+                    if (this.Parent.showWaiting.Checked && (this.Customer.Status == "Accepted"))
                     {
                         return true;
                     }
@@ -1287,17 +1288,17 @@ namespace LiveSupport.Controls
                             return true;
                         }
                     }
-                    // Selected index 0 is treated as "no filter" for these three combo boxes. Each
+                    // Selected index 0 (or none) is treated as "no filter" for these three combo boxes. Each
                     // box is compared with the customer field that ComboBoxAdd fills it from.
-                    if ((this.Parent.SortOperator.SelectedIndex != 0) && !ValueEquals(this.Parent.SortOperator, this.Customer.Department))
+                    if ((this.Parent.SortOperator.SelectedIndex > 0) && !ValueEquals(this.Parent.SortOperator, this.Customer.Department))
                     {
                         return true;
                     }
-                    if ((this.Parent.SortDepartment.SelectedIndex != 0) && !ValueEquals(this.Parent.SortDepartment, this.Customer.AgentUserName))
+                    if ((this.Parent.SortDepartment.SelectedIndex > 0) && !ValueEquals(this.Parent.SortDepartment, this.Customer.AgentUserName))
                     {
                         return true;
                     }
-                    return ((this.Parent.SortEngine.SelectedIndex != 0) && !ValueEquals(this.Parent.SortEngine, new IPInfo(this.Customer.IPAddress).Country));
+                    return ((this.Parent.SortEngine.SelectedIndex > 0) && !ValueEquals(this.Parent.SortEngine, new IPInfo(this.Customer.IPAddress).Country));
                 }
             }
         }

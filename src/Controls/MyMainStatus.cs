@@ -329,14 +329,14 @@ namespace LiveSupport.Controls
         }
 
         /// <summary>
-        /// Only an exact, case-sensitive Status of "Online" is counted.
+        /// Only an exact, case-sensitive Status of "Browsing" (on the site) is counted.
         /// </summary>
         private void refreshCustomerCount()
         {
             int count = 0;
             foreach (ChatCustomer customer in MyApp.AppClient.Customers)
             {
-                if (customer.Status == "Online")
+                if (customer.Status == "Browsing")
                 {
                     count++;
                 }

@@ -114,6 +114,7 @@ namespace LiveSupport.Controls {
 			this.btnLastNote = new System.Windows.Forms.ToolStripButton();
 			this.btnTools = new System.Windows.Forms.ToolStripDropDownButton();
 			this.btnNudge = new System.Windows.Forms.ToolStripMenuItem();
+			this.btnCoBrowse = new System.Windows.Forms.ToolStripMenuItem();
 			this.html = new LiveSupport.HtmlControl();
 			this.toolStrip1.SuspendLayout();
 			this.SuspendLayout();
@@ -167,7 +168,8 @@ namespace LiveSupport.Controls {
 			// 
 			this.btnTools.BackColor = System.Drawing.SystemColors.MenuBar;
 			this.btnTools.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.btnNudge});
+            this.btnNudge,
+            this.btnCoBrowse});
 			this.btnTools.ForeColor = System.Drawing.Color.Black;
 			this.btnTools.Image = global::LiveSupport.Properties.Resources.Organize;
 			this.btnTools.ImageTransparentColor = System.Drawing.Color.Magenta;
@@ -183,6 +185,13 @@ namespace LiveSupport.Controls {
 			this.btnNudge.Size = new System.Drawing.Size(152, 22);
 			this.btnNudge.Text = "推送页面";
 			this.btnNudge.Click += new System.EventHandler(this.btnNudge_Click);
+			// 
+			// btnCoBrowse
+			// 
+			this.btnCoBrowse.Name = "btnCoBrowse";
+			this.btnCoBrowse.Size = new System.Drawing.Size(152, 22);
+			this.btnCoBrowse.Text = "同步浏览";
+			this.btnCoBrowse.Click += new System.EventHandler(this.btnCoBrowse_Click);
 			// 
 			// html
 			// 
@@ -227,6 +236,7 @@ namespace LiveSupport.Controls {
 		private System.Windows.Forms.ToolStripButton btnLastNote;
 		private System.Windows.Forms.ToolStripDropDownButton btnTools;
 		private System.Windows.Forms.ToolStripMenuItem btnNudge;
+		private System.Windows.Forms.ToolStripMenuItem btnCoBrowse;
 
 		/// <summary>
 		/// Elements that are not found are skipped, and null text is written as an empty string.

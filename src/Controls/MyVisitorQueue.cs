@@ -49,7 +49,7 @@ namespace LiveSupport.Controls
 		private void MyVisitorQueue_Load(object sender, System.EventArgs e)
 		{
 			MyApp.AppClient.Connected +=new EventHandler(handleConnected);
-			MyApp.AppClient.AttachChatEvent("AfterAcceptCustomer", new ChatEventHandler(handleChatEvent));
+			MyApp.AppClient.AttachChatEvent(ChatEvents.CustomerChanged, new ChatEventHandler(handleChatEvent));
 			MyApp.AppClient.AttachChatEvent("BeforeSendText", new ChatEventHandler(setAcceptMode));
 			this.Disposed += new EventHandler(Control_Disposed);
 
@@ -68,11 +68,11 @@ namespace LiveSupport.Controls
 			{
 				if (c.Status == "Waiting")
 				{
-					handleChatEvent("WaitingQueueChanged","new",c,null,null);
+					handleChatEvent(ChatEvents.CustomerChanged,ChatActions.Added,c,null,null);
 				}
 				if (c.Status == "Accepted")
 				{
-					handleChatEvent("WaitingQueueChanged", "new", c,null,null);
+					handleChatEvent(ChatEvents.CustomerChanged, ChatActions.Added, c,null,null);
 				}
 			}
 			// The refill leaves nothing selected, so the selection-based buttons start disabled.
@@ -82,10 +82,10 @@ namespace LiveSupport.Controls
 		}
 
 		/// <summary>
-		/// 当WORKSTATION收到"WaitingQueueChanged"的通知时，做相应的处理。
+		/// 当WORKSTATION收到ChatEvents.CustomerChanged的通知时，做相应的处理。
 		/// </summary>
-		/// <param name="eventType">固定为字符串：WaitingQueueChanged</param>
-		/// <param name="notifyType">通知类型，可以为"new","remove","update"三种情况中的一种。new：增加；update：更新；remove:删除</param>
+		/// <param name="eventType">固定为ChatEvents.CustomerChanged</param>
+		/// <param name="notifyType">通知类型，ChatActions.Added、Changed、Removed之一：增加、更新、删除</param>
 		/// <param name="notifyData"> ChatCustomer类型对象</param>
 		/// <param name="param2"></param>
 		/// <param name="param3"></param>
@@ -95,7 +95,7 @@ namespace LiveSupport.Controls
 			if(c != null)
 			{
 				handleWaitingQueueChange(notifyType , c );
-				if (c.Status != "Waiting" || notifyType == "remove")
+				if (c.Status != "Waiting" || notifyType == ChatActions.Removed)
 				{
 				    // The loop stops right after Remove, so enumeration never continues over the
 				    // changed collection.
@@ -111,7 +111,7 @@ namespace LiveSupport.Controls
 				    }
 				}
 				//如果访客已经进入排队
-				if (c.Status == "Waiting" && notifyType != "remove")
+				if (c.Status == "Waiting" && notifyType != ChatActions.Removed)
 				{
 					//判断是否已经在显示
 				    foreach (ListViewItem p in this.lstVisitors.Items)
@@ -225,7 +225,7 @@ namespace LiveSupport.Controls
 				}
 				// On update, user and display names must equal a TextMatch key, ignoring case. Url
 				// and referrer only need to contain a UrlMatch key.
-				if(settingKey != null && notifyType=="update")
+				if(settingKey != null && notifyType==ChatActions.Changed)
 				{
 					#region 如果满足访客发言直接进粗
 					bool isMatch = false;
@@ -255,7 +255,7 @@ namespace LiveSupport.Controls
 				}
 				// On new, a missing, non-numeric or non-positive ElapsedSeconds turns this rule
 				// off. With 30, a visitor whose BeginTime is 45 s ago is handled at once.
-				if(settingKey != null && notifyType=="new")
+				if(settingKey != null && notifyType==ChatActions.Added)
 				{
 					#region 如果访客等待时间超过设定时间，那么直接进粗。
 					int seconds ;
@@ -332,7 +332,7 @@ namespace LiveSupport.Controls
 		}
 		private void btnIgnore_Click(object sender, System.EventArgs e)
 		{
-			foreach(ListViewItem item in lstVisitors.Items)
+			foreach(ListViewItem item in lstVisitors.SelectedItems)
 			{
 				ChatCustomer c = (ChatCustomer)item.Tag;
 				LiveSupport.Forms.IgnoreForm.ShowIgnoreDialog(c);
@@ -585,12 +585,12 @@ namespace LiveSupport.Controls
                         }
                         MyApp.ShowBalloonInfo(tag.Department,
                             string.Format(this.CustomerWaitingForHelp, tag.DisplayName) +
-                            string.Format(this.CustomerWaitedSeconds, span.TotalSeconds), handler);
+                            string.Format(this.CustomerWaitedSeconds, (int)span.TotalSeconds), handler);
                         // Ticks come every 1000 ms, so the sound plays about every 5 s, on
                         // wall-clock seconds 0, 5, 10 and so on.
                         if ((DateTime.Now.Second % 5) == 0)
                         {
-                            MyApp.PlaySound("sound1.wav");
+                            MyApp.PlaySound("sound1");
                         }
                         break;
                     }
@@ -625,7 +625,7 @@ namespace LiveSupport.Controls
 		private void Control_Disposed(object sender, System.EventArgs e)
 		{
 			MyApp.AppClient.Connected -= new EventHandler(handleConnected);
-			MyApp.AppClient.DetachChatEvent("AfterAcceptCustomer", new ChatEventHandler(handleChatEvent));
+			MyApp.AppClient.DetachChatEvent(ChatEvents.CustomerChanged, new ChatEventHandler(handleChatEvent));
 			MyApp.AppClient.DetachChatEvent("BeforeSendText", new ChatEventHandler(setAcceptMode));
 		}
 		private void ShowMainWindowFromBalloon(object sender , System.EventArgs e)

@@ -153,11 +153,11 @@ namespace LiveSupport.Forms {
 			// lvComments
 			// 
 			this.lvComments.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
+            this.cTime,
             this.cName,
             this.cEmail,
             this.cTitle,
-            this.cContent,
-            this.cTime});
+            this.cContent});
 			this.lvComments.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.lvComments.FullRowSelect = true;
 			this.lvComments.HideSelection = false;
@@ -172,7 +172,7 @@ namespace LiveSupport.Forms {
 			// 
 			// cContent
 			// 
-			this.cContent.Text = "Content";
+			this.cContent.Text = "Reply";
 			this.cContent.Width = 215;
 			// 
 			// cName
@@ -374,8 +374,7 @@ namespace LiveSupport.Forms {
 
 		/// <summary>
 		/// Rebuilds the row in place: the row's own text is the time, then name, email, title and
-		/// "CommentBy: Comment" follow, so the row's cells run time, name, email, title, reply,
-		/// while the designer lists the headers as Name, Email, Title, Content, Time.
+		/// "CommentBy: Comment" follow, under the headers Time, Name, Email, Title, Reply.
 		/// </summary>
 		private static void CreateItem(SupportFeedback feedback, ListViewItem lvi) {
 			// Clearing the subitems also resets the row text, which is set again below, so a saved

@@ -129,6 +129,7 @@ namespace LiveSupport.Forms
             // SendMailForm
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.CancelButton = this.cmdCancel;
             this.ClientSize = new System.Drawing.Size(424, 246);
             this.Controls.Add(this.cmdCancel);

@@ -70,7 +70,7 @@ namespace LiveSupport.Forms
 
         private void btFindClosed_Click(object sender, EventArgs e)
         {
-            if (MyApp.Confirm((Control)this, this.confirmCaption, AppResources.ResourceStrings.iwWmcP5Z8(53060)))
+            if (MyApp.Confirm((Control)this, AppResources.ResourceStrings.iwWmcP5Z8(53060), this.confirmCaption))
             {
                 string str1 = this.dpBegin.Value.ToString(AppResources.ResourceStrings.iwWmcP5Z8(53076));
                 string str2 = this.dpEnd.Value.ToString(AppResources.ResourceStrings.iwWmcP5Z8(53100));
@@ -127,10 +127,9 @@ namespace LiveSupport.Forms
                     listViewItem2.SubItems[0].Text = supportSession.IPAddress;
                     listViewItem2.SubItems[1].Text = supportSession.DisplayName;
                     listViewItem2.SubItems[2].Text = supportSession.BeginTime.ToLongDateString();
-                    // Only the Hours, Minutes and Seconds components are shown, so whole days drop
-                    // out: 26 hours online displays as 2 hours.
+                    // Whole hours (days included), then the Minutes and Seconds components.
                     TimeSpan timeSpan = supportSession.ActiveTime - supportSession.BeginTime;
-                    listViewItem2.SubItems[3].Text = timeSpan.Hours.ToString(AppResources.ResourceStrings.iwWmcP5Z8(53252)) + AppResources.ResourceStrings.iwWmcP5Z8(53260) + timeSpan.Minutes.ToString(AppResources.ResourceStrings.iwWmcP5Z8(53266)) + AppResources.ResourceStrings.iwWmcP5Z8(53274) + timeSpan.Seconds.ToString(AppResources.ResourceStrings.iwWmcP5Z8(53280));
+                    listViewItem2.SubItems[3].Text = ((int)timeSpan.TotalHours).ToString(AppResources.ResourceStrings.iwWmcP5Z8(53252)) + AppResources.ResourceStrings.iwWmcP5Z8(53260) + timeSpan.Minutes.ToString(AppResources.ResourceStrings.iwWmcP5Z8(53266)) + AppResources.ResourceStrings.iwWmcP5Z8(53274) + timeSpan.Seconds.ToString(AppResources.ResourceStrings.iwWmcP5Z8(53280));
                     listViewItem2.SubItems[4].Text = supportSession.AgentRating.ToString();
                     // Inserting at index 0 keeps the newest session first.
                     this.lvFreeSessions.Items.Insert(0, listViewItem2);
@@ -152,7 +151,7 @@ namespace LiveSupport.Forms
                     this.currentCell = (HTMLTableCell)((DispHTMLTableRow)messageRow).insertCell(-1);
                     ((DispHTMLTableCell)this.currentCell).innerText = chatMessage.ClientTime.ToString(AppResources.ResourceStrings.iwWmcP5Z8(53358));
                     this.currentCell = (HTMLTableCell)((DispHTMLTableRow)messageRow).insertCell(-1);
-                    ((DispHTMLTableCell)this.currentCell).innerText = chatMessage.Sender.DisplayName;
+                    ((DispHTMLTableCell)this.currentCell).innerText = chatMessage.Sender != null ? chatMessage.Sender.DisplayName : "";
                     this.currentCell = (HTMLTableCell)((DispHTMLTableRow)messageRow).insertCell(-1);
                     ((DispHTMLTableCell)this.currentCell).innerHTML = ((IHTMLWindow6)this.detailWindow).toStaticHTML(chatMessage.Html ?? "");
                 }

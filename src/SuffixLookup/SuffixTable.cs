@@ -247,7 +247,7 @@ namespace SuffixLookup
             // Without a match, suffix is null and index is -1.
             suffix = null;
             index = -1;
-            return true;
+            return false;
         }
     }
 }

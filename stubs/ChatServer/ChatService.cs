@@ -914,7 +914,8 @@ namespace LiveSupport.ChatServer
         #region Visitors' side
 
         /// <summary>
-        /// A visitor arrives (status Browsing). A returning visitor with the same e-mail keeps its id.
+        /// A visitor arrives (status Browsing). A returning visitor with the same e-mail, or one
+        /// that gives its id, keeps its id.
         /// </summary>
         public string VisitorJoin(NameValueCollection q, string ip, string userAgent)
         {
@@ -931,6 +932,11 @@ namespace LiveSupport.ChatServer
                             v.UserId = s.CustomerId;
                         }
                     }
+                }
+                string id = (q["id"] ?? "").Trim();
+                if (id.Length > 0 && m_store.FindVisitor(id) == null)
+                {
+                    v.UserId = id;
                 }
                 int number = m_store.NextVisitor++;
                 if (v.UserId == null)

@@ -1,11 +1,11 @@
 // Stand-in for the support site's server: the HTTP host. It serves, on http://127.0.0.1:<port>/,
 // any POST ending in Services/SupportService.asmx (SOAP login), any POST ending in
 // Services/JsonChat.asmx (the chat protocol), and the visitors' side as plain GETs:
-//   /visitor/join?name=&email=&question=&department=[&url=&referrer=]  -> the new visitor id
+//   /visitor/join?name=&email=&question=&department=[&url=&referrer=&id=]  -> the visitor id
 //   /visitor/ask?id=[&question=]   /visitor/say?id=&text=   /visitor/type?id=
 //   /visitor/rate?id=&grade=   /visitor/leave?id=   /visitor/read?id=   /visitor/list
 //   /visitor/feedback?name=&email=&title=&content=[&id=]
-//   /outbox (the mails agents sent)   /files/<n> (files agents sent)
+//   /outbox (the mails agents sent)   /files/<n> (files agents sent)   .../emot/<name> (emoticons)
 using System;
 using System.Collections.Specialized;
 using System.IO;
@@ -102,6 +102,10 @@ namespace LiveSupport.ChatServer
             string text;
             switch (path.TrimEnd('/').ToLowerInvariant())
             {
+                case "":
+                    // The site's home page, e.g. for the home URL an agent sets in the options.
+                    Write(response, 200, "text/html; charset=utf-8", "<html><body>home</body></html>\n");
+                    return;
                 case "/visitor/join":
                     text = s_chat.VisitorJoin(q, request.RemoteEndPoint.Address.ToString(), request.UserAgent);
                     break;
@@ -134,6 +138,17 @@ namespace LiveSupport.ChatServer
                     return;
                 default:
                     {
+                        if (path.IndexOf("/emot/", StringComparison.OrdinalIgnoreCase) >= 0)
+                        {
+                            // The site's emoticon pictures (<weburl>uploadfile/emot/<name>, shown in
+                            // messages as emot/<name>): one small face for every name.
+                            response.StatusCode = 200;
+                            response.ContentType = "image/png";
+                            response.ContentLength64 = Emoticon.Length;
+                            response.OutputStream.Write(Emoticon, 0, Emoticon.Length);
+                            response.OutputStream.Close();
+                            return;
+                        }
                         int id;
                         UploadedFile file = null;
                         if (path.StartsWith("/files/", StringComparison.OrdinalIgnoreCase) && int.TryParse(path.Substring(7), out id))
@@ -156,6 +171,9 @@ namespace LiveSupport.ChatServer
             }
             Write(response, text.StartsWith("error") ? 404 : 200, "text/plain; charset=utf-8", text + "\n");
         }
+
+        private static readonly byte[] Emoticon = Convert.FromBase64String(
+            "iVBORw0KGgoAAAANSUhEUgAAABQAAAAUCAYAAACNiR0NAAAABGdBTUEAALGPC/xhBQAAAAFzUkdCAK7OHOkAAAAgY0hSTQAAeiYAAICEAAD6AAAAgOgAAHUwAADqYAAAOpgAABdwnLpRPAAAArxJREFUOI2tlEtIVGEUx3/fvd+dyTFLethCRU2TlAhaFLQwekCmFRjUlJt2ta5w0YNaBJFtah9ItGhREESFUdGD2tSiyMiiyalRcSanJsyZcZru47QYHZycCRcd+Db/75wf/3POdy/851DFRO8DFZGQ1fvzh9GVTBpV2YyhRRCf38v4/Qxkp+jd3JO5PS9g9KE+OjykL3iusqrrHZZWuZQFPAAyUwaJcZPRiHYcm5Cd0l3bzyQ/lQSO3NOXh977DjWttqlpsFFF/YMIjHy2JDRopcUzdrafSD2bA4w+1Ec/vvVdXLs+y5LlbskZzY7vcVNev/BPqqy5fsapASDvWDgc1r2NLb/nDQNYVuWq5lbbEMvtm9EMgC9h64LnKF9NvZNP3ncE9h+bC/lbr2u0K7SWpv5z5dsANMBEwthTXe8UzOzuU4rO8G9dKahtcJLhj74g8EgDpJLG8lVr7ILC3VvAKAIspq+ocSvDIdmUd5jNKl1WJgVJNy7NhZXSAwFZDARgZimCzE2bf4iQUODlgT6fZDKZwj4879+Q2ffptBoWYSwP9PsZSIyb+YSrt+DgcXBLvCDbge6eXB5AZMiKKaWe5YHZX5wfjWhHphsP7oCJSdjYDdfvQewbpDMQGYNrd2DDvpzDA53gCfH4mNmqFDdg1pfy5GLZYEOz01LXaKvpuXDzQc7Fq0FIpmHJYljXCoeD0NGWG9+blwuujMeMho6TU1thessAdkp3hQbV6/IKr3xZlauUgr3tuVMsRJDhsO6LR81dSpltM3rBJu6fX7gJw7vd3GKruiZ7UamfgwdfB14s6I9HzU5BBTtOpZ4XBQI8OFuxSiy3T2tpql3pJFdUu5WBgFQCiVRKRUZCViwWNVtEiImnD3eengzPri/hAfrPlW9TEARpQ1Gb65NRUM8Ng+vtJ9KPS9X+1/gDvAQaJzldKVQAAAAASUVORK5CYII=");
 
         private static string ReadBody(HttpListenerRequest request)
         {

@@ -45,8 +45,23 @@ namespace LiveSupport.Tests
             ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + exe + "\" " + Port);
             info.UseShellExecute = false;
             info.RedirectStandardOutput = true;
-            server = Process.Start(info);
-            server.StandardOutput.ReadLine();
+            info.RedirectStandardError = true;
+            // The port may still be held for a moment by the stand-in of a run that just ended.
+            for (int tries = 0; ; tries++)
+            {
+                server = Process.Start(info);
+                string line = server.StandardOutput.ReadLine();
+                if (line != null && line.Contains("listening"))
+                {
+                    break;
+                }
+                server.WaitForExit();
+                if (tries == 20)
+                {
+                    throw new InvalidOperationException("the stand-in server did not start: " + server.StandardError.ReadToEnd());
+                }
+                System.Threading.Thread.Sleep(500);
+            }
             AppDomain.CurrentDomain.ProcessExit += delegate
             {
                 try { server.Kill(); } catch { }

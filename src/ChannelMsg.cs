@@ -700,6 +700,8 @@ namespace LiveSupport
             this.SmileyPanel.Name = "SmileyPanel";
             this.SmileyPanel.Size = new System.Drawing.Size(212, 128);
             this.SmileyPanel.TabIndex = 1;
+            // Hidden until asked for, so its pictures are only fetched then.
+            this.SmileyPanel.Visible = false;
             this.SmileyPanel.ImageSelected += new System.EventHandler(this.smile_ImageSelected);
             // 
             // Chat

@@ -72,7 +72,7 @@ namespace LiveSupport.Controls
                 this.refreshMyStatus();
             }
 
-            if (type == ChatEvent.TYPE_FEEDBACK)
+            if (type == ChatEvent.TYPE_FEEDBACK || type == ChatEvent.SupportFeedback)
             {
                 this.refreshFeedbackCount();
             }

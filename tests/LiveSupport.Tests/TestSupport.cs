@@ -46,7 +46,9 @@ namespace LiveSupport.Tests
             info.UseShellExecute = false;
             info.RedirectStandardOutput = true;
             info.RedirectStandardError = true;
-            // The port may still be held for a moment by the stand-in of a run that just ended.
+            // A stand-in left by an earlier run (the test host may end without its exit handlers)
+            // still holds the port: it is stopped first.
+            Process.Start("pkill", "-f \"ChatServer.exe " + Port + "\"").WaitForExit();
             for (int tries = 0; ; tries++)
             {
                 server = Process.Start(info);

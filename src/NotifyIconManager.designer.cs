@@ -263,6 +263,8 @@ namespace LiveSupport
             notifyIcon.Icon = MyApp.MainForm.Icon;
             MyApp.AppClient.AllEvent += new ChatEventHandler(this.AppClient_AllEvent);
             this.Disposed += new System.EventHandler(this.DetachClientEvents);
+            // This form is never shown, so its Load never attaches the toast's disposal.
+            this.Disposed += new System.EventHandler(this.NotifyIconManager_Disposed);
         }
 
         private NotifyForm notifyForm;

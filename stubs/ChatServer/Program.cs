@@ -6,6 +6,7 @@
 //   /visitor/rate?id=&grade=   /visitor/leave?id=   /visitor/read?id=   /visitor/list
 //   /visitor/feedback?name=&email=&title=&content=[&id=]
 //   /outbox (the mails agents sent)   /files/<n> (files agents sent)   .../emot/<name> (emoticons)
+//   / (the site's home page)
 using System;
 using System.Collections.Specialized;
 using System.IO;

@@ -105,21 +105,6 @@ namespace LiveSupport.Tests
         }
 
         /// <summary>Another agent, logged in as the program logs in, into the agents' place.</summary>
-        private static ChatClient OtherAgent(string user, string password)
-        {
-            CookieContainer jar = new CookieContainer();
-            using (LiveSupport.ZalroRioService.SupportService service = new LiveSupport.ZalroRioService.SupportService())
-            {
-                service.CookieContainer = jar;
-                service.Url = MyApp.BaseUrl + MyApp.ServiceFileName;
-                Assert.Equal(0, service.SupportLogin(user, password));
-            }
-            ChatClient client = new ChatClient(MyApp.BaseUrl + "Services/JsonChat.asmx", "ClientType");
-            client.SetCookie(jar);
-            typeof(ChatClient).GetMethod("SetTimeoutInterval", AnyInstance).Invoke(client, new object[] { TimeSpan.FromMilliseconds(500) });
-            client.Connect(true);
-            return client;
-        }
 
         private static ChannelMsg Tab(string name)
         {
@@ -253,7 +238,7 @@ namespace LiveSupport.Tests
             ChatClient watching = null;
             MyAgentTree tree = null;
             Ui.RunLoggedIn("admin", "admin123",
-                () => { other = OtherAgent("agent", "agent123"); return true; },
+                () => { other = StandIn.OtherAgent("agent", "agent123"); return true; },
                 // The other agent accepts the visitor before it asks, so this agent's queue does not.
                 NewVisitor(name, v => id = v, false),
                 () => { other.AcceptCustomer(id); return true; },
@@ -538,7 +523,7 @@ namespace LiveSupport.Tests
             ChannelMsg group = null;
             AgentInstantForm whisper = null;
             Ui.RunLoggedIn("agent", "agent123",
-                () => { other = OtherAgent("agent2", "agent123"); return true; },
+                () => { other = StandIn.OtherAgent("agent2", "agent123"); return true; },
                 () =>
                 {
                     menu = Ui.Child<MyMainMenu>(MyApp.MainForm);

@@ -71,6 +71,25 @@ namespace LiveSupport.Tests
         }
 
         /// <summary>
+        /// Another agent, logged in as the program logs in, into the agents' place.
+        /// </summary>
+        public static ChatClient OtherAgent(string user, string password)
+        {
+            CookieContainer jar = new CookieContainer();
+            using (LiveSupport.ZalroRioService.SupportService service = new LiveSupport.ZalroRioService.SupportService())
+            {
+                service.CookieContainer = jar;
+                service.Url = MyApp.BaseUrl + MyApp.ServiceFileName;
+                Assert.Equal(0, service.SupportLogin(user, password));
+            }
+            ChatClient client = new ChatClient(MyApp.BaseUrl + "Services/JsonChat.asmx", "ClientType");
+            client.SetCookie(jar);
+            typeof(ChatClient).GetMethod("SetTimeoutInterval", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(client, new object[] { TimeSpan.FromMilliseconds(500) });
+            client.Connect(true);
+            return client;
+        }
+
+        /// <summary>
         /// Sends one of the stand-in's visitor commands (e.g. "/visitor/join?name=a") and returns its reply.
         /// </summary>
         public static string Get(string pathAndQuery)

@@ -216,21 +216,6 @@ namespace LiveSupport.Tests
             return true;
         }
 
-        private static ChatClient OtherAgent(string user, string password)
-        {
-            CookieContainer jar = new CookieContainer();
-            using (LiveSupport.ZalroRioService.SupportService service = new LiveSupport.ZalroRioService.SupportService())
-            {
-                service.CookieContainer = jar;
-                service.Url = MyApp.BaseUrl + MyApp.ServiceFileName;
-                Assert.Equal(0, service.SupportLogin(user, password));
-            }
-            ChatClient client = new ChatClient(MyApp.BaseUrl + "Services/JsonChat.asmx", "ClientType");
-            client.SetCookie(jar);
-            typeof(ChatClient).GetMethod("SetTimeoutInterval", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(client, new object[] { TimeSpan.FromMilliseconds(500) });
-            client.Connect(true);
-            return client;
-        }
 
         private static int SoapLogin(string user, string password)
         {
@@ -388,7 +373,7 @@ namespace LiveSupport.Tests
                 () =>
                 {
                     Ui.Field<ContextMenuStrip>(list, "VisitorList_RightMenu").Close();
-                    other = OtherAgent("agent2", "agent123");
+                    other = StandIn.OtherAgent("agent2", "agent123");
                     idd = Join(d, 2);
                     ide = Join(e, 2);
                     return true;
@@ -423,7 +408,7 @@ namespace LiveSupport.Tests
             ChatClient other = null;
             List<string> notices = new List<string>();
             Run("admin", "admin123",
-                () => { other = OtherAgent("agent2", "agent123"); other.AllEvent += (t, n, p1, p2, p3) => notices.Add(p1 as string); return true; },
+                () => { other = StandIn.OtherAgent("agent2", "agent123"); other.AllEvent += (t, n, p1, p2, p3) => notices.Add(p1 as string); return true; },
                 () =>
                 {
                     TreeNode mine = Node("user", "userid", "admin"), agent2 = Node("user", "userid", "agent2");
@@ -501,7 +486,7 @@ namespace LiveSupport.Tests
                 () => { RightClick(Node("department", "name", renamed)); Ui.Click(tree, "addAgentToolStripMenuItem"); return true; },
                 () => Prompt("agent3"),
                 () => agentNode() != null && agentNode().Text == "客服小张(不在线)",
-                () => { agent3 = OtherAgent("agent3", "agent123"); return true; },
+                () => { agent3 = StandIn.OtherAgent("agent3", "agent123"); return true; },
                 // The max-chats dialog: a number is required, OK saves it, Cancel does not.
                 () =>
                 {
@@ -711,7 +696,7 @@ namespace LiveSupport.Tests
                 () =>
                 {
                     list = Main<MyCustomerList>();
-                    other = OtherAgent("agent2", "agent123");
+                    other = StandIn.OtherAgent("agent2", "agent123");
                     ida = Join(a, 2, "&referrer=" + Uri.EscapeDataString("http://www.example.org/x"));
                     idb = Join(b, 1);
                     return true;

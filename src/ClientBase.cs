@@ -74,11 +74,6 @@ namespace LiveSupport
             get { return m_url; }
         }
 
-        public string ClientType
-        {
-            get { return m_clientType; }
-        }
-
         public void SetCookie(CookieContainer cookies)
         {
             m_cookies = cookies;

@@ -22,10 +22,5 @@ namespace LiveSupport
         {
             get { return m_args[index]; }
         }
-
-        public int Length
-        {
-            get { return m_args.Length; }
-        }
     }
 }

@@ -434,7 +434,7 @@ namespace LiveSupport
                             html.Append("</br>");
                         }
                         html.Append("<div class='info'>");
-                        html.Append(text);
+                        html.Append(message.Type + ":" + text);
                         html.Append("</br>");
                         break;
                     }
@@ -1089,7 +1089,7 @@ namespace LiveSupport
 
         private void mnuNudge_Click(object sender, EventArgs e)
         {
-            climain.SendEmotion(":)");
+            climain.SendEmotion("nudge");
         }
 
         private void mnuChat_DropDownOpening(object sender, EventArgs e)

@@ -137,7 +137,7 @@ namespace LiveSupport
         public const string IncomingItemRemove = "STC_ITEM_REMOVE";
         public const string IncomingItemClear = "STC_ITEM_CLEAR";
         public const string IncomingUnregisterSession = IncomingItemRemove;
-        public const string IncomingGroupMessage = "STC_GROUP_MESSAGE";
+        public const string IncomingGroupMessage = "whisper";
         public const string IncomingClearChat = "STC_CLEARCHAT";
         public const string IncomingKick = "STC_KICK";
         public const string IncomingInfoMessage = "STC_INFO";

@@ -215,7 +215,7 @@ namespace LiveSupport {
                 qRange.move("character", -range.Length);
                 qRange.moveEnd("character", range.Length);
                 qRange.select();
-                qRange.pasteHTML("<a target=\"_blank\" href=\"" + range + "\">" + i + "</a>" + i.ToString() + "</a>");
+                qRange.pasteHTML("<a target=\"_blank\" href=\"" + range + "\">" + i + "</a>");
             }
             // Raised after every keyup whether or not a shortcut matched, so overrides see each
             // keystroke as a content change.

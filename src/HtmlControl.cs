@@ -188,6 +188,8 @@ namespace LiveSupport
         protected override void OnHandleCreated(EventArgs e)
         {
             base.OnHandleCreated(e);
+            // Added to a window already shown, Mono leaves the TextBox one line high until the next layout.
+            PerformLayout();
             if (refreshPending)
             {
                 RefreshText();

@@ -85,7 +85,9 @@ namespace LiveSupport
             {
                 // call this page; it will check your location and return the page with your data 
                 string sRetVal = "";
-                using (WebResponse objResponse = WebRequest.Create("http://ipinfodb.com/ip_query2.php?ip=" + ip + "&timezone=false").GetResponse())
+                // The setting "ipQueryUrl" names another page that answers the same query.
+                string page = ConfigurationManager.AppSettings["ipQueryUrl"];
+                using (WebResponse objResponse = WebRequest.Create((string.IsNullOrEmpty(page) ? "http://ipinfodb.com/ip_query2.php" : page) + "?ip=" + ip + "&timezone=false").GetResponse())
                 {
                     using (StreamReader objSR = new StreamReader(objResponse.GetResponseStream(), Encoding.UTF8))
                     {
@@ -134,6 +136,7 @@ namespace LiveSupport
                 pos1 += need.Length;
                 s = sRetVal.Substring(pos1, pos2 - pos1);
                 longitude = s;
+                city = s;
                 if (country != "") ret = true;
                 if (longitude != null && latitude != null)
                 {

@@ -175,11 +175,13 @@ namespace LiveSupport
             {
                 customerPages.Remove(userId);
             }
-            if (page.ContainsFocus)
+            ContainerControl container = (ContainerControl)this.GetContainerControl();
+            if (container != null && page.Contains(container.ActiveControl))
             {
-                // Mono moves the focus while the page is being removed and then reads the
-                // removed tab; the focus goes to the tabs first.
-                this.Focus();
+                // Mono selects the next control when a page that holds the active control is removed,
+                // and then reads the removed tab; the tabs are selected first, even when the window
+                // does not have the focus.
+                this.Select();
             }
             this.TabPages.Remove(page);
             // Disposing the page disposes its ChannelMsg, which disconnects a customer's client.

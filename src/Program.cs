@@ -46,10 +46,6 @@ namespace LiveSupport
                 {
                     AsyncManager.Process(true, TimeSpan.FromMilliseconds(50));
                 }
-                catch (Exception ex)
-                {
-                    Console.Error.WriteLine(ex);
-                }
                 finally
                 {
                     processing = false;

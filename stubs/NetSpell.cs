@@ -1,30 +1,18 @@
-// Stand-in for the NetSpell spell checker: checks the words of a text against a word list and finds
-// no errors while no word list is given (the program gives none). Only the members this program calls.
+// Stand-in for the NetSpell spell checker: checks the words of a text against its default dictionary (the
+// program gives none of its own): the en_US Hunspell dictionary of Debian's hunspell-en-us package, read
+// by WeCantSpell.Hunspell. Only the members this program calls.
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
-using NetSpell.SpellChecker.Dictionary;
 
 namespace NetSpell.SpellChecker.Dictionary
 {
     /// <summary>
-    /// A list of correctly spelled words (compared without regard to case).
+    /// A word list of the checker's own. The program names its namespace and gives none.
     /// </summary>
     public class WordDictionary
     {
-        private readonly HashSet<string> words = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-
-        public void Add(string word)
-        {
-            words.Add(word);
-        }
-
-        public bool Contains(string word)
-        {
-            return words.Contains(word);
-        }
     }
 }
 
@@ -79,8 +67,16 @@ namespace NetSpell.SpellChecker
         /// <summary>When true, SpellCheck asks the user about each misspelled word.</summary>
         public bool ShowDialog { get; set; }
 
-        /// <summary>The word list; while it is null every word counts as correct.</summary>
-        public WordDictionary Dictionary { get; set; }
+        private const string DefaultDictionaryPath = "/usr/share/hunspell/en_US.dic";
+
+        private static WeCantSpell.Hunspell.WordList defaultDictionary;
+
+        private static bool IsCorrect(string word)
+        {
+            if (defaultDictionary == null)
+                defaultDictionary = WeCantSpell.Hunspell.WordList.CreateFromFiles(DefaultDictionaryPath);
+            return defaultDictionary.Check(word);
+        }
 
         /// <summary>The form that asks the user about a misspelled word.</summary>
         public SuggestionForm SuggestionForm
@@ -99,14 +95,14 @@ namespace NetSpell.SpellChecker
         /// </summary>
         public bool SpellCheck()
         {
-            if (Dictionary == null || string.IsNullOrEmpty(Text))
+            if (string.IsNullOrEmpty(Text))
                 return false;
             bool found = false;
             MatchCollection matches = Regex.Matches(Text, @"[\p{L}']+");
             for (int i = 0; i < matches.Count; i++)
             {
                 string word = matches[i].Value.Trim('\'');
-                if (word.Length == 0 || Dictionary.Contains(word))
+                if (word.Length == 0 || IsCorrect(word))
                     continue;
                 found = true;
                 if (!ShowDialog)

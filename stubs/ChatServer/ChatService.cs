@@ -183,7 +183,12 @@ namespace LiveSupport.ChatServer
                 }
                 foreach (MessageRecord m in session.Messages)
                 {
-                    if (!m.Whisper || m.SenderId == account.UserId || m.TargetId == account.UserId)
+                    if (string.IsNullOrEmpty(m.SenderId))
+                    {
+                        // A note has no sender: it goes as a notice.
+                        conn.Push(ChatMessageTypes.IncomingInfoMessage, null, m.Text, m.Html);
+                    }
+                    else if (!m.Whisper || m.SenderId == account.UserId || m.TargetId == account.UserId)
                     {
                         conn.Push(ChatMessageTypes.IncomingGroupMessage, null, Store.MessageArgs(m));
                     }
@@ -766,26 +771,6 @@ namespace LiveSupport.ChatServer
                         break;
                     }
 
-                case ChatCommands.CTS_SUPPORT_LOADSETTING:
-                    {
-                        string name = Arg(args, 1) ?? "";
-                        string data;
-                        m_store.Settings.TryGetValue(name, out data);
-                        conn.Push("settings.get", null, name, data);
-                        conn.Push("data." + name, null, name, data);
-                        break;
-                    }
-
-                case ChatCommands.CTS_SUPPORT_SAVESETTING:
-                    {
-                        string name = Arg(args, 1) ?? "";
-                        string data = Arg(args, 2);
-                        m_store.Settings[name] = data;
-                        conn.Push("settings.set", null, name, data);
-                        conn.Push("data." + name + ".saved", null, name, data);
-                        break;
-                    }
-
                 case "CrmNote":
                     {
                         string act = Arg(args, 0);
@@ -794,7 +779,7 @@ namespace LiveSupport.ChatServer
                         {
                             break;
                         }
-                        if ((act == "添加" || act == "Add") && !string.IsNullOrEmpty((Arg(args, 2) ?? "").Trim()))
+                        if (act == "添加" && !string.IsNullOrEmpty((Arg(args, 2) ?? "").Trim()))
                         {
                             Note n = new Note();
                             n.Id = m_store.NextNote++;
@@ -952,7 +937,7 @@ namespace LiveSupport.ChatServer
                 v.Question = q["question"] ?? "";
                 Department d = m_store.FindDepartment((q["department"] ?? "").Trim());
                 v.Department = d != null ? d.Name : (q["department"] ?? "").Trim();
-                v.IPAddress = string.IsNullOrEmpty(ip) ? "127.0.0.1" : ip;
+                v.IPAddress = q["ip"] ?? (string.IsNullOrEmpty(ip) ? "127.0.0.1" : ip);
                 v.Culture = q["culture"] ?? "zh-CN";
                 v.Platform = q["platform"] ?? PlatformOf(userAgent);
                 v.Browser = q["browser"] ?? BrowserOf(userAgent);

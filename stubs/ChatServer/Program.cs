@@ -5,6 +5,7 @@
 //   /visitor/ask?id=[&question=]   /visitor/say?id=&text=   /visitor/type?id=
 //   /visitor/rate?id=&grade=   /visitor/leave?id=   /visitor/read?id=   /visitor/list
 //   /visitor/feedback?name=&email=&title=&content=[&id=]
+//   /ip_query2.php?ip= (where an address is, from iplocations.xml)
 //   /outbox (the mails agents sent)   /files/<n> (files agents sent)   .../emot/<name> (emoticons)
 //   / (the site's home page)
 using System;
@@ -35,6 +36,7 @@ namespace LiveSupport.ChatServer
 
             s_store = new Store();
             s_store.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "accounts.xml"));
+            s_store.LoadLocations(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "iplocations.xml"));
             s_soap = new Soap(s_store);
             s_chat = new ChatService(s_store, prefix);
 
@@ -134,6 +136,9 @@ namespace LiveSupport.ChatServer
                 case "/visitor/list":
                     Write(response, 200, "text/plain; charset=utf-8", s_chat.VisitorList());
                     return;
+                case "/ip_query2.php":
+                    Write(response, 200, "text/xml; charset=utf-8", s_store.Locate(q["ip"]));
+                    return;
                 case "/outbox":
                     Write(response, 200, "text/plain; charset=utf-8", s_chat.OutboxText());
                     return;
@@ -142,7 +147,7 @@ namespace LiveSupport.ChatServer
                         if (path.IndexOf("/emot/", StringComparison.OrdinalIgnoreCase) >= 0)
                         {
                             // The site's emoticon pictures (<weburl>uploadfile/emot/<name>, shown in
-                            // messages as emot/<name>): one small face for every name.
+                            // messages as emot/<name>): missing art, one blank picture for every name.
                             response.StatusCode = 200;
                             response.ContentType = "image/png";
                             response.ContentLength64 = Emoticon.Length;
@@ -174,7 +179,7 @@ namespace LiveSupport.ChatServer
         }
 
         private static readonly byte[] Emoticon = Convert.FromBase64String(
-            "iVBORw0KGgoAAAANSUhEUgAAABQAAAAUCAYAAACNiR0NAAAABGdBTUEAALGPC/xhBQAAAAFzUkdCAK7OHOkAAAAgY0hSTQAAeiYAAICEAAD6AAAAgOgAAHUwAADqYAAAOpgAABdwnLpRPAAAArxJREFUOI2tlEtIVGEUx3/fvd+dyTFLethCRU2TlAhaFLQwekCmFRjUlJt2ta5w0YNaBJFtah9ItGhREESFUdGD2tSiyMiiyalRcSanJsyZcZru47QYHZycCRcd+Db/75wf/3POdy/851DFRO8DFZGQ1fvzh9GVTBpV2YyhRRCf38v4/Qxkp+jd3JO5PS9g9KE+OjykL3iusqrrHZZWuZQFPAAyUwaJcZPRiHYcm5Cd0l3bzyQ/lQSO3NOXh977DjWttqlpsFFF/YMIjHy2JDRopcUzdrafSD2bA4w+1Ec/vvVdXLs+y5LlbskZzY7vcVNev/BPqqy5fsapASDvWDgc1r2NLb/nDQNYVuWq5lbbEMvtm9EMgC9h64LnKF9NvZNP3ncE9h+bC/lbr2u0K7SWpv5z5dsANMBEwthTXe8UzOzuU4rO8G9dKahtcJLhj74g8EgDpJLG8lVr7ILC3VvAKAIspq+ocSvDIdmUd5jNKl1WJgVJNy7NhZXSAwFZDARgZimCzE2bf4iQUODlgT6fZDKZwj4879+Q2ffptBoWYSwP9PsZSIyb+YSrt+DgcXBLvCDbge6eXB5AZMiKKaWe5YHZX5wfjWhHphsP7oCJSdjYDdfvQewbpDMQGYNrd2DDvpzDA53gCfH4mNmqFDdg1pfy5GLZYEOz01LXaKvpuXDzQc7Fq0FIpmHJYljXCoeD0NGWG9+blwuujMeMho6TU1thessAdkp3hQbV6/IKr3xZlauUgr3tuVMsRJDhsO6LR81dSpltM3rBJu6fX7gJw7vd3GKruiZ7UamfgwdfB14s6I9HzU5BBTtOpZ4XBQI8OFuxSiy3T2tpql3pJFdUu5WBgFQCiVRKRUZCViwWNVtEiImnD3eengzPri/hAfrPlW9TEARpQ1Gb65NRUM8Ng+vtJ9KPS9X+1/gDvAQaJzldKVQAAAAASUVORK5CYII=");
+            "iVBORw0KGgoAAAANSUhEUgAAABQAAAAUCAYAAACNiR0NAAAAFUlEQVR42mNgGAWjYBSMglEwCqgDAAZUAAEyx8IOAAAAAElFTkSuQmCC");
 
         private static string ReadBody(HttpListenerRequest request)
         {

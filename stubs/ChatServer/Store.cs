@@ -1,5 +1,5 @@
 // Stand-in for the support site's server: the state it keeps in memory (accounts, departments,
-// connections, visitors, recorded sessions, feedbacks, notes, settings, outbox) and the argument
+// connections, visitors, recorded sessions, feedbacks, notes, outbox, IP locations) and the argument
 // layouts of the messages the program's parsers read (ChatUser, ChatCustomer, ChatMessage,
 // SupportFeedback, SupportSession, department XML).
 using System;
@@ -184,11 +184,53 @@ namespace LiveSupport.ChatServer
         public List<Note> Notes = new List<Note>();
         public List<Mail> Outbox = new List<Mail>();
         public List<UploadedFile> Files = new List<UploadedFile>();
-        public Dictionary<string, string> Settings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         public int NextVisitor = 1;
         public int NextSession = 1;
         public int NextFeedback = 1;
         public int NextNote = 1;
+        public List<XmlElement> Locations = new List<XmlElement>();
+
+        public void LoadLocations(string path)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.Load(path);
+            foreach (XmlElement e in doc.SelectNodes("/locations/range"))
+            {
+                Locations.Add(e);
+            }
+        }
+
+        /// <summary>
+        /// The IP location reply for an address, with the tags the program reads (Ccode, CountryName,
+        /// Country, City); an address in no range gets a status without them.
+        /// </summary>
+        public string Locate(string ip)
+        {
+            System.Net.IPAddress address;
+            if (System.Net.IPAddress.TryParse(ip ?? "", out address) && address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
+            {
+                foreach (XmlElement e in Locations)
+                {
+                    if (Number(e.GetAttribute("from")) <= Number(ip) && Number(ip) <= Number(e.GetAttribute("to")))
+                    {
+                        string country = System.Security.SecurityElement.Escape(e.GetAttribute("country"));
+                        return "<Response><Status>OK</Status><Ccode>" + e.GetAttribute("code") + "</Ccode><CountryName>" + country
+                            + "</CountryName><Country>" + country + "</Country><City>" + System.Security.SecurityElement.Escape(e.GetAttribute("city")) + "</City></Response>";
+                    }
+                }
+            }
+            return "<Response><Status>IP NOT FOUND</Status></Response>";
+        }
+
+        private static long Number(string ip)
+        {
+            long n = 0;
+            foreach (byte b in System.Net.IPAddress.Parse(ip).GetAddressBytes())
+            {
+                n = n * 256 + b;
+            }
+            return n;
+        }
 
         public void Load(string path)
         {

@@ -14,12 +14,24 @@ using Xunit;
 namespace LiveSupport.Tests
 {
     /// <summary>
-    /// Issue 4: the conversation tabs, the chat window and its editor, the visitor panel, the
+    /// The conversation tabs, the chat window and its editor, the visitor panel, the
     /// agents' group chat and whispers, run through the program against the stand-in server.
     /// </summary>
-    public class ChatTests
+    public class ChatTests : IDisposable
     {
         private const BindingFlags AnyInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+        /// <summary>The visitors a test brought; they leave after it, so no later login finds their chats.</summary>
+        private static readonly System.Collections.Generic.List<string> joined = new System.Collections.Generic.List<string>();
+
+        public void Dispose()
+        {
+            foreach (string id in joined)
+            {
+                try { StandIn.Get("/visitor/leave?id=" + id); } catch (WebException) { }
+            }
+            joined.Clear();
+        }
 
         /// <summary>
         /// Sends a visitor command from a pool thread. The UI thread must not wait for the stand-in:
@@ -77,6 +89,10 @@ namespace LiveSupport.Tests
                 join = join ?? Task.Run(() =>
                 {
                     string id = StandIn.Get("/visitor/join?name=" + name + "&email=" + name + "@example.com&question=help&department=1&url=http://shop.example/cart");
+                    lock (joined)
+                    {
+                        joined.Add(id);
+                    }
                     if (ask)
                     {
                         StandIn.Get("/visitor/ask?id=" + id);
@@ -121,6 +137,15 @@ namespace LiveSupport.Tests
         private static string Log(ChannelMsg channel)
         {
             return Shown(Ui.Field<HtmlControl>(channel, "Chat"));
+        }
+
+        /// <summary>A chat line as the log shows it: its sender, its text, then its time; no "type:" prefix.</summary>
+        private static bool ShowsLine(ChannelMsg channel, string sender, string text)
+        {
+            string log = Log(channel);
+            Assert.DoesNotContain(ChatMessageTypes.IncomingGroupMessage + ":", log);
+            return System.Text.RegularExpressions.Regex.IsMatch(log, System.Text.RegularExpressions.Regex.Escape(sender) + ".*\\r?\\n"
+                + "(.*\\r?\\n)?" + System.Text.RegularExpressions.Regex.Escape(text) + "\\r?\\n\\d{1,2}:\\d{2}:\\d{2}");
         }
 
         private static HtmlBox Box(ChannelMsg channel)
@@ -203,7 +228,7 @@ namespace LiveSupport.Tests
             Ui.RunLoggedIn("agent", "agent123", Accepted(name, v => id = v).Concat(new Func<bool>[]
             {
                 Visitor(() => id, "say", "&text=hello+agent"),
-                () => (channel = Tab(id)) != null && Log(channel).Contains("hello agent"),
+                () => (channel = Tab(id)) != null && ShowsLine(channel, name, "hello agent"),
                 () => Form.ActiveForm == MyApp.MainForm || MyApp.NotifyIcon.BalloonTipText == "hello agent",
                 () =>
                 {
@@ -217,7 +242,7 @@ namespace LiveSupport.Tests
                     return true;
                 },
                 Transcript(() => id, "客服小王: first line\r\nsecond line"),
-                () => Editor(channel).Text == "" && Log(channel).Contains("first line" + Environment.NewLine + "second line"),
+                () => Editor(channel).Text == "" && ShowsLine(channel, "客服小王", "first line" + Environment.NewLine + "second line"),
                 () => { Ui.Click(channel, "mnuClear"); return true; },
                 () =>
                 {
@@ -369,7 +394,7 @@ namespace LiveSupport.Tests
                 AnswerMessageBox,
                 Transcript(() => id, "[文件] " + name + ".txt (20 字节)"),
                 () => { Ui.Click(channel, "mnuNudge"); return true; },
-                Transcript(() => id, "客服小王: [:)]"),
+                Transcript(() => id, "客服小王: [nudge]"),
                 () => { Ui.Click(channel, "mnuSave"); return true; },
                 () => AnswerFileDialog(saved),
                 () => File.Exists(saved) && File.ReadAllText(saved).Contains("styled"),
@@ -534,7 +559,9 @@ namespace LiveSupport.Tests
                 () => { Say(group, "hello agents"); return true; },
                 () => other.Messages.Any(m => m.Text == "hello agents" && m.Sender.UserId == "agent"),
                 () => other.SendMessage("hello from 2", "hello from 2"),
-                () => Log(group).Contains("hello from 2"),
+                () => ShowsLine(group, "客服小李", "hello from 2"),
+                () => other.SendWhisperMessage("agent", "whispered", "whispered"),
+                () => ShowsLine(group, "客服小李", "whispered"),
                 () => { Ui.Click(menu, "historyToolStripMenuItem_TSMenuItem5"); return true; },
                 () => !MyApp.ChatTabGroup.HasAgentsChat() && Tab("agentsPage") == null && MyApp.AppClient.IsConnected(),
                 () =>
@@ -569,6 +596,71 @@ namespace LiveSupport.Tests
                 });
         }
 
+        /// <summary>The names of the tabs shown, and the selected one.</summary>
+        private static bool TabsAre(string selected, params string[] names)
+        {
+            return MyApp.MainForm.Visible && MyApp.ChatTabGroup.TabPages.Cast<TabPage>().Select(p => p.Name).SequenceEqual(names)
+                && (selected == null ? MyApp.ChatTabGroup.SelectedTab == null : MyApp.ChatTabGroup.SelectedTab.Name == selected);
+        }
+
+        [Fact]
+        public void G_ClosingTabs_TheSelectedOneOneBehindAndTheLast_LeaveTheRestShown()
+        {
+            string first = null, second = null;
+            ChatClient other = null;
+            MyMainMenu menu = null;
+            AgentInstantForm whisper = null;
+            Ui.RunLoggedIn("agent", "agent123", Accepted(NewName(), v => first = v).Concat(Accepted(NewName(), v => second = v)).Concat(new Func<bool>[]
+            {
+                () =>
+                {
+                    other = StandIn.OtherAgent("agent2", "agent123");
+                    menu = Ui.Child<MyMainMenu>(MyApp.MainForm);
+                    Ui.Click(menu, "historyToolStripMenuItem_TSMenuItem5");
+                    return true;
+                },
+                // The agents' tab keeps its editor as the window's active control while another
+                // window (a whisper to the other agent) has the focus.
+                () =>
+                {
+                    MyAgentTree tree = Ui.Child<MyAgentTree>(MyApp.MainForm);
+                    TreeView view = Ui.Child<TreeView>(tree);
+                    TreeNode node = All(view.Nodes).FirstOrDefault(n => n.Tag is System.Xml.XmlElement && ((System.Xml.XmlElement)n.Tag).GetAttribute("userid") == "agent2");
+                    if (Tab("agentsPage") == null || node == null || MyApp.AppClient.FindUser("agent2") == null) return false;
+                    Editor(Tab("agentsPage")).Select();
+                    view.SelectedNode = node;
+                    Ui.Click(tree, "sendMessageToolStripMenuItem");
+                    return true;
+                },
+                () => (whisper = Ui.Find<AgentInstantForm>()) != null && whisper.Visible,
+                () => { Ui.Click(menu, "historyToolStripMenuItem_TSMenuItem5"); return true; },
+                () => TabsAre(second, first, second),
+                // A tab behind the selected one.
+                () => { whisper.Close(); Ui.Click(menu, "historyToolStripMenuItem_TSMenuItem5"); return true; },
+                () => Tab("agentsPage") != null,
+                () =>
+                {
+                    MyApp.ChatTabGroup.SelectedTab = MyApp.ChatTabGroup.TabPages[first];
+                    Editor(Tab(first)).Select();
+                    Ui.Click(menu, "historyToolStripMenuItem_TSMenuItem5");
+                    return true;
+                },
+                () => TabsAre(first, first, second),
+                // The selected tab, with the focus in its editor, from the tabs' own menu; then the last one.
+                () =>
+                {
+                    MyApp.ChatTabGroup.SelectedTab = MyApp.ChatTabGroup.TabPages[second];
+                    Editor(Tab(second)).Select();
+                    Ui.Click(MyApp.ChatTabGroup, "closeMenuItem");
+                    return true;
+                },
+                () => TabsAre(first, first),
+                () => { Editor(Tab(first)).Select(); Ui.Click(MyApp.ChatTabGroup, "closeMenuItem"); return true; },
+                () => TabsAre(null),
+                () => { other.Disconnect(true); other.Dispose(); return true; },
+            }).ToArray());
+        }
+
         [Fact]
         public void Rules_MessageText_TypedShortcuts_AndWhatIsNotSent()
         {
@@ -577,28 +669,15 @@ namespace LiveSupport.Tests
             string shortcut = AppResources.ResourceStrings.Get(65984);
             Ui.RunLoggedIn("agent", "agent123", Accepted(NewName(), v => id = v).Concat(new Func<bool>[]
             {
+                // What the visitor says is shown as text, with [[b]] and [[i]] made bold and italic.
+                Visitor(() => id, "say", "&text=" + Uri.EscapeDataString("two [[b]]bold[[b]] [[i]]it[[i]] <tag>")),
+                () => (channel = Tab(id)) != null && Log(channel).Contains("two bold it <tag>"),
                 () =>
                 {
-                    channel = Tab(id);
-                    // A message without HTML: its text is encoded, its lines broken, [[b]] and [[i]] kept as markup.
-                    ChatMessage message = new ChatMessage();
-                    message.Type = ChatMessageTypes.IncomingGroupMessage;
-                    message.Text = "one\r\ntwo [[b]]bold[[b]] [[i]]it[[i]] <tag>";
-                    message.Html = "";
-                    message.Sender = new ChatUser { UserId = "x1", DisplayName = "someone" };
-                    typeof(ChannelMsg).GetMethod("EventHandler", AnyInstance).Invoke(channel, new object[] { "Message", "Receive", message, null, null });
                     mshtml.IHTMLElement body = ((mshtml.DispHTMLDocument)Ui.Field<HtmlControl>(channel, "Chat").Document).body;
+                    Assert.Contains("two <b>bold</b> <i>it</i> &lt;tag&gt;", body.innerHTML);
                     Assert.Contains("<img src=\"img/unload.bmp\">", body.innerHTML);
-                    Assert.Contains("one<br>two <b>bold</b> <i>it</i> &lt;tag&gt;", body.innerHTML.Replace("<br/>", "<br>"));
-                    return true;
-                },
-                () =>
-                {
-                    string log = Log(channel);
-                    if (!log.Contains("bold it")) return false;
-                    Assert.Contains("one" + Environment.NewLine + "two bold it <tag>", log);
-                    Assert.DoesNotContain(ChatMessageTypes.IncomingGroupMessage, log);
-                    Assert.DoesNotContain("unload", log);
+                    Assert.DoesNotContain("unload", Log(channel));
                     return true;
                 },
                 () =>
@@ -611,6 +690,8 @@ namespace LiveSupport.Tests
                     editor.SelectedText = " " + shortcut;
                     Key(editor, Keys.D4);
                     Assert.Contains("href=\"" + shortcut + "\"", Box(channel).HTMLContent);
+                    // The link's text is put in once.
+                    Assert.EndsWith("</a>", Box(channel).HTMLContent);
                     Box(channel).HTMLContent = "";
                     // Blank text without a picture is not sent; a picture alone is; names are filled in.
                     Assert.False(channel.SendMessage(" \r\n ", "<br>"));

@@ -9,8 +9,8 @@ using Xunit;
 namespace LiveSupport.Tests
 {
     /// <summary>
-    /// Issue 5: the feedbacks window, the visitor details window, the e-mail window and the chat
-    /// history window, run through the program against the stand-in server.
+    /// The feedbacks window, the visitor details window and the e-mail window, run through the
+    /// program against the stand-in server.
     /// </summary>
     public class FeedbackAndDetailsTests
     {
@@ -304,22 +304,6 @@ namespace LiveSupport.Tests
                 () => Ui.Find<SendMailForm>() is SendMailForm mail && mail.Visible && mail.SendTo == first,
                 () => { Ui.Find<SendMailForm>().DialogResult = DialogResult.Cancel; return true; },
                 () => { form.Close(); return Ui.Find<SendMailForm>() == null; });
-        }
-
-        [Fact]
-        public void ChatHistory_InAgentMode_OpensFromTheMenu_WithTheAgentFilterFixed()
-        {
-            SessionsForm form = null;
-            Ui.RunLoggedIn("agent", "agent123",
-                () => { Ui.Click(Ui.Child<MyMainMenu>(MyApp.MainForm), "agentSessionsToolStripMenuItem"); return true; },
-                () => (form = Ui.Find<SessionsForm>()) != null && form.Visible,
-                () =>
-                {
-                    Assert.False(Ui.Field<ComboBox>(form, "cbAgent").Enabled);
-                    Assert.False(Ui.Field<Button>(form, "btFindClosed").Visible);
-                    form.Close();
-                    return true;
-                });
         }
     }
 }

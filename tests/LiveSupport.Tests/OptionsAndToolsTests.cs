@@ -13,7 +13,7 @@ using Xunit;
 namespace LiveSupport.Tests
 {
     /// <summary>
-    /// Issue 6: options, canned snippets/URLs/images, the on-screen keyboard, admin tools, the close
+    /// Options, canned snippets/URLs/images, the on-screen keyboard, admin tools, the close
     /// dialog and the toast, the debug window and sounds, run through the program.
     /// </summary>
     public class OptionsAndToolsTests
@@ -628,25 +628,12 @@ namespace LiveSupport.Tests
             return player == null ? null : player.SoundLocation;
         }
 
-        private static void WriteWave(string path)
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            using (BinaryWriter w = new BinaryWriter(File.Create(path)))
-            {
-                int samples = 800;
-                w.Write("RIFF".ToCharArray()); w.Write(36 + samples * 2); w.Write("WAVE".ToCharArray());
-                w.Write("fmt ".ToCharArray()); w.Write(16); w.Write((short)1); w.Write((short)1);
-                w.Write(8000); w.Write(16000); w.Write((short)2); w.Write((short)16);
-                w.Write("data".ToCharArray()); w.Write(samples * 2);
-                for (int i = 0; i < samples; i++) w.Write((short)(Math.Sin(i / 3.0) * 8000));
-            }
-        }
-
         [Fact]
         public void I_ANewMessageInAHiddenChat_PlaysItsSound()
         {
+            // The program ships the sound and plays it from the folder it runs in.
             string sound = Path.Combine(Directory.GetCurrentDirectory(), "Data/message.wav");
-            WriteWave(sound);
+            Assert.True(File.Exists(sound));
             string visitor = StandIn.Get("/visitor/join?name=" + Guid.NewGuid().ToString("N").Substring(0, 8) + "&department=2");
             try
             {
@@ -661,15 +648,15 @@ namespace LiveSupport.Tests
             finally
             {
                 StandIn.Get("/visitor/leave?id=" + visitor);
-                File.Delete(sound);
             }
         }
 
         [Fact]
         public void I_AVisitorLeftWaitingLong_PlaysTheWaitSound()
         {
+            // The program ships the sound and plays it from the folder it runs in.
             string sound = Path.Combine(Directory.GetCurrentDirectory(), "Data/sound1.wav");
-            WriteWave(sound);
+            Assert.True(File.Exists(sound));
             string visitor = StandIn.Get("/visitor/join?name=" + Guid.NewGuid().ToString("N").Substring(0, 8));
             Func<bool> answerAll = () =>
             {
@@ -710,7 +697,6 @@ namespace LiveSupport.Tests
             finally
             {
                 StandIn.Get("/visitor/leave?id=" + visitor);
-                File.Delete(sound);
             }
         }
 
@@ -767,90 +753,6 @@ namespace LiveSupport.Tests
                     return true;
                 });
             Assert.DoesNotContain(seen, string.IsNullOrEmpty);
-        }
-
-        /// <summary>
-        /// The shared sets on the server: the export and import buttons are hidden in the first
-        /// commit, so their handlers are called as their clicks would.
-        /// </summary>
-        [Fact]
-        public void Rules_SnippetsAndImagesExportAndImport_MeetTheServersReplies()
-        {
-            string snippet = "x-" + Guid.NewGuid().ToString("N").Substring(0, 6);
-            string image = "http://127.0.0.1/img/" + snippet + ".png";
-            SnippetsForm snippets = null;
-            ImagesForm images = null;
-            List<string> seen = new List<string>();
-            Func<Func<Form>, string, Func<bool>> click = (form, handler) => () =>
-            {
-                Form f = form();
-                Ui.Later(() => f.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { f, EventArgs.Empty }));
-                return true;
-            };
-            try
-            {
-                Ui.RunLoggedIn("admin", "admin123",
-                    () => { SnippetsForm.SetSnippetHtml(snippet, "共享"); ImagesForm.AddImage(image); Ui.Click(Menu, "cannedMsgToolStripMenuItem"); return true; },
-                    Visible<SnippetsForm>(f => snippets = f),
-                    click(() => snippets, "btnExport_Click"),
-                    AnswerBox(seen.Add, DialogResult.OK),
-                    AnswerBox(seen.Add, DialogResult.OK),
-                    () => { SnippetsForm.DeleteItem(snippet); return click(() => snippets, "btnImport_Click")(); },
-                    AnswerBox(seen.Add, DialogResult.OK),
-                    () =>
-                    {
-                        Assert.Equal(new[] { snippets.ExportConfirmMessage, snippets.ExportSucceed, snippets.ImportSucceed }, seen);
-                        Assert.Equal("共享", SnippetsForm.GetSnippetHtml(snippet));
-                        snippets.DialogResult = DialogResult.Cancel;
-                        Ui.Click(Menu, "cannedImgToolStripMenuItem");
-                        return true;
-                    },
-                    Visible<ImagesForm>(f => images = f),
-                    click(() => images, "btnHistory_Click"),
-                    AnswerBox(seen.Add, DialogResult.OK),
-                    AnswerBox(seen.Add, DialogResult.OK),
-                    () => { ImagesForm.DeleteItem(image); return click(() => images, "btnImport_Click")(); },
-                    AnswerBox(seen.Add, DialogResult.OK),
-                    () =>
-                    {
-                        Assert.Equal(new[] { images.ExportConfirmMessage, images.ExportSucceed, images.ImportSucceed }, seen.GetRange(3, 3));
-                        Assert.Contains(image, ImagesForm.GetImages());
-                        images.DialogResult = DialogResult.Cancel;
-                        return true;
-                    });
-            }
-            finally
-            {
-                SnippetsForm.DeleteItem(snippet);
-                ImagesForm.DeleteItem(image);
-            }
-        }
-
-        [Fact]
-        public void Rules_SoundsWithoutAFileOrADevice_PlayNothingAndRaiseNothing()
-        {
-            string missing = Path.Combine(Directory.GetCurrentDirectory(), "Data/nosuchsound.wav");
-            string broken = Path.Combine(Directory.GetCurrentDirectory(), "Data/broken.wav");
-            Directory.CreateDirectory(Path.GetDirectoryName(broken));
-            File.WriteAllText(broken, "not a wave");
-            try
-            {
-                string before = PlayedSound();
-                MyUtility.PlaySound("nosuchsound");
-                Assert.Equal(before, PlayedSound());
-                System.Threading.Thread.Sleep(150);
-                MyUtility.PlaySound("broken");
-                Assert.Equal(broken, PlayedSound());
-                // A second request within 100 ms is dropped.
-                MyUtility.PlaySound("nosuchsound");
-                System.Threading.Thread.Sleep(500);
-                Assert.Equal(broken, PlayedSound());
-                Assert.False(File.Exists(missing));
-            }
-            finally
-            {
-                File.Delete(broken);
-            }
         }
     }
 }

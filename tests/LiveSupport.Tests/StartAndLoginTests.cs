@@ -9,7 +9,7 @@ using Xunit;
 namespace LiveSupport.Tests
 {
     /// <summary>
-    /// Issue 2: the start, the login window, the main window and the connection, run through
+    /// The start, the login window, the main window and the connection, run through
     /// MyApp.Run against the stand-in server.
     /// </summary>
     public class StartAndLoginTests

@@ -46,9 +46,23 @@ namespace LiveSupport.Tests
             info.UseShellExecute = false;
             info.RedirectStandardOutput = true;
             info.RedirectStandardError = true;
-            // A stand-in left by an earlier run (the test host may end without its exit handlers)
-            // still holds the port: it is stopped first.
-            Process.Start("pkill", "-f \"ChatServer.exe " + Port + "\"").WaitForExit();
+            // A stand-in that an earlier run started and left (the test host may end without its exit
+            // handlers) still holds the port: that process, by the id the run kept, is stopped first.
+            string pidFile = Path.Combine(Path.GetTempPath(), "LiveSupport.Tests.ChatServer." + Port + ".pid");
+            if (File.Exists(pidFile))
+            {
+                try
+                {
+                    Process left = Process.GetProcessById(int.Parse(File.ReadAllText(pidFile)));
+                    left.Kill();
+                    left.WaitForExit();
+                }
+                catch (ArgumentException)
+                {
+                    // It has ended already.
+                }
+                File.Delete(pidFile);
+            }
             for (int tries = 0; ; tries++)
             {
                 server = Process.Start(info);
@@ -64,9 +78,11 @@ namespace LiveSupport.Tests
                 }
                 System.Threading.Thread.Sleep(500);
             }
+            File.WriteAllText(pidFile, server.Id.ToString());
             AppDomain.CurrentDomain.ProcessExit += delegate
             {
                 try { server.Kill(); } catch { }
+                File.Delete(pidFile);
             };
         }
 
@@ -105,13 +121,15 @@ namespace LiveSupport.Tests
 
     /// <summary>
     /// Drives the program on the test's thread: the program's own AsyncManager pump runs, and each
-    /// step is tried on a timer tick until it returns true. A step that does not succeed in time
-    /// fails the test, and every open window is then closed so that the program returns.
+    /// step is tried on a timer tick until it returns true. A step that does not succeed in time, an
+    /// exception thrown anywhere in the program's message loop, or a program that ends before the
+    /// last step fails the test; every open window is then closed so that the program returns.
     /// </summary>
     public static class Ui
     {
         private static bool initialized;
         private static Control marshal;
+        private static Exception error;
 
         public static readonly TimeSpan StepTimeout = TimeSpan.FromSeconds(20);
 
@@ -127,7 +145,11 @@ namespace LiveSupport.Tests
             marshal.CreateControl();
             Timer pump = Program.StartPump();
             int index = 0;
-            Exception error = null;
+            error = null;
+            // Without a handler Mono ends the message loop quietly on an exception; with it, the
+            // exception fails the test.
+            System.Threading.ThreadExceptionEventHandler thrown = (sender, e) => Fail(e.Exception);
+            Application.ThreadException += thrown;
             DateTime deadline = DateTime.Now + StepTimeout;
             Timer driver = new Timer();
             driver.Interval = 100;
@@ -151,18 +173,22 @@ namespace LiveSupport.Tests
                 }
                 catch (Exception ex)
                 {
-                    error = ex;
                     index = steps.Length;
-                    CloseAll();
+                    Fail(ex);
                 }
             };
             driver.Start();
             try
             {
                 body();
+                if (error == null && index < steps.Length)
+                {
+                    error = new InvalidOperationException("the program ended before step " + index);
+                }
             }
             finally
             {
+                Application.ThreadException -= thrown;
                 driver.Stop();
                 driver.Dispose();
                 pump.Stop();
@@ -173,6 +199,18 @@ namespace LiveSupport.Tests
             {
                 throw new Exception("UI step failed: " + error.Message, error);
             }
+        }
+
+        /// <summary>
+        /// Keeps the first exception of the run and closes every window, so that the program returns.
+        /// </summary>
+        private static void Fail(Exception ex)
+        {
+            if (error == null)
+            {
+                error = ex;
+            }
+            CloseAll();
         }
 
         /// <summary>
@@ -195,7 +233,18 @@ namespace LiveSupport.Tests
         /// </summary>
         public static void Later(Action action)
         {
-            marshal.BeginInvoke(action);
+            // BeginInvoke keeps an exception for an EndInvoke that nobody calls: it is passed on here.
+            marshal.BeginInvoke(new MethodInvoker(() =>
+            {
+                try
+                {
+                    action();
+                }
+                catch (Exception ex)
+                {
+                    Fail(ex);
+                }
+            }));
         }
 
         /// <summary>

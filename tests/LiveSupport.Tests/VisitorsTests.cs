@@ -14,7 +14,7 @@ using Xunit;
 namespace LiveSupport.Tests
 {
     /// <summary>
-    /// Issue 3: the waiting queue, the customer list, the departments tree, the visitors window and
+    /// The waiting queue, the customer list, the departments tree, the visitors window and
     /// the ignore dialog, run through MyApp.Run against the stand-in and its visitor commands.
     /// </summary>
     public class VisitorsTests
@@ -183,10 +183,18 @@ namespace LiveSupport.Tests
             (node.ContextMenuStrip ?? tree.ContextMenuStrip).Show(tree, at);
         }
 
-        private static void ClickSubItem(ToolStripMenuItem parent, string userId)
+        /// <summary>
+        /// Clicks the agent's item of the menu; false while the menu does not list that agent yet.
+        /// </summary>
+        private static bool ClickSubItem(ToolStripMenuItem parent, string userId)
         {
-            ToolStripItem item = parent.DropDownItems.Cast<ToolStripItem>().First(i => ((ChatUser)i.Tag).UserId == userId);
+            ToolStripItem item = parent.DropDownItems.Cast<ToolStripItem>().FirstOrDefault(i => ((ChatUser)i.Tag).UserId == userId);
+            if (item == null)
+            {
+                return false;
+            }
             Ui.Later(() => item.PerformClick());
+            return true;
         }
 
         /// <summary>
@@ -296,9 +304,17 @@ namespace LiveSupport.Tests
             MyCustomerList list = null;
             ChatClient other = null;
             Run("admin", "admin123",
+                // The list fills its panel from the login on, with no resize.
                 () =>
                 {
                     list = Main<MyCustomerList>();
+                    if (list == null) return false;
+                    HtmlControl view = Ui.Field<HtmlControl>(list, "m_wb");
+                    Assert.Equal(view.ClientSize.Height, Ui.Field<TextBox>(view, "textBox").Height);
+                    return true;
+                },
+                () =>
+                {
                     ida = Join(a, 1, "&url=http://shop.example.com/p&referrer=" + Uri.EscapeDataString("http://www.google.com/search?q=kw" + a));
                     idb = Join(b, 2);
                     return true;
@@ -429,16 +445,14 @@ namespace LiveSupport.Tests
                 {
                     Tree().SelectedNode = Node("user", "userid", "admin");
                     RightClick(CustomerNode(Node("user", "userid", "agent2"), idv));
-                    ClickSubItem(Ui.Field<ToolStripMenuItem>(Main<MyAgentTree>(), "transferToolStripMenuItem"), "admin");
-                    return true;
+                    return ClickSubItem(Ui.Field<ToolStripMenuItem>(Main<MyAgentTree>(), "transferToolStripMenuItem"), "admin");
                 },
                 () => CustomerNode(Node("user", "userid", "admin"), idv) != null && CustomerNode(Node("user", "userid", "agent2"), idv) == null,
                 // Inviting an agent who is away asks first.
                 () =>
                 {
                     RightClick(CustomerNode(Node("user", "userid", "admin"), idv));
-                    ClickSubItem(Ui.Field<ToolStripMenuItem>(Main<MyAgentTree>(), "inviteToolStripMenuItem"), "agent2");
-                    return true;
+                    return ClickSubItem(Ui.Field<ToolStripMenuItem>(Main<MyAgentTree>(), "inviteToolStripMenuItem"), "agent2");
                 },
                 () => Answer("客服小李"),
                 () => notices.Any(n => n != null && n.Contains(v)),

@@ -661,6 +661,48 @@ namespace LiveSupport.Tests
             }).ToArray());
         }
 
+        /// <summary>Answers the spell checker's question about the word: the button with that text, after the word is edited.</summary>
+        private static Func<bool> AnswerSpelling(string word, string replacement, string button)
+        {
+            return () =>
+            {
+                NetSpell.SpellChecker.SuggestionForm form = Ui.Find<NetSpell.SpellChecker.SuggestionForm>();
+                if (form == null || !form.Visible) return false;
+                TextBox box = Ui.Field<TextBox>(form, "wordBox");
+                Assert.Equal(word, box.Text);
+                box.Text = replacement;
+                form.Controls.OfType<Button>().First(b => b.Text == button).PerformClick();
+                return true;
+            };
+        }
+
+        [Fact]
+        public void H_SpellCheck_BeforeAnAnonymousAgentSends_AsksAboutEachMisspelledWord()
+        {
+            string id = null;
+            ChannelMsg channel = null;
+            Ui.RunLoggedIn("agent", "agent123", Accepted(NewName(), v => id = v).Concat(new Func<bool>[]
+            {
+                () =>
+                {
+                    channel = Tab(id);
+                    MyApp.AppClient.MyInfo.PrivateProperties["type"] = "Anonymous";
+                    Ui.Later(() => Say(channel, "A correct sentence"));
+                    return true;
+                },
+                // A correct sentence goes without a question.
+                Transcript(() => id, "客服小王: A correct sentence"),
+                () => { Ui.Later(() => Say(channel, "Helo wrld")); return true; },
+                () => Ui.MessageBoxText() == channel.SpellErrorMessage,
+                () => { Ui.AnswerMessageBox(DialogResult.No); return true; },
+                AnswerSpelling("Helo", "Hello", "替换"),
+                AnswerSpelling("wrld", "wrld", "删除"),
+                () => Editor(channel).Text.Trim() == "Hello",
+                Until(() => "/visitor/read?id=" + id, a => !a.Contains("Helo")),
+                () => { MyApp.AppClient.MyInfo.PrivateProperties["type"] = null; return true; },
+            }).ToArray());
+        }
+
         [Fact]
         public void Rules_MessageText_TypedShortcuts_AndWhatIsNotSent()
         {

@@ -417,6 +417,47 @@ namespace LiveSupport.Tests
         }
 
         [Fact]
+        public void VisitorPlace_ComesFromTheLookup_ToTheListAndItsRegionFilter()
+        {
+            string a = Unique("Pa"), b = Unique("Pb"), c = Unique("Pc");
+            string ida = null, idb = null, idc = null;
+            MyCustomerList list = null;
+            ComboBox region = null;
+            Run("admin", "admin123",
+                () =>
+                {
+                    list = Main<MyCustomerList>();
+                    if (list == null) return false;
+                    region = Ui.Field<ComboBox>(list, "SortEngine");
+                    ida = Join(a, 1, "&ip=198.51.100.7");
+                    idb = Join(b, 1, "&ip=203.0.113.9");
+                    idc = Join(c, 1, "&ip=192.0.2.1");
+                    return true;
+                },
+                () => Line(Shown(list), a) != null && Line(Shown(list), a).Contains("北京, 中国") && Line(Shown(list), b).Contains("纽约, 美国"),
+                // A visitor's country is offered once its row changes after the lookup; an address that
+                // the lookup does not know gives the lookup's error text instead.
+                () =>
+                {
+                    foreach (string id in new[] { ida, idb, idc })
+                    {
+                        StandIn.Get("/visitor/say?id=" + id + "&text=hi");
+                    }
+                    return true;
+                },
+                () => region.Items.Contains("中国") && region.Items.Contains("美国") && region.Items.Count == 4,
+                () =>
+                {
+                    Assert.DoesNotContain("中国", Line(Shown(list), c));
+                    region.SelectedItem = "中国";
+                    Ui.Click(list, "ImgFilterButton");
+                    return true;
+                },
+                () => Shown(list).Contains(a) && !Shown(list).Contains(b) && !Shown(list).Contains(c),
+                () => { region.SelectedIndex = 0; Ui.Click(list, "ImgFilterButton"); return true; });
+        }
+
+        [Fact]
         public void AgentTree_ShowsAgentsAndTheirChats_AndTransfersAndInvites()
         {
             string v = Unique("Tv");

@@ -209,9 +209,10 @@ namespace LiveSupport.ChatServer
             System.Net.IPAddress address;
             if (System.Net.IPAddress.TryParse(ip ?? "", out address) && address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
             {
+                long value = Number(address);
                 foreach (XmlElement e in Locations)
                 {
-                    if (Number(e.GetAttribute("from")) <= Number(ip) && Number(ip) <= Number(e.GetAttribute("to")))
+                    if (Number(System.Net.IPAddress.Parse(e.GetAttribute("from"))) <= value && value <= Number(System.Net.IPAddress.Parse(e.GetAttribute("to"))))
                     {
                         string country = System.Security.SecurityElement.Escape(e.GetAttribute("country"));
                         return "<Response><Status>OK</Status><Ccode>" + e.GetAttribute("code") + "</Ccode><CountryName>" + country
@@ -222,10 +223,10 @@ namespace LiveSupport.ChatServer
             return "<Response><Status>IP NOT FOUND</Status></Response>";
         }
 
-        private static long Number(string ip)
+        private static long Number(System.Net.IPAddress address)
         {
             long n = 0;
-            foreach (byte b in System.Net.IPAddress.Parse(ip).GetAddressBytes())
+            foreach (byte b in address.GetAddressBytes())
             {
                 n = n * 256 + b;
             }

@@ -326,6 +326,18 @@ namespace LiveSupport.Tests
             return nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(All(n.Nodes))).ToArray();
         }
 
+        /// <summary>Opens the whisper window to the agent from the departments tree; false while the tree or the client lacks the agent.</summary>
+        private static bool WhisperFromTheTree(string userId)
+        {
+            MyAgentTree tree = Ui.Child<MyAgentTree>(MyApp.MainForm);
+            TreeView view = Ui.Child<TreeView>(tree);
+            TreeNode node = All(view.Nodes).FirstOrDefault(n => n.Tag is System.Xml.XmlElement && ((System.Xml.XmlElement)n.Tag).GetAttribute("userid") == userId);
+            if (node == null || MyApp.AppClient.FindUser(userId) == null) return false;
+            view.SelectedNode = node;
+            Ui.Click(tree, "sendMessageToolStripMenuItem");
+            return true;
+        }
+
         [Fact]
         public void C_ChatOptions_StyleFileNudgeSaveStatusConnection_AndTyping()
         {
@@ -564,16 +576,7 @@ namespace LiveSupport.Tests
                 () => ShowsLine(group, "客服小李", "whispered"),
                 () => { Ui.Click(menu, "historyToolStripMenuItem_TSMenuItem5"); return true; },
                 () => !MyApp.ChatTabGroup.HasAgentsChat() && Tab("agentsPage") == null && MyApp.AppClient.IsConnected(),
-                () =>
-                {
-                    MyAgentTree tree = Ui.Child<MyAgentTree>(MyApp.MainForm);
-                    TreeView view = Ui.Child<TreeView>(tree);
-                    TreeNode node = All(view.Nodes).FirstOrDefault(n => n.Tag is System.Xml.XmlElement && ((System.Xml.XmlElement)n.Tag).GetAttribute("userid") == "agent2");
-                    if (node == null || MyApp.AppClient.FindUser("agent2") == null) return false;
-                    view.SelectedNode = node;
-                    Ui.Click(tree, "sendMessageToolStripMenuItem");
-                    return true;
-                },
+                () => WhisperFromTheTree("agent2"),
                 () => (whisper = Ui.Find<AgentInstantForm>()) != null && whisper.Visible,
                 () =>
                 {
@@ -623,14 +626,9 @@ namespace LiveSupport.Tests
                 // window (a whisper to the other agent) has the focus.
                 () =>
                 {
-                    MyAgentTree tree = Ui.Child<MyAgentTree>(MyApp.MainForm);
-                    TreeView view = Ui.Child<TreeView>(tree);
-                    TreeNode node = All(view.Nodes).FirstOrDefault(n => n.Tag is System.Xml.XmlElement && ((System.Xml.XmlElement)n.Tag).GetAttribute("userid") == "agent2");
-                    if (Tab("agentsPage") == null || node == null || MyApp.AppClient.FindUser("agent2") == null) return false;
+                    if (Tab("agentsPage") == null) return false;
                     Editor(Tab("agentsPage")).Select();
-                    view.SelectedNode = node;
-                    Ui.Click(tree, "sendMessageToolStripMenuItem");
-                    return true;
+                    return WhisperFromTheTree("agent2");
                 },
                 () => (whisper = Ui.Find<AgentInstantForm>()) != null && whisper.Visible,
                 () => { Ui.Click(menu, "historyToolStripMenuItem_TSMenuItem5"); return true; },

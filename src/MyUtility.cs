@@ -18,7 +18,7 @@ namespace LiveSupport
         {
             // One managed player is kept, so each new sound replaces the one already playing.
             static System.Media.SoundPlayer player;
-            static DateTime prevtime = DateTime.Now;
+            static DateTime prevtime = DateTime.MinValue;
             public static void Play(string filename)
             {
                 // Requests arriving within 100 ms of the last accepted one are dropped rather than

@@ -249,6 +249,10 @@ namespace LiveSupport.ChatServer
                 a.Disabled = e.GetAttribute("disabled") == "true";
                 a.PrivateProperties["IsAdmin"] = a.IsAdmin ? "True" : "False";
                 a.PrivateProperties["userEmail"] = a.Email;
+                if (e.HasAttribute("type"))
+                {
+                    a.PrivateProperties["type"] = e.GetAttribute("type");
+                }
                 Accounts.Add(a);
             }
             foreach (XmlElement e in doc.SelectNodes("/support/departments/department"))

@@ -679,17 +679,17 @@ namespace LiveSupport.Tests
         {
             string id = null;
             ChannelMsg channel = null;
-            Ui.RunLoggedIn("agent", "agent123", Accepted(NewName(), v => id = v).Concat(new Func<bool>[]
+            // The stand-in gives agent4 the private property type = Anonymous.
+            Ui.RunLoggedIn("agent4", "agent123", Accepted(NewName(), v => id = v).Concat(new Func<bool>[]
             {
                 () =>
                 {
                     channel = Tab(id);
-                    MyApp.AppClient.MyInfo.PrivateProperties["type"] = "Anonymous";
                     Ui.Later(() => Say(channel, "A correct sentence"));
                     return true;
                 },
                 // A correct sentence goes without a question.
-                Transcript(() => id, "客服小王: A correct sentence"),
+                Transcript(() => id, "客服小赵: A correct sentence"),
                 () => { Ui.Later(() => Say(channel, "Helo wrld")); return true; },
                 () => Ui.MessageBoxText() == channel.SpellErrorMessage,
                 () => { Ui.AnswerMessageBox(DialogResult.No); return true; },
@@ -697,7 +697,6 @@ namespace LiveSupport.Tests
                 AnswerSpelling("wrld", "wrld", "删除"),
                 () => Editor(channel).Text.Trim() == "Hello",
                 Until(() => "/visitor/read?id=" + id, a => !a.Contains("Helo")),
-                () => { MyApp.AppClient.MyInfo.PrivateProperties["type"] = null; return true; },
             }).ToArray());
         }
 

@@ -642,7 +642,9 @@ namespace LiveSupport.Tests
                     // The queue takes the visitor and the chat opens in a tab.
                     () => MyApp.ChatTabGroup.TabPages.ContainsKey(visitor),
                     () => { MyApp.MainForm.HideToNotifyIcon(); return StandIn.Get("/visitor/say?id=" + visitor + "&text=hello") != null; },
-                    () => PlayedSound() == Path.GetFullPath(sound),
+                    // The program's first sound plays: the player is looked at only once the message is shown.
+                    () => Ui.Field<HtmlControl>(Ui.Child<ChannelMsg>(MyApp.ChatTabGroup.TabPages[visitor]), "Chat").Document.body.innerText.Contains("hello"),
+                    () => { Assert.Equal(Path.GetFullPath(sound), PlayedSound()); return true; },
                     () => { MyApp.MainForm.Show(); return true; });
             }
             finally
@@ -658,6 +660,8 @@ namespace LiveSupport.Tests
             string sound = Path.Combine(Directory.GetCurrentDirectory(), "Data/sound1.wav");
             Assert.True(File.Exists(sound));
             string visitor = StandIn.Get("/visitor/join?name=" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            DateTime begin = DateTime.Now;
+            begin = begin.AddTicks(-(begin.Ticks % TimeSpan.TicksPerSecond)).AddMinutes(-2);
             Func<bool> answerAll = () =>
             {
                 if (Ui.MessageBoxText() == null) return true;
@@ -682,14 +686,25 @@ namespace LiveSupport.Tests
                             ChatCustomer c = (ChatCustomer)item.Tag;
                             if (c.UserId == visitor)
                             {
-                                // Two minutes of waiting, without waiting them out.
-                                c.BeginTime = DateTime.Now.AddMinutes(-2);
+                                // Two minutes of waiting (from a whole second), without waiting them out.
+                                c.BeginTime = begin;
                                 return true;
                             }
                         }
                         return false;
                     },
-                    () => PlayedSound() == Path.GetFullPath(sound),
+                    () =>
+                    {
+                        // Each tick's balloon tells how long the visitor has waited, so which second the tick
+                        // came on; a tick on a multiple of five seconds asks for the program's first sound,
+                        // and the player is looked at only then.
+                        MyVisitorQueue queue = Ui.Child<MyVisitorQueue>(MyApp.MainForm);
+                        string text = MyApp.NotifyIcon.BalloonTipText ?? "";
+                        int waited = Enumerable.Range(60, 600).FirstOrDefault(n => text.EndsWith(string.Format(queue.CustomerWaitedSeconds, n)));
+                        if (waited == 0 || begin.AddSeconds(waited).Second % 5 != 0) return false;
+                        Assert.Equal(Path.GetFullPath(sound), PlayedSound());
+                        return true;
+                    },
                     () => { MyApp.AppClient.SetPublicProperty("MaxCustomers", ""); return true; },
                     () => MyApp.AppClient.MyInfo.PublicProperties["MaxCustomers"] == "",
                     answerAll);

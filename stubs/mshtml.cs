@@ -1952,9 +1952,6 @@ namespace mshtml
     }
 
     /// <summary>
-    /// A small tolerant HTML reader and writer.
-    /// </summary>
-    /// <summary>
     /// IE's hyperlink dialog for CreateLink with showUI: asks for the address; null when cancelled.
     /// </summary>
     internal sealed class HyperlinkDialog : Form
@@ -1991,6 +1988,9 @@ namespace mshtml
         }
     }
 
+    /// <summary>
+    /// A small tolerant HTML reader and writer.
+    /// </summary>
     internal static class HtmlText
     {
         private static readonly string[] VoidTags = { "br", "img", "hr", "input", "meta", "link", "base", "area", "col", "param", "wbr", "embed" };

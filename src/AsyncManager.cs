@@ -88,12 +88,16 @@ namespace LiveSupport
                 {
                     // Timers are kept sorted by DueTicks, so processing stops at the first entry
                     // that is not yet due. The head is unlinked before Work runs, so a timer that
-                    // throws is not run again.
+                    // throws is not run again; it is unlinked under lockTimeQ, as SetTimeout links.
                     while (headtimed != null && headtimed.DueTicks < DateTime.Now.Ticks)
                     {
-                        TimerEntry y = headtimed;
-                        headtimed = headtimed.Next;
-                        if (headtimed == null) tailtimed = null;
+                        TimerEntry y;
+                        lock (lockTimeQ)
+                        {
+                            y = headtimed;
+                            headtimed = headtimed.Next;
+                            if (headtimed == null) tailtimed = null;
+                        }
 
 
                         y.Work();

@@ -336,6 +336,11 @@ namespace LiveSupport
                 txt = _findLine.Replace(txt, "\n");
                 text = HtmlEncode(txt);
             }
+            else
+            {
+                // The sender's HTML keeps its formatting and pictures, without scripts or event handlers.
+                text = ((IHTMLWindow6)Chat.Window).toStaticHTML(text);
+            }
             text = _findBold.Replace(text, "<b>$1</b>");
             text = _findItalics.Replace(text, "<i>$1</i>");
             StringBuilder html = new StringBuilder();
@@ -385,15 +390,15 @@ namespace LiveSupport
                             }
                             if (!String.IsNullOrEmpty(message.Font.FontName))
                             {
-                                html.Append("<font style='font-family:" + message.Font.FontName + "'>");
+                                html.Append("<font style='font-family:" + HtmlEncode(message.Font.FontName) + "'>");
                             }
                             if (!String.IsNullOrEmpty(message.Font.FontSize))
                             {
-                                html.Append("<font style='font-size:" + message.Font.FontSize + "'>");
+                                html.Append("<font style='font-size:" + HtmlEncode(message.Font.FontSize) + "'>");
                             }
                             if (!String.IsNullOrEmpty(message.Font.FontColor))
                             {
-                                html.Append("<font style='color:" + message.Font.FontColor + "'>");
+                                html.Append("<font style='color:" + HtmlEncode(message.Font.FontColor) + "'>");
                             }
                         }
                         html.Append("<div class='text'>");
@@ -458,7 +463,7 @@ namespace LiveSupport
                 if (user.IsAnonymous) back_class = "<div class='friend_icon2'>";
                 if (user.IsAgent) back_class = "<div class='friend_icon3'>";
                 if (user.IsAdmin) back_class = "<div class='friend_icon4'>";
-                portrait = "<img src='data:image/jpeg;base64," + image + "' onerror=\"this.src='img/unload.bmp'\">" + back_class;
+                portrait = "<img src='data:image/jpeg;base64," + HtmlEncode(image) + "' onerror=\"this.src='img/unload.bmp'\">" + back_class;
             }
             if (user.IsAgent) portrait = "<img src='img/agency.png'></div>";
             html.Append("<div class='customer_portrait'>");
@@ -474,7 +479,7 @@ namespace LiveSupport
             if (user.OnlineStatus != null && user.OnlineStatus != "" && user.OnlineStatus != "Offline" && user.OnlineStatus != "Away")
             {
                 html.Append("<span class='customer_status'>  ");
-                html.Append(user.OnlineStatus);
+                html.Append(HtmlEncode(user.OnlineStatus));
                 html.Append(" </span>");
             }
             html.Append("</div>");

@@ -467,6 +467,13 @@ namespace LiveSupport
         public void Disconnect(bool now)
         {
             m_sending = false;
+            // An invalid-token retry still waiting on the timer has no login outstanding: it is
+            // dropped, so that a later Connect logs in again.
+            if (m_reconning && m_reconntime != DateTime.MaxValue)
+            {
+                m_isconnecting = false;
+                m_reconning = false;
+            }
             m_reconntime = DateTime.MaxValue;
             // A login still in flight is flagged so that its success callback logs out instead of
             // connecting.

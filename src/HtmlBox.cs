@@ -200,7 +200,12 @@ namespace LiveSupport {
         private void HtmlControl_DocumentComplete(object sender, EventArgs e) {
             string range;
             int i;
-            IHTMLTxtRange docSelection = (IHTMLTxtRange)mBrowser.Document.selection.createRange();
+            IHTMLTxtRange docSelection = mBrowser.Document.selection.createRange() as IHTMLTxtRange;
+            if(docSelection == null) {
+                // A selected picture or control gives a control range: there is no text before a caret.
+                this.OnContentChanged(EventArgs.Empty);
+                return;
+            }
             IHTMLTxtRange qRange = docSelection.duplicate();
             // The probe range reaches up to 6 characters back from the caret. A shortcut longer
             // than 6 characters can never match.
@@ -725,9 +730,9 @@ namespace LiveSupport {
 
         private void Spell_ReplacedWord(object sender, ReplaceWordEventArgs e) {
             IHTMLTxtRange range = (IHTMLTxtRange)mBrowser.Document.body.GetType().InvokeMember("createTextRange", BindingFlags.InvokeMethod, null, mBrowser.Document.body, null);
-            // findText searches with the word count taken from WordIndex and flag 2, which matches
-            // whole words only. If the word is not found, nothing changes.
-            if(range.findText(e.Word, e.WordIndex, 2)) {
+            // findText searches the whole body (its default count of characters) with flag 2,
+            // which matches whole words only. If the word is not found, nothing changes.
+            if(range.findText(e.Word, 1073741823, 2)) {
                 range.select();
                 // Setting text replaces the match as plain text, so the replacement word is not
                 // parsed as HTML.
@@ -740,7 +745,7 @@ namespace LiveSupport {
 
         private void Spell_DeletedWord(object sender, SpellingEventArgs e) {
             IHTMLTxtRange range = (IHTMLTxtRange)mBrowser.Document.body.GetType().InvokeMember("createTextRange", BindingFlags.InvokeMethod, null, mBrowser.Document.body, null);
-            if(range.findText(e.Word, e.WordIndex, 2)) {
+            if(range.findText(e.Word, 1073741823, 2)) {
                 range.text = "";
             }
             this.FocusToEndDocument();

@@ -572,6 +572,21 @@ namespace LiveSupport.Tests
                 () => other.Messages.Any(m => m.Text == "hello agents" && m.Sender.UserId == "agent"),
                 () => other.SendMessage("hello from 2", "hello from 2"),
                 () => ShowsLine(group, "客服小李", "hello from 2"),
+                // Another party's HTML keeps its link and formatting, without its script and handler.
+                () => other.SendMessage("see the shop", "see the <a href='http://shop.example/' onclick='track()'><b>shop</b></a><script>track()</script>"),
+                () => Log(group).Contains("see the shop"),
+                () =>
+                {
+                    string html = ((mshtml.DispHTMLDocument)Ui.Field<HtmlControl>(group, "Chat").Document).body.innerHTML;
+                    Assert.Contains("see the <a href=\"http://shop.example/\"><b>shop</b></a>", html);
+                    Assert.DoesNotContain("track()", html);
+                    // A status of the other agent's own words is shown as typed when it comes back.
+                    other.SetOnlineStatus("lunch <back at 2>");
+                    return true;
+                },
+                () => other.MyInfo.OnlineStatus == "lunch <back at 2>",
+                () => { other.Disconnect(true); other.Connect(true); return true; },
+                () => Log(group).Contains("lunch <back at 2>"),
                 () => other.SendWhisperMessage("agent", "whispered", "whispered"),
                 () => ShowsLine(group, "客服小李", "whispered"),
                 () => { Ui.Click(menu, "historyToolStripMenuItem_TSMenuItem5"); return true; },

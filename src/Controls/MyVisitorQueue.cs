@@ -167,8 +167,8 @@ namespace LiveSupport.Controls
 					this.cmdAcceptVisitor.Enabled = this.lstVisitors.Items.Count > 0;
 					EventHandler handler = null;
 		
-					// A visitor who is not ignored brings the main window forward and is accepted
-					// immediately.
+					// A visitor who is not ignored brings the main window forward. It waits in the
+					// queue for the agent, or for the auto mode in handleWaitingQueueChange.
 					if(!LiveSupport.Forms.IgnoreForm.IsIgnore(c))
 					{
 						if(handler == null)
@@ -176,7 +176,6 @@ namespace LiveSupport.Controls
 						MyApp.MainForm.Show();
 						MyApp.MainForm.Focus();
 						this.lstVisitors.Focus();
-						MyApp.DoAcceptCustomer(c.UserId);
 					}
 				}
 		
@@ -208,11 +207,11 @@ namespace LiveSupport.Controls
 				{
 					settingKey = "AppClient.InviteMode" ;
 				}
-				// When the mode's Enabled flag is "true", the rule is dropped while the agent is
-				// not Online.
+				// The rule applies only while the mode's Enabled flag is "true" and the agent is
+				// Online.
 				if(settingKey != null
-					&& myInfo[settingKey + ".Enabled"] == "true"
-					&& MyApp.AppClient.MyInfo.OnlineStatus != "Online"
+					&& (myInfo[settingKey + ".Enabled"] != "true"
+					|| MyApp.AppClient.MyInfo.OnlineStatus != "Online")
 					)
 				{
 					settingKey = null;

@@ -639,7 +639,8 @@ namespace LiveSupport.Tests
             {
                 Ui.RunLoggedIn("agent", "agent123",
                     () => StandIn.Get("/visitor/ask?id=" + visitor) != null,
-                    // The queue takes the visitor and the chat opens in a tab.
+                    // The agent accepts the waiting visitor and the chat opens in a tab.
+                    () => { if (MyApp.AppClient.FindCustomer(visitor)?.Status != "Waiting") return false; Ui.Later(() => MyApp.DoAcceptCustomer(visitor)); return true; },
                     () => MyApp.ChatTabGroup.TabPages.ContainsKey(visitor),
                     () => { MyApp.MainForm.HideToNotifyIcon(); return StandIn.Get("/visitor/say?id=" + visitor + "&text=hello") != null; },
                     // The program's first sound plays: the player is looked at only once the message is shown.
@@ -662,22 +663,11 @@ namespace LiveSupport.Tests
             string visitor = StandIn.Get("/visitor/join?name=" + Guid.NewGuid().ToString("N").Substring(0, 8));
             DateTime begin = DateTime.Now;
             begin = begin.AddTicks(-(begin.Ticks % TimeSpan.TicksPerSecond)).AddMinutes(-2);
-            Func<bool> answerAll = () =>
-            {
-                if (Ui.MessageBoxText() == null) return true;
-                Ui.AnswerMessageBox(DialogResult.OK);
-                return false;
-            };
             try
             {
                 Ui.RunLoggedIn("agent2", "agent123",
-                    // The agent takes no more chats, so the visitor stays in the queue (its refused
-                    // accept is answered).
-                    () => { MyApp.AppClient.SetPublicProperty("MaxCustomers", "0"); return true; },
-                    () => MyApp.AppClient.MyInfo.PublicProperties["MaxCustomers"] == "0",
+                    // Nobody accepts the visitor, so it stays in the queue.
                     () => StandIn.Get("/visitor/ask?id=" + visitor) != null,
-                    () => Ui.MessageBoxText() != null,
-                    answerAll,
                     () =>
                     {
                         ListView queue = Ui.Field<ListView>(Ui.Child<MyVisitorQueue>(MyApp.MainForm), "lstVisitors");
@@ -704,10 +694,7 @@ namespace LiveSupport.Tests
                         if (waited == 0 || begin.AddSeconds(waited).Second % 5 != 0) return false;
                         Assert.Equal(Path.GetFullPath(sound), PlayedSound());
                         return true;
-                    },
-                    () => { MyApp.AppClient.SetPublicProperty("MaxCustomers", ""); return true; },
-                    () => MyApp.AppClient.MyInfo.PublicProperties["MaxCustomers"] == "",
-                    answerAll);
+                    });
             }
             finally
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Drawing;
 using System.Linq;
 using System.Net;
@@ -249,32 +250,56 @@ namespace LiveSupport.Tests
         #endregion
 
         [Fact]
-        public void Queue_AcceptsArrivals_HoldsThemPastTheLimit_AndAcceptsFirstOrSelected()
+        public void Queue_HoldsArrivals_RunsTheEnabledAutoMode_RefusesPastTheLimit_AndAcceptsFirstOrSelected()
         {
             string a = Unique("qa"), b = Unique("qb"), c = Unique("qc");
             string ida = null, idb = null, idc = null;
             MyVisitorQueue queue = null;
+            DateTime shown = DateTime.MaxValue;
+            NameValueCollection rules = null;
             Run("agent2", "agent123",
                 () => MyApp.AppClient.Customers.All(x => x.Status != "Waiting") && (queue = Main<MyVisitorQueue>()) != null,
-                () => { CapAt(1); ida = Join(a, 1); Ask(ida); return true; },
-                // Below the limit an arrival is accepted at once and leaves the queue.
+                () =>
+                {
+                    // An auto mode whose rule matches the visitor but that is not enabled.
+                    CapAt(1);
+                    rules = MyApp.AppClient.MyInfo.PrivateProperties;
+                    rules["AppClient.InviteMode.TextMatch"] = a;
+                    ida = Join(a, 1);
+                    Ask(ida);
+                    return true;
+                },
+                () => { if (QueueRow(a) == null) return false; shown = DateTime.Now; return true; },
+                // The arrival waits in the queue for the agent: nothing accepts it.
+                () =>
+                {
+                    if (DateTime.Now < shown.AddSeconds(2)) return false;
+                    Assert.True(Is(ida, "Waiting", null) && QueueRow(a) != null);
+                    rules["AppClient.InviteMode.Enabled"] = "true";
+                    StandIn.Get("/visitor/say?id=" + ida + "&text=hi");
+                    return true;
+                },
+                // Enabled, the mode accepts the visitor at its next change.
                 () => Is(ida, "Accepted", "agent2") && QueueRow(a) == null,
                 () => { idb = Join(b, 1); Ask(idb); return true; },
-                () => AfterRefusals(() => QueueRow(b) != null),
+                () => QueueRow(b) != null,
                 () =>
                 {
                     ListViewItem row = QueueRow(b);
                     Assert.Equal(new[] { b, "售前咨询", "" }, row.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text));
                     Assert.True(Is(idb, "Waiting", null));
                     Assert.True(Ui.Field<Button>(queue, "cmdAcceptVisitor").Enabled);
-                    StandIn.Get("/visitor/leave?id=" + ida);
+                    Ui.Click(queue, "cmdAcceptVisitor");
                     return true;
                 },
+                // Past the limit the accept is refused and the visitor stays.
+                () => Answer("Max_Customers"),
+                () => { Assert.True(Is(idb, "Waiting", null)); StandIn.Get("/visitor/leave?id=" + ida); return true; },
                 // A chat ends: "接入客户" takes the first visitor of the queue.
                 () => { if (Customer(ida) != null) return false; Ui.Click(queue, "cmdAcceptVisitor"); return true; },
                 () => Is(idb, "Accepted", "agent2") && QueueRow(b) == null,
                 () => { idc = Join(c, 2); Ask(idc); return true; },
-                () => AfterRefusals(() => QueueRow(c) != null),
+                () => QueueRow(c) != null,
                 () => { Select(QueueRow(c)); Ui.Click(queue, "btnAcceptSendVisitor"); return true; },
                 () =>
                 {

@@ -48,7 +48,9 @@ namespace LiveSupport.Controls
         }
         void btnGo_Click(object sender, EventArgs e)
         {
-            _wb.Navigate(_edtUrl.Text);
+            // Before CoStart there is no browser: the typed address is kept for CoStart to open.
+            if (_wb == null) Url = _edtUrl.Text;
+            else _wb.Navigate(_edtUrl.Text);
         }
         void btnStop_Click(object sender, EventArgs e)
         {
@@ -177,8 +179,9 @@ namespace LiveSupport.Controls
             get
             {
                 // While browsing is active, this returns the browser's current address, which can
-                // differ from the last value assigned.
-                if (_wb != null) return _wb.Url.ToString();
+                // differ from the last value assigned. Until its first navigation completes the
+                // browser has none, and the last value assigned is returned.
+                if (_wb != null && _wb.Url != null) return _wb.Url.ToString();
                 return _url;
             }
         }

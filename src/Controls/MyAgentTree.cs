@@ -236,7 +236,8 @@ namespace LiveSupport.Controls
                         node.ContextMenuStrip = myContextMenuStrip;
 
                         node.ForeColor = System.Drawing.Color.Red;
-                        node.NodeFont = new System.Drawing.Font(countryStateCityPicker.Font, System.Drawing.FontStyle.Bold);
+                        if (node.NodeFont == null)
+                            node.NodeFont = new System.Drawing.Font(countryStateCityPicker.Font, System.Drawing.FontStyle.Bold);
 
                         // AppearOffline takes precedence over OnlineStatus. Statuses other than
                         // Online, Away and Busy show the enum name in parentheses.

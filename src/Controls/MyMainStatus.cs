@@ -252,7 +252,7 @@ namespace LiveSupport.Controls
             //chi xy ly khi runtime
             if (!MyUtility.IsDesignMode(this))
             {
-                // The item texts are captured once, before any refresh appends a count. The
+                // The item texts are captured once, before any refresh adds a count. The
                 // refresh methods rebuild from these, so "Reads" becomes "Reads 3" rather than
                 // "Reads 2 3".
                 this.feedbacksMenuText = this.read.Text;
@@ -329,7 +329,8 @@ namespace LiveSupport.Controls
         }
 
         /// <summary>
-        /// Only an exact, case-sensitive Status of "Browsing" (on the site) is counted.
+        /// Only an exact, case-sensitive Status of "Browsing" (on the site) is counted. The count
+        /// takes the place of the item text's "<<0>>" marker.
         /// </summary>
         private void refreshCustomerCount()
         {
@@ -341,7 +342,7 @@ namespace LiveSupport.Controls
                     count++;
                 }
             }
-            this.visitors.Text = this.customersMenuText + " " + count;
+            this.visitors.Text = this.customersMenuText.Replace("<<0>>", count.ToString());
         }
 
 

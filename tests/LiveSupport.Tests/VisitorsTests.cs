@@ -641,7 +641,7 @@ namespace LiveSupport.Tests
             MyMainStatus status = null;
             VisitorsForm form = null;
             Func<string, ListViewItem> row = name => Ui.Field<ListView>(form, "visitorsView").Items.Cast<ListViewItem>().FirstOrDefault(i => i.Text == name);
-            Func<bool> countShown = () => Ui.Field<ToolStripItem>(status, "visitors").Text.EndsWith(" " + MyApp.AppClient.Customers.Count(c => c.Status == "Browsing"));
+            Func<bool> countShown = () => Ui.Field<ToolStripItem>(status, "visitors").Text == MyApp.AppClient.Customers.Count(c => c.Status == "Browsing") + " Online";
             Run("agent", "agent123",
                 () => { status = Main<MyMainStatus>(); idx = Join(x, 1); idy = Join(y, 2); return true; },
                 () => Customer(idx) != null && Customer(idy) != null && countShown(),

@@ -546,6 +546,8 @@ namespace LiveSupport.Tests
                     CoBrowseCtrl co = Ui.Child<CoBrowseCtrl>(MyApp.ChatTabGroup.TabPages[id]);
                     if (co == null) return false;
                     Assert.Equal("http://shop.example/cart", Ui.Field<TextBox>(co, "_edtUrl").Text);
+                    // Before the browser's first navigation completes, the control gives the stored address.
+                    Assert.Equal("http://shop.example/cart", co.Url);
                     Ui.Field<Button>(co, "_stop").PerformClick();
                     return Ui.Child<CoBrowseCtrl>(MyApp.ChatTabGroup.TabPages[id]) == null;
                 },

@@ -124,18 +124,23 @@ namespace LiveSupport
                 s = Regex.Unescape(s);
                 country = s;
 
-                need = "<Country>";
+                need = "<Latitude>";
                 pos1 = sRetVal.IndexOf(need);
-                pos2 = sRetVal.IndexOf("</Country>");
+                pos2 = sRetVal.IndexOf("</Latitude>");
                 pos1 += need.Length;
                 s = sRetVal.Substring(pos1, pos2 - pos1);
                 latitude = s;
+                need = "<Longitude>";
+                pos1 = sRetVal.IndexOf(need);
+                pos2 = sRetVal.IndexOf("</Longitude>");
+                pos1 += need.Length;
+                s = sRetVal.Substring(pos1, pos2 - pos1);
+                longitude = s;
                 need = "<City>";
                 pos1 = sRetVal.IndexOf(need);
                 pos2 = sRetVal.IndexOf("</City>");
                 pos1 += need.Length;
                 s = sRetVal.Substring(pos1, pos2 - pos1);
-                longitude = s;
                 city = s;
                 if (country != "") ret = true;
                 if (longitude != null && latitude != null)

@@ -202,7 +202,7 @@ namespace LiveSupport.ChatServer
 
         /// <summary>
         /// The IP location reply for an address, with the tags the program reads (Ccode, CountryName,
-        /// Country, City); an address in no range gets a status without them.
+        /// Latitude, Longitude, City); an address in no range gets a status without them.
         /// </summary>
         public string Locate(string ip)
         {
@@ -216,7 +216,7 @@ namespace LiveSupport.ChatServer
                     {
                         string country = System.Security.SecurityElement.Escape(e.GetAttribute("country"));
                         return "<Response><Status>OK</Status><Ccode>" + e.GetAttribute("code") + "</Ccode><CountryName>" + country
-                            + "</CountryName><Country>" + country + "</Country><City>" + System.Security.SecurityElement.Escape(e.GetAttribute("city")) + "</City></Response>";
+                            + "</CountryName><Latitude>" + e.GetAttribute("latitude") + "</Latitude><Longitude>" + e.GetAttribute("longitude") + "</Longitude><City>" + System.Security.SecurityElement.Escape(e.GetAttribute("city")) + "</City></Response>";
                     }
                 }
             }

@@ -435,6 +435,8 @@ namespace LiveSupport.Tests
                     return true;
                 },
                 () => Line(Shown(list), a) != null && Line(Shown(list), a).Contains("北京, 中国") && Line(Shown(list), b).Contains("纽约, 美国"),
+                // The lookup's position is its longitude and latitude, for the map.
+                () => { Assert.Equal("116.4074,39.9042", new IPInfo("198.51.100.7").Position); return true; },
                 // A visitor's country is offered once its row changes after the lookup; an address that
                 // the lookup does not know gives the lookup's error text instead.
                 () =>

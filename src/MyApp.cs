@@ -151,7 +151,7 @@ namespace LiveSupport
                                          else
                                          {
                                              // The fallback makes OK the default button.
-                                             bool result = Confirm(MainForm, message, "TText_Dailog_Confirm", false);
+                                             bool result = Confirm(MainForm, message, "TText_Dailog_Confirm", true);
                                              handler(result);
                                          }
                                      });
@@ -306,9 +306,9 @@ namespace LiveSupport
         /// <param name="sound"></param>
         public static void PlaySound(String sound)
         {
-            // Sound plays unless MuteAudio is exactly "false" with a logged-in agent. Before
+            // Sound plays unless MuteAudio is "true" (in any case) with a logged-in agent. Before
             // login, when MyInfo is null, it always plays.
-            if (AppClient.MyInfo == null || !"false".Equals(AppClient.MyInfo.PrivateProperties["MuteAudio"]))
+            if (AppClient.MyInfo == null || !"true".Equals(AppClient.MyInfo.PrivateProperties["MuteAudio"], StringComparison.OrdinalIgnoreCase))
             {
                 MyUtility.PlaySound(sound);
             }

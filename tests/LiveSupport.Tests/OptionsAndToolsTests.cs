@@ -641,10 +641,24 @@ namespace LiveSupport.Tests
                     () => StandIn.Get("/visitor/ask?id=" + visitor) != null,
                     // The queue takes the visitor and the chat opens in a tab.
                     () => MyApp.ChatTabGroup.TabPages.ContainsKey(visitor),
+                    // An agent who has not muted the sounds hears them.
+                    () => { MyApp.AppClient.SetPrivateProperty("MuteAudio", "false"); return true; },
+                    () => MyApp.AppClient.MyInfo.PrivateProperties["MuteAudio"] == "false",
                     () => { MyApp.MainForm.HideToNotifyIcon(); return StandIn.Get("/visitor/say?id=" + visitor + "&text=hello") != null; },
                     // The program's first sound plays: the player is looked at only once the message is shown.
                     () => Ui.Field<HtmlControl>(Ui.Child<ChannelMsg>(MyApp.ChatTabGroup.TabPages[visitor]), "Chat").Document.body.innerText.Contains("hello"),
                     () => { Assert.Equal(Path.GetFullPath(sound), PlayedSound()); return true; },
+                    // A muted agent hears nothing.
+                    () => { MyApp.AppClient.SetPrivateProperty("MuteAudio", "true"); return true; },
+                    () => MyApp.AppClient.MyInfo.PrivateProperties["MuteAudio"] == "true",
+                    () =>
+                    {
+                        typeof(MyUtility.MCI).GetField("player", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+                        return StandIn.Get("/visitor/say?id=" + visitor + "&text=again") != null;
+                    },
+                    () => Ui.Field<HtmlControl>(Ui.Child<ChannelMsg>(MyApp.ChatTabGroup.TabPages[visitor]), "Chat").Document.body.innerText.Contains("again"),
+                    () => { Assert.Null(PlayedSound()); MyApp.AppClient.SetPrivateProperty("MuteAudio", ""); return true; },
+                    () => MyApp.AppClient.MyInfo.PrivateProperties["MuteAudio"] == "",
                     () => { MyApp.MainForm.Show(); return true; });
             }
             finally

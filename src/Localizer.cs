@@ -163,9 +163,16 @@ namespace LiveSupport
             }
             if (type.IsEnum)
             {
-                // Enum.Parse throws on unknown names. Unlike the other types, that exception is
-                // not caught here.
-                return Enum.Parse(type, value);
+                // Enum.Parse throws on unknown names; like the other types, such a value comes
+                // back null.
+                try
+                {
+                    return Enum.Parse(type, value);
+                }
+                catch
+                {
+                    return null;
+                }
             }
             try
             {
@@ -293,10 +300,10 @@ namespace LiveSupport
                 }
                 else
                 {
-                    // Recurses through parent cultures, for example zh-CN to zh to invariant. The
-                    // more specific file wins on duplicate keys.
+                    // Recurses through parent cultures, for example zh-CN to zh to invariant, reading
+                    // Locale.<name> for each. The more specific file wins on duplicate keys.
                     Dictionary<string, string> resources = this.GetResources(culture.Parent);
-                    Dictionary<string, string> dictionary5 = this.ReadResource(culture.Name);
+                    Dictionary<string, string> dictionary5 = this.ReadResource("Locale." + culture.Name);
                     foreach (KeyValuePair<string, string> pair2 in resources)
                     {
                         if (!dictionary5.ContainsKey(pair2.Key))

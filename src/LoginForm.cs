@@ -194,25 +194,27 @@ namespace LiveSupport
             // exactly "1". Any other value, or a missing one, skips it.
             if ("1".Equals(ConfigurationManager.AppSettings["verifyservicestatus"]))
             {
-                // Keep the form disabled and show the status text in the title while the worker
-                // thread checks the service, so no sign-in can start during the check.
-                Enabled = false;
+                // Keep the form's controls disabled and show the status text in the title while the
+                // worker thread checks the service, so no sign-in can start during the check. The
+                // form itself stays enabled: a disabled form cannot be shown as a dialog.
+                borderPanel.Enabled = false;
                 Text = VerifyingServiceStatus;
                 new Thread(() =>
                 {
                     try
                     {
                         MyApp.AppService.SupportInit();
-                        MyApp.AppService.SupportIsLogon();
+                        islogon = MyApp.AppService.SupportIsLogon();
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        threaderr = ex;
                     } 
-                    // The worker thread must return to the UI thread through Invoke before it
-                    // touches controls, the title or DialogResult.
-                    Invoke((MethodInvoker)(() => 
+                    // The worker thread must return to the UI thread through AsyncManager before it
+                    // touches controls, the title or DialogResult; the form's window may not exist yet.
+                    AsyncManager.AddCallback(() => 
                     {
-                        Enabled = true;
+                        borderPanel.Enabled = true;
                         Text = formtext;
                         if (islogon)
                             DialogResult = DialogResult.OK;
@@ -220,7 +222,7 @@ namespace LiveSupport
                             MessageBoxEx.Show(ExpressString.ServiceStatusError + threaderr, MyApp.AppService.Url);
                         Activate();
                         cbLogonName.Focus();
-                    }));
+                    });
                 }).Start();
             }
             else

@@ -1,5 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
+using System.Globalization;
+using System.IO;
+using System.Net;
+using System.Reflection;
 using System.Windows.Forms;
 using LiveSupport;
 using LiveSupport.Controls;
@@ -192,6 +197,70 @@ namespace LiveSupport.Tests
                 () => Ui.Login("agent", "agent123", false),
                 () => MyApp.MainForm.Visible && MyApp.AppClient.IsConnected(),
                 () => { Ui.Click(Ui.Child<MyMainMenu>(MyApp.MainForm), "exitToolStripMenuItem"); return true; });
+        }
+
+        [Fact]
+        public void Localizer_ACultureTakesItsLocaleFile_AndAValueNoMemberTakesIsPassedOver()
+        {
+            // The start localizes every window from the i18n folder: Common, then the culture's Locale file.
+            string dir = Path.Combine(Path.GetTempPath(), "LiveSupport.Tests.i18n." + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                File.WriteAllText(Path.Combine(dir, "Common.xml"), "<Items><Item Name=\"Label.Text\">common</Item><Item Name=\"Label.TextAlign\">Middle</Item></Items>");
+                File.WriteAllText(Path.Combine(dir, "Locale.zh-CN.xml"), "<Items><Item Name=\"Label.Text\">中文</Item></Items>");
+                Localizer localizer = new Localizer(new CultureInfo("zh-CN"));
+                localizer.LoadDirectory(dir);
+                using (Label label = new Label())
+                {
+                    localizer.Register(label);
+                    Assert.Equal("中文", label.Text);
+                    Assert.Equal(System.Drawing.ContentAlignment.TopLeft, label.TextAlign);
+                }
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void ServiceCheck_AnExistingSessionOpensTheMainWindow_EvenForAWindowNotShownYet()
+        {
+            StandIn.EnsureStarted();
+            // The harness keeps the tests' configuration before the SOAP proxy below is made.
+            Ui.Drive(delegate { });
+            // A session that the site already holds (a login made elsewhere), sent as a configured cookie.
+            string site = ConfigurationManager.AppSettings["siteurl"];
+            CookieContainer jar = new CookieContainer();
+            using (LiveSupport.ZalroRioService.SupportService service = new LiveSupport.ZalroRioService.SupportService())
+            {
+                service.CookieContainer = jar;
+                service.Url = site + ConfigurationManager.AppSettings["weburl"] + MyApp.ServiceFileName;
+                Assert.Equal(0, service.SupportLogin("agent", "agent123"));
+            }
+            // The settings that the program reads, in the configuration that Mono keeps for the process.
+            object system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            KeyValueConfigurationCollection settings = ((System.Configuration.Configuration)system.GetType()
+                .GetProperty("Configuration", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(system, null)).AppSettings.Settings;
+            settings.Add("verifyservicestatus", "1");
+            settings.Add("cookie_ASP.NET_SessionId", jar.GetCookies(new Uri(site))["ASP.NET_SessionId"].Value);
+            LoginForm early = null;
+            try
+            {
+                Ui.Drive(MyApp.Run,
+                    () => MyApp.MainForm != null && MyApp.MainForm.Visible && MyApp.AppClient.IsConnected()
+                        && MyApp.AppClient.MyInfo.UserId == "agent",
+                    // A login window whose check ends before it is shown gets its answer as well.
+                    () => { early = new LoginForm(); return true; },
+                    () => early.DialogResult == DialogResult.OK && Ui.Field<Control>(early, "borderPanel").Enabled,
+                    () => { early.Dispose(); MyApp.MainForm.CloseAndExit(); return true; });
+            }
+            finally
+            {
+                settings.Remove("verifyservicestatus");
+                settings.Remove("cookie_ASP.NET_SessionId");
+            }
         }
     }
 }

@@ -119,11 +119,18 @@ namespace LiveSupport
                             {
                                 using (var res = System.Net.WebRequest.Create(url).GetResponse())
                                 {
-                                    img = Image.FromStream(res.GetResponseStream());
+                                    // The image reads its stream for as long as it lives, so it gets
+                                    // a copy that outlives the response.
+                                    MemoryStream data = new MemoryStream();
+                                    res.GetResponseStream().CopyTo(data);
+                                    img = Image.FromStream(data);
                                 }
                                 if (cahceit)
                                 {
-                                    _images.Add(url, img);
+                                    lock (_images)
+                                    {
+                                        _images.Add(url, img);
+                                    }
                                 }
                             }
                         }
@@ -142,7 +149,12 @@ namespace LiveSupport
                 }
             };
             Image hit;
-            if (_images.TryGetValue(url, out hit))
+            bool found;
+            lock (_images)
+            {
+                found = _images.TryGetValue(url, out hit);
+            }
+            if (found)
             {
                 callback(hit);
                 return;
@@ -159,17 +171,21 @@ namespace LiveSupport
             }
             else
             {
-                LoadImage(url, false, (img) =>
+                // The image may come on a pool thread; the item and the thumbnails are touched on the
+                // UI thread.
+                LoadImage(url, false, (img) => AsyncManager.AddCallback(() =>
                 {
                     if (img != null)
                     {
                         // Only successful loads are cached, so a failed url is retried on the next
                         // call.
                         thumb = img.GetThumbnailImage(16, 16, getThumbnailImageAbort, System.IntPtr.Zero);
+                        // The full-size image was loaded uncached for this thumbnail alone.
+                        img.Dispose();
                         _thumbs[url] = thumb;
                         item.Image = thumb;
                     }
-                });
+                }));
             }
         }
         public static void MakeVisible(Control ctrl)
@@ -270,19 +286,24 @@ namespace LiveSupport
                     QueuedCallback item;
                     lock (_queue)
                     {
+                        // The flag is cleared in the same lock that found the queue empty, so an
+                        // item enqueued after this starts a new worker.
                         if (_queue.Count == 0)
+                        {
+                            _isProcessing = false;
                             return;
+                        }
                         item = _queue.Dequeue();
                     }
                     item.Callback(item.State);
                 }
             }
-            finally
+            catch
             {
-                // This flag is cleared outside the lock. If a callback throws, it is also cleared
-                // while items may remain queued, and those items wait until the next
-                // SafeQueueThread call starts a new worker.
+                // If a callback throws, the flag is cleared while items may remain queued, and
+                // those items wait until the next SafeQueueThread call starts a new worker.
                 _isProcessing = false;
+                throw;
             }
         }
 

@@ -309,9 +309,10 @@ namespace LiveSupport.Tests
         [Fact]
         public void D_Images_ManagedFromTheMenu_AndInsertedInTheEditor()
         {
-            string image = "http://127.0.0.1:" + StandIn.Port + "/img/" + Guid.NewGuid().ToString("N").Substring(0, 6) + ".png";
+            string image = "http://127.0.0.1:" + StandIn.Port + "/emot/" + Guid.NewGuid().ToString("N").Substring(0, 6) + ".png";
             ImagesForm form = null;
             HtmlBox box = null;
+            ToolStripItem thumbnailed = null;
             List<Func<bool>> steps = new List<Func<bool>>
             {
                 () => { Ui.Click(Menu, "cannedImgToolStripMenuItem"); return true; },
@@ -332,6 +333,15 @@ namespace LiveSupport.Tests
                 },
             };
             steps.AddRange(OpenEditor(b => box = b));
+            // The picture's thumbnail reaches its menu item from the program's loop, not from the download's thread.
+            steps.Add(() =>
+            {
+                thumbnailed = EditorMenuItem(box, "mInsertImageButton", image);
+                System.Threading.Thread.Sleep(2000);
+                Assert.Null(thumbnailed.Image);
+                return true;
+            });
+            steps.Add(() => thumbnailed.Image != null);
             steps.Add(() =>
             {
                 EditorMenuItem(box, "mInsertImageButton", image).PerformClick();

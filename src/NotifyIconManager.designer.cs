@@ -128,9 +128,13 @@ namespace LiveSupport
             base.Dispose(disposing);
         }
 
+        private System.Drawing.Icon inviteIcon;
+
         private void UpdateInviteIcon()
         {
-            if (hasPendingCustomer) notifyIcon.Icon = System.Drawing.Icon.FromHandle(LiveSupport.Properties.Resources.invite.GetHicon());
+            // Made once: each GetHicon makes a native icon handle that nothing destroys.
+            if (inviteIcon == null) inviteIcon = System.Drawing.Icon.FromHandle(LiveSupport.Properties.Resources.invite.GetHicon());
+            if (hasPendingCustomer) notifyIcon.Icon = inviteIcon;
         }
 
         private void exitMenuItem_Click(object sender, System.EventArgs e)

@@ -309,9 +309,10 @@ namespace LiveSupport.Tests
         [Fact]
         public void D_Images_ManagedFromTheMenu_AndInsertedInTheEditor()
         {
-            string image = "http://127.0.0.1:" + StandIn.Port + "/img/" + Guid.NewGuid().ToString("N").Substring(0, 6) + ".png";
+            string image = "http://127.0.0.1:" + StandIn.Port + "/emot/" + Guid.NewGuid().ToString("N").Substring(0, 6) + ".png";
             ImagesForm form = null;
             HtmlBox box = null;
+            ToolStripItem thumbnailed = null;
             List<Func<bool>> steps = new List<Func<bool>>
             {
                 () => { Ui.Click(Menu, "cannedImgToolStripMenuItem"); return true; },
@@ -332,6 +333,15 @@ namespace LiveSupport.Tests
                 },
             };
             steps.AddRange(OpenEditor(b => box = b));
+            // The picture's thumbnail reaches its menu item from the program's loop, not from the download's thread.
+            steps.Add(() =>
+            {
+                thumbnailed = EditorMenuItem(box, "mInsertImageButton", image);
+                System.Threading.Thread.Sleep(2000);
+                Assert.Null(thumbnailed.Image);
+                return true;
+            });
+            steps.Add(() => thumbnailed.Image != null);
             steps.Add(() =>
             {
                 EditorMenuItem(box, "mInsertImageButton", image).PerformClick();
@@ -642,10 +652,24 @@ namespace LiveSupport.Tests
                     // The agent accepts the waiting visitor and the chat opens in a tab.
                     () => { if (MyApp.AppClient.FindCustomer(visitor)?.Status != "Waiting") return false; Ui.Later(() => MyApp.DoAcceptCustomer(visitor)); return true; },
                     () => MyApp.ChatTabGroup.TabPages.ContainsKey(visitor),
+                    // An agent who has not muted the sounds hears them.
+                    () => { MyApp.AppClient.SetPrivateProperty("MuteAudio", "false"); return true; },
+                    () => MyApp.AppClient.MyInfo.PrivateProperties["MuteAudio"] == "false",
                     () => { MyApp.MainForm.HideToNotifyIcon(); return StandIn.Get("/visitor/say?id=" + visitor + "&text=hello") != null; },
                     // The program's first sound plays: the player is looked at only once the message is shown.
                     () => Ui.Field<HtmlControl>(Ui.Child<ChannelMsg>(MyApp.ChatTabGroup.TabPages[visitor]), "Chat").Document.body.innerText.Contains("hello"),
                     () => { Assert.Equal(Path.GetFullPath(sound), PlayedSound()); return true; },
+                    // A muted agent hears nothing.
+                    () => { MyApp.AppClient.SetPrivateProperty("MuteAudio", "true"); return true; },
+                    () => MyApp.AppClient.MyInfo.PrivateProperties["MuteAudio"] == "true",
+                    () =>
+                    {
+                        typeof(MyUtility.MCI).GetField("player", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+                        return StandIn.Get("/visitor/say?id=" + visitor + "&text=again") != null;
+                    },
+                    () => Ui.Field<HtmlControl>(Ui.Child<ChannelMsg>(MyApp.ChatTabGroup.TabPages[visitor]), "Chat").Document.body.innerText.Contains("again"),
+                    () => { Assert.Null(PlayedSound()); MyApp.AppClient.SetPrivateProperty("MuteAudio", ""); return true; },
+                    () => MyApp.AppClient.MyInfo.PrivateProperties["MuteAudio"] == "",
                     () => { MyApp.MainForm.Show(); return true; });
             }
             finally

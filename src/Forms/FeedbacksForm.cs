@@ -360,14 +360,16 @@ namespace LiveSupport.Forms {
 		}
 
 		/// <summary>
-		/// Writes the current reply text to every listed feedback, including an empty text that
-		/// overwrites existing replies.
+		/// Marks every unread listed feedback (one with no CommentBy) read by saving it with its own
+		/// reply; feedbacks already replied to keep their reply.
 		/// </summary>
 		private void btnReadAll_Click(object sender, EventArgs e) {
 			if (MyApp.Confirm(this, AreYouSureReadAll, "Confirm")) {
 				foreach (ListViewItem lvi in lvComments.Items) {
 					SupportFeedback feedback = (SupportFeedback)lvi.Tag;
-					MyApp.AppClient.SetFeedbackComment(feedback.FeedbackId, txtComment.Text);
+					if (string.IsNullOrEmpty(feedback.CommentBy)) {
+						MyApp.AppClient.SetFeedbackComment(feedback.FeedbackId, feedback.Comment);
+					}
 				}
 			}
 		}

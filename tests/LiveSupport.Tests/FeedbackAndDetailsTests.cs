@@ -51,7 +51,7 @@ namespace LiveSupport.Tests
         }
 
         [Fact]
-        public void Feedbacks_ListUnderTheirHeaders_NewOnesArrive_RefreshKeepsOneRowEach_ReplyAndDelete()
+        public void Feedbacks_ListUnderTheirHeaders_NewOnesArrive_RefreshKeepsOneRowEach_ReplyReadAllAndDelete()
         {
             string name = Unique("fb"), title = Unique("t"), later = Unique("n");
             Feedback(name, title, "please+call");
@@ -91,6 +91,18 @@ namespace LiveSupport.Tests
                     return true;
                 },
                 () => Row(form, title).SubItems[4].Text == "管理员: we will call",
+                // Read All, with no row selected: the unread one is marked read, the reply stays.
+                () => { Row(form, title).Selected = false; Ui.Click(form, "btnReply"); return true; },
+                () => Ui.MessageBoxText() == form.AreYouSureReadAll,
+                () => { Ui.AnswerMessageBox(DialogResult.OK); return true; },
+                () => Unread() == 0 && Row(form, later).SubItems[4].Text == "管理员: ",
+                () =>
+                {
+                    System.Threading.Thread.Sleep(1500);
+                    Application.DoEvents();
+                    Assert.Equal("管理员: we will call", Row(form, title).SubItems[4].Text);
+                    return true;
+                },
                 () => Select(Row(form, later)),
                 () => { Ui.Click(form, "btnDel"); return true; },
                 () => Ui.MessageBoxText() == form.AreYouSureDelete,

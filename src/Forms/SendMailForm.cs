@@ -54,7 +54,7 @@ namespace LiveSupport.Forms
             else
             {
                 // The argument order is userId, sender, recipient, subject, body.
-                MyApp.AppClient.PushCTSMessage("SendEmail", null, new String[] { "userId", tbFromAddress.Text, SendTo, Subject, Content });
+                MyApp.AppClient.PushCTSMessage("SendEmail", null, new String[] { MyApp.AppClient.MyInfo.UserId, tbFromAddress.Text, SendTo, Subject, Content });
                 // Setting DialogResult before Close lets the caller see OK from ShowDialog.
                 DialogResult = DialogResult.OK;
                 Close();

@@ -799,7 +799,7 @@ namespace LiveSupport.ChatServer
                         int i = args.Length >= 5 ? args.Length - 4 : 0;
                         Mail mail = new Mail();
                         mail.Time = DateTime.Now;
-                        mail.Agent = me.UserId;
+                        mail.Agent = i > 0 ? Arg(args, 0) : me.UserId;
                         mail.From = Arg(args, i);
                         mail.To = Arg(args, i + 1);
                         mail.Subject = Arg(args, i + 2);

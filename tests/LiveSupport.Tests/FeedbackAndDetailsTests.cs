@@ -176,8 +176,8 @@ namespace LiveSupport.Tests
                 () =>
                 {
                     string outbox = StandIn.Get("/outbox");
-                    string sent = outbox.Substring(outbox.LastIndexOf("From: ", outbox.IndexOf("Subject: " + subject)));
-                    Assert.StartsWith("From: agent@example.com\nTo: " + name + "@example.com\nSubject: " + subject + "\n\nDear visitor", sent);
+                    string sent = outbox.Substring(outbox.LastIndexOf("Agent: ", outbox.IndexOf("Subject: " + subject)));
+                    Assert.StartsWith("Agent: agent\nFrom: agent@example.com\nTo: " + name + "@example.com\nSubject: " + subject + "\n\nDear visitor", sent);
                     form.Close();
                     return true;
                 });

@@ -26,8 +26,9 @@ namespace LiveSupport.Forms
             : base()
         {
             this.InitializeComponent();
-            this.rgxInitComponent = new Regex(@"private void InitializeComponents\(\).*(#region)",
-                RegexOptions.Compiled);
+            // The name of the class that holds InitializeComponent, across lines.
+            this.rgxInitComponent = new Regex(@"class (\w+).*private void InitializeComponent\(\)",
+                RegexOptions.Compiled | RegexOptions.Singleline);
             // Only non-empty literals match, so an empty Text assignment yields no resource.
             this.rgxText = new Regex(
                 @"this.(\w+)\.Text = ""([^""]+)""",
@@ -58,7 +59,7 @@ namespace LiveSupport.Forms
                 {
                     content = sr.ReadToEnd();
                 }
-                // class full name
+                // class name
                 string className = this.rgxInitComponent.Match(content).Groups[1].Value;
                 // control "name", "value" pair
                 List<Match> map = new List<Match>();

@@ -568,55 +568,89 @@ namespace LiveSupport.Tests
         // ---- H. Debug window ----
 
         [Fact]
-        public void H_ShiftAtLogin_OpensTheDebugWindow_WhichListsEventsAndRunsCode()
+        public void H_ShiftAtLogin_OpensTheDebugWindow_WhichListsEventsAndRunsCode_AndTheResourceGeneratorNamesByClass()
         {
             StandIn.EnsureStarted();
             DebugForm debug = null;
             ListView list = null;
-            Ui.Drive(MyApp.Run,
-                () =>
-                {
-                    LoginForm login = Ui.Find<LoginForm>();
-                    if (login == null || !login.Visible) return false;
-                    ShiftKey(login, true);
-                    return Ui.Login("agent", "agent123", false);
-                },
-                Visible<DebugForm>(f => debug = f),
-                () =>
-                {
-                    ShiftKey(debug, false);
-                    list = Ui.Field<ListView>(debug, "lv");
-                    // A reconnect shows up in the list.
-                    Ui.Click(Menu, "disConnectToolStripMenuItem");
-                    return true;
-                },
-                () => !MyApp.AppClient.IsConnected(),
-                () => { Ui.Click(Menu, "setOnlineToolStripMenuItem_TSMenuItem1"); return true; },
-                () => MyApp.AppClient.IsConnected() && list.Items.Count > 0,
-                () =>
-                {
-                    Assert.Contains("JsonChat.asmx", (string)list.Items[0].Tag);
-                    list.Items[0].Selected = true;
-                    Ui.Later(() => Raise(list, "OnDoubleClick"));
-                    return true;
-                },
-                AnswerBox(text => Assert.Equal((string)list.Items[0].Tag, text), DialogResult.OK),
-                () =>
-                {
-                    Ui.Field<TextBox>(debug, "tTextBox").Text = "LiveSupport.MyApp.Alert(\"ran \" + (6 * 7), \"Debug\");";
-                    Ui.Click(debug, "btnGo");
-                    return true;
-                },
-                AnswerBox(text => Assert.Equal("ran 42", text), DialogResult.OK),
-                // Code that does not compile is refused with its own line.
-                () =>
-                {
-                    Ui.Field<TextBox>(debug, "tTextBox").Text = "int a = 1;\nint b = a +;\n";
-                    Ui.Click(debug, "btnGo");
-                    return true;
-                },
-                AnswerBox(text => Assert.StartsWith("Error at line int b = a +; description:", text), DialogResult.OK),
-                () => { debug.Close(); MyApp.MainForm.CloseAndExit(); return true; });
+            string cwd = Directory.GetCurrentDirectory();
+            string generated = null;
+            string project = Path.Combine(Path.GetTempPath(), "rg" + Guid.NewGuid().ToString("N").Substring(0, 6), "AppProject");
+            try
+            {
+                Ui.Drive(MyApp.Run,
+                    () =>
+                    {
+                        LoginForm login = Ui.Find<LoginForm>();
+                        if (login == null || !login.Visible) return false;
+                        ShiftKey(login, true);
+                        return Ui.Login("agent", "agent123", false);
+                    },
+                    Visible<DebugForm>(f => debug = f),
+                    () =>
+                    {
+                        ShiftKey(debug, false);
+                        list = Ui.Field<ListView>(debug, "lv");
+                        // A reconnect shows up in the list.
+                        Ui.Click(Menu, "disConnectToolStripMenuItem");
+                        return true;
+                    },
+                    () => !MyApp.AppClient.IsConnected(),
+                    () => { Ui.Click(Menu, "setOnlineToolStripMenuItem_TSMenuItem1"); return true; },
+                    () => MyApp.AppClient.IsConnected() && list.Items.Count > 0,
+                    () =>
+                    {
+                        Assert.Contains("JsonChat.asmx", (string)list.Items[0].Tag);
+                        list.Items[0].Selected = true;
+                        Ui.Later(() => Raise(list, "OnDoubleClick"));
+                        return true;
+                    },
+                    AnswerBox(text => Assert.Equal((string)list.Items[0].Tag, text), DialogResult.OK),
+                    () =>
+                    {
+                        Ui.Field<TextBox>(debug, "tTextBox").Text = "LiveSupport.MyApp.Alert(\"ran \" + (6 * 7), \"Debug\");";
+                        Ui.Click(debug, "btnGo");
+                        return true;
+                    },
+                    AnswerBox(text => Assert.Equal("ran 42", text), DialogResult.OK),
+                    // Code that does not compile is refused with its own line.
+                    () =>
+                    {
+                        Ui.Field<TextBox>(debug, "tTextBox").Text = "int a = 1;\nint b = a +;\n";
+                        Ui.Click(debug, "btnGo");
+                        return true;
+                    },
+                    AnswerBox(text => Assert.StartsWith("Error at line int b = a +; description:", text), DialogResult.OK),
+                    // The resource generator, run in a project folder, names each text after its class.
+                    () =>
+                    {
+                        Directory.CreateDirectory(Path.Combine(project, "AppProject"));
+                        File.WriteAllText(Path.Combine(project, "AppProject", "SampleForm.Designer.cs"),
+                            "partial class SampleForm\n{\n    private void InitializeComponent()\n    {\n        this.okButton.Text = \"OK\";\n    }\n}\n");
+                        Directory.SetCurrentDirectory(project);
+                        Ui.Click(Menu, "resourceGeneratorToolStripMenuItem");
+                        return true;
+                    },
+                    Visible<LiveSupport.Forms.ResourceGenerator>(f =>
+                    {
+                        Directory.SetCurrentDirectory(cwd);
+                        generated = Ui.Field<TextBox>(f, "textBox1").Text;
+                        f.DialogResult = DialogResult.OK;
+                    }),
+                    () => Ui.Find<LiveSupport.Forms.ResourceGenerator>() == null,
+                    () =>
+                    {
+                        Assert.Contains("<resource name=\"SampleForm.okButton\">OK</resource>", generated);
+                        debug.Close();
+                        MyApp.MainForm.CloseAndExit();
+                        return true;
+                    });
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(cwd);
+                if (Directory.Exists(project)) Directory.Delete(Path.GetDirectoryName(project), true);
+            }
         }
 
         // ---- I. Sounds ----

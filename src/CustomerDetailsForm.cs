@@ -131,7 +131,7 @@ namespace LiveSupport
                     item.SubItems[2].Text = session.BeginTime.ToString("g");
                     item.SubItems[3].Text = session.ActiveTime.ToString("g");
                     TimeSpan diffSpan = session.ActiveTime - session.BeginTime;    // Interval value
-                    item.SubItems[4].Text = diffSpan.Hours.ToString() + ":" + diffSpan.Minutes.ToString() + ":" + diffSpan.Seconds.ToString();
+                    item.SubItems[4].Text = ((int)diffSpan.TotalHours).ToString() + ":" + diffSpan.Minutes.ToString() + ":" + diffSpan.Seconds.ToString();
 
                     listViewSessions.Items.Add(item);
                 }

@@ -153,7 +153,8 @@ namespace LiveSupport
                     htmlCell = (mshtml.HTMLTableCell)row.insertCell(-1);
                     htmlCell.innerText = message.Sender != null ? message.Sender.DisplayName : "";
                     htmlCell = (mshtml.HTMLTableCell)row.insertCell(-1);
-                    htmlCell.innerHTML = message.Html;
+                    // The sender's HTML keeps its formatting and pictures, without scripts or event handlers.
+                    htmlCell.innerHTML = ((mshtml.IHTMLWindow6)htmlWindow).toStaticHTML(message.Html ?? "");
                 }
             }
         }

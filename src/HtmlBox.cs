@@ -730,9 +730,9 @@ namespace LiveSupport {
 
         private void Spell_ReplacedWord(object sender, ReplaceWordEventArgs e) {
             IHTMLTxtRange range = (IHTMLTxtRange)mBrowser.Document.body.GetType().InvokeMember("createTextRange", BindingFlags.InvokeMethod, null, mBrowser.Document.body, null);
-            // findText searches the whole body (its default count of characters) with flag 2,
+            // findText searches the whole body (its default count) with flag 2,
             // which matches whole words only. If the word is not found, nothing changes.
-            if(range.findText(e.Word, 1073741823, 2)) {
+            if(range.findText(e.Word, Flags: 2)) {
                 range.select();
                 // Setting text replaces the match as plain text, so the replacement word is not
                 // parsed as HTML.
@@ -745,7 +745,7 @@ namespace LiveSupport {
 
         private void Spell_DeletedWord(object sender, SpellingEventArgs e) {
             IHTMLTxtRange range = (IHTMLTxtRange)mBrowser.Document.body.GetType().InvokeMember("createTextRange", BindingFlags.InvokeMethod, null, mBrowser.Document.body, null);
-            if(range.findText(e.Word, 1073741823, 2)) {
+            if(range.findText(e.Word, Flags: 2)) {
                 range.text = "";
             }
             this.FocusToEndDocument();

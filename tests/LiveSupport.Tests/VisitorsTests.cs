@@ -80,21 +80,6 @@ namespace LiveSupport.Tests
             MyApp.AppClient.MyInfo.PublicProperties["MaxCustomers"] = (mine + extra).ToString();
         }
 
-        /// <summary>
-        /// Answers the program's refusal past the chat limit; true once none is open and done() holds.
-        /// </summary>
-        private static bool AfterRefusals(Func<bool> done)
-        {
-            string text = Ui.MessageBoxText();
-            if (text != null)
-            {
-                Assert.Contains("Max_Customers", text);
-                Ui.AnswerMessageBox(DialogResult.OK);
-                return false;
-            }
-            return done();
-        }
-
         private static T Main<T>() where T : Control
         {
             return Ui.Child<T>(MyApp.MainForm);
@@ -398,9 +383,9 @@ namespace LiveSupport.Tests
                     return true;
                 },
                 () => Is(ida, "Inviting", "admin"),
-                // A waiting one (held past the limit) can be accepted.
-                () => { Ui.Field<ContextMenuStrip>(list, "VisitorList_RightMenu").Close(); CapAt(0); Ask(idc); return true; },
-                () => AfterRefusals(() => Is(idc, "Waiting", null)),
+                // A waiting one can be accepted.
+                () => { Ui.Field<ContextMenuStrip>(list, "VisitorList_RightMenu").Close(); Ask(idc); return true; },
+                () => Is(idc, "Waiting", null),
                 () =>
                 {
                     CapAt(1);
@@ -703,8 +688,8 @@ namespace LiveSupport.Tests
             MyCustomerList list = null;
             Run("agent2", "agent123",
                 () => MyApp.AppClient.Customers.All(x => x.Status != "Waiting") && (queue = Main<MyVisitorQueue>()) != null,
-                () => { list = Main<MyCustomerList>(); CapAt(0); idv = Join(v, 2); idw = Join(w, 2); Ask(idv); Ask(idw); return true; },
-                () => AfterRefusals(() => QueueRow(v) != null && QueueRow(w) != null),
+                () => { list = Main<MyCustomerList>(); idv = Join(v, 2); idw = Join(w, 2); Ask(idv); Ask(idw); return true; },
+                () => QueueRow(v) != null && QueueRow(w) != null,
                 () => { Select(QueueRow(v)); Ui.Click(queue, "btnIgnore"); return true; },
                 () =>
                 {

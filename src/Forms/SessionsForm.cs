@@ -65,12 +65,12 @@ namespace LiveSupport.Forms
             confirmCaption = AppResources.ResourceStrings.iwWmcP5Z8(52922);
             departments = new Dictionary<string, SessionsForm.DropDownItem>();
             this.InitializeComponent();
-            Localizer.Instance.Register((Control)this);
+            Localizer.Instance.Register(this);
         }
 
         private void btFindClosed_Click(object sender, EventArgs e)
         {
-            if (MyApp.Confirm((Control)this, AppResources.ResourceStrings.iwWmcP5Z8(53060), this.confirmCaption))
+            if (MyApp.Confirm(this, AppResources.ResourceStrings.iwWmcP5Z8(53060), this.confirmCaption))
             {
                 string str1 = this.dpBegin.Value.ToString(AppResources.ResourceStrings.iwWmcP5Z8(53076));
                 string str2 = this.dpEnd.Value.ToString(AppResources.ResourceStrings.iwWmcP5Z8(53100));
@@ -82,7 +82,7 @@ namespace LiveSupport.Forms
                 string text2 = this.tbLocation.Text.Trim();
                 string text3 = this.tbIpAddress.Text.Trim();
                 string text4 = this.tbClientName.Text.Trim();
-                MyApp.AppClient.PushCTSMessage(AppResources.ResourceStrings.iwWmcP5Z8(53124), (NameValueCollection)null, new string[9]
+                MyApp.AppClient.PushCTSMessage(AppResources.ResourceStrings.iwWmcP5Z8(53124), null, new string[9]
       {
         AppResources.ResourceStrings.iwWmcP5Z8(53158),
         str1,
@@ -118,7 +118,7 @@ namespace LiveSupport.Forms
                 {
                     SupportSession supportSession = (SupportSession)data;
                     ListViewItem listViewItem1 = new ListViewItem();
-                    listViewItem1.Tag = (object)supportSession;
+                    listViewItem1.Tag = supportSession;
                     ListViewItem listViewItem2 = listViewItem1;
                     // Ten subitems are created up front so that the indexed writes to 0 through 4
                     // below never go out of range.
@@ -144,16 +144,16 @@ namespace LiveSupport.Forms
                     ChatMessage chatMessage = (ChatMessage)data;
                     // Each row goes in at index 1 so the header stays at row 0 and the newest
                     // message appears at the top.
-                    HTMLTableRow messageRow = (HTMLTableRow)((DispHTMLTable)this.messageTable).insertRow(1);
-                    ((DispHTMLTableRow)messageRow).style.backgroundColor = AppResources.ResourceStrings.iwWmcP5Z8(53344);
+                    HTMLTableRow messageRow = (HTMLTableRow)this.messageTable.insertRow(1);
+                    messageRow.style.backgroundColor = AppResources.ResourceStrings.iwWmcP5Z8(53344);
                     // The cells must be added in this order to line up with the three header
                     // columns built in ResetSessionDetail.
-                    this.currentCell = (HTMLTableCell)((DispHTMLTableRow)messageRow).insertCell(-1);
-                    ((DispHTMLTableCell)this.currentCell).innerText = chatMessage.ClientTime.ToString(AppResources.ResourceStrings.iwWmcP5Z8(53358));
-                    this.currentCell = (HTMLTableCell)((DispHTMLTableRow)messageRow).insertCell(-1);
-                    ((DispHTMLTableCell)this.currentCell).innerText = chatMessage.Sender != null ? chatMessage.Sender.DisplayName : "";
-                    this.currentCell = (HTMLTableCell)((DispHTMLTableRow)messageRow).insertCell(-1);
-                    ((DispHTMLTableCell)this.currentCell).innerHTML = ((IHTMLWindow6)this.detailWindow).toStaticHTML(chatMessage.Html ?? "");
+                    this.currentCell = (HTMLTableCell)messageRow.insertCell(-1);
+                    this.currentCell.innerText = chatMessage.ClientTime.ToString(AppResources.ResourceStrings.iwWmcP5Z8(53358));
+                    this.currentCell = (HTMLTableCell)messageRow.insertCell(-1);
+                    this.currentCell.innerText = chatMessage.Sender != null ? chatMessage.Sender.DisplayName : "";
+                    this.currentCell = (HTMLTableCell)messageRow.insertCell(-1);
+                    this.currentCell.innerHTML = ((IHTMLWindow6)this.detailWindow).toStaticHTML(chatMessage.Html ?? "");
                 }
             }
             if (source == AppResources.ResourceStrings.iwWmcP5Z8(53372) && action == AppResources.ResourceStrings.iwWmcP5Z8(53394))
@@ -246,7 +246,7 @@ namespace LiveSupport.Forms
             this.gbFilter.SuspendLayout();
             this.gbSessionOption.SuspendLayout();
             this.SuspendLayout();
-            this.gbFreeSessions.Controls.Add((Control)this.lvFreeSessions);
+            this.gbFreeSessions.Controls.Add(this.lvFreeSessions);
             this.gbFreeSessions.Dock = DockStyle.Top;
             this.gbFreeSessions.Location = new Point(4, 82);
             this.gbFreeSessions.Name = "gbFreeSessions";
@@ -283,7 +283,7 @@ namespace LiveSupport.Forms
             this.chOnline.Text = "В сети";
             this.chOnline.Width = 81;
             this.chRating.Text = "Оценка";
-            this.gbSessionDetail.Controls.Add((Control)this.wbSessionDetail);
+            this.gbSessionDetail.Controls.Add(this.wbSessionDetail);
             this.gbSessionDetail.Dock = DockStyle.Fill;
             this.gbSessionDetail.Location = new Point(4, 221);
             this.gbSessionDetail.Name = "gbSessionDetail";
@@ -301,8 +301,8 @@ namespace LiveSupport.Forms
             this.tsClient.BackColor = SystemColors.MenuBar;
             this.tsClient.Items.AddRange(new ToolStripItem[2]
     {
-      (ToolStripItem) this.bt4Note,
-      (ToolStripItem) this.bt4Mail
+      this.bt4Note,
+      this.bt4Mail
     });
             this.tsClient.Location = new Point(3, 17);
             this.tsClient.Name = "tsClient";
@@ -310,36 +310,36 @@ namespace LiveSupport.Forms
             this.tsClient.Size = new Size(272, 25);
             this.tsClient.TabIndex = 4;
             this.tsClient.Text = "toolStrip1";
-            this.bt4Note.Image = (Image)Resources.note;
+            this.bt4Note.Image = Resources.note;
             this.bt4Note.ImageTransparentColor = Color.Magenta;
             this.bt4Note.Name = "bt4Note";
             this.bt4Note.Size = new Size(52, 22);
             this.bt4Note.Text = "Заметка";
             this.bt4Note.Click += new EventHandler(this.bt4Note_Click);
-            this.bt4Mail.Image = (Image)Resources.mail;
+            this.bt4Mail.Image = Resources.mail;
             this.bt4Mail.ImageTransparentColor = Color.Magenta;
             this.bt4Mail.Name = "bt4Mail";
             this.bt4Mail.Size = new Size(76, 22);
             this.bt4Mail.Text = "Написать";
             this.bt4Mail.Click += new EventHandler(this.bt4Mail_Click);
-            this.gbFilter.Controls.Add((Control)this.btFindClosed);
-            this.gbFilter.Controls.Add((Control)this.btFind);
-            this.gbFilter.Controls.Add((Control)this.tbClientName);
-            this.gbFilter.Controls.Add((Control)this.label3);
-            this.gbFilter.Controls.Add((Control)this.tbIpAddress);
-            this.gbFilter.Controls.Add((Control)this.label5);
-            this.gbFilter.Controls.Add((Control)this.dpEnd);
-            this.gbFilter.Controls.Add((Control)this.label4);
-            this.gbFilter.Controls.Add((Control)this.dpBegin);
-            this.gbFilter.Controls.Add((Control)this.label2);
-            this.gbFilter.Controls.Add((Control)this.tbLocation);
-            this.gbFilter.Controls.Add((Control)this.label6);
-            this.gbFilter.Controls.Add((Control)this.tbSearch);
-            this.gbFilter.Controls.Add((Control)this.label7);
-            this.gbFilter.Controls.Add((Control)this.label8);
-            this.gbFilter.Controls.Add((Control)this.cbAgent);
-            this.gbFilter.Controls.Add((Control)this.cbDepartment);
-            this.gbFilter.Controls.Add((Control)this.label1);
+            this.gbFilter.Controls.Add(this.btFindClosed);
+            this.gbFilter.Controls.Add(this.btFind);
+            this.gbFilter.Controls.Add(this.tbClientName);
+            this.gbFilter.Controls.Add(this.label3);
+            this.gbFilter.Controls.Add(this.tbIpAddress);
+            this.gbFilter.Controls.Add(this.label5);
+            this.gbFilter.Controls.Add(this.dpEnd);
+            this.gbFilter.Controls.Add(this.label4);
+            this.gbFilter.Controls.Add(this.dpBegin);
+            this.gbFilter.Controls.Add(this.label2);
+            this.gbFilter.Controls.Add(this.tbLocation);
+            this.gbFilter.Controls.Add(this.label6);
+            this.gbFilter.Controls.Add(this.tbSearch);
+            this.gbFilter.Controls.Add(this.label7);
+            this.gbFilter.Controls.Add(this.label8);
+            this.gbFilter.Controls.Add(this.cbAgent);
+            this.gbFilter.Controls.Add(this.cbDepartment);
+            this.gbFilter.Controls.Add(this.label1);
             this.gbFilter.Dock = DockStyle.Top;
             this.gbFilter.Location = new Point(4, 4);
             this.gbFilter.Name = "gbFilter";
@@ -448,8 +448,8 @@ namespace LiveSupport.Forms
             this.label1.TabIndex = 4;
             this.label1.Text = "技术";
             this.label1.TextAlign = ContentAlignment.MiddleLeft;
-            this.gbSessionOption.Controls.Add((Control)this.tbInfo);
-            this.gbSessionOption.Controls.Add((Control)this.tsClient);
+            this.gbSessionOption.Controls.Add(this.tbInfo);
+            this.gbSessionOption.Controls.Add(this.tsClient);
             this.gbSessionOption.Dock = DockStyle.Right;
             this.gbSessionOption.Location = new Point(547, 82);
             this.gbSessionOption.Name = "gbSessionOption";
@@ -468,10 +468,10 @@ namespace LiveSupport.Forms
             this.AutoScaleDimensions = new SizeF(6f, 12f);
             this.AutoScaleMode = AutoScaleMode.Font;
             this.ClientSize = new Size(829, 406);
-            this.Controls.Add((Control)this.gbSessionDetail);
-            this.Controls.Add((Control)this.gbFreeSessions);
-            this.Controls.Add((Control)this.gbSessionOption);
-            this.Controls.Add((Control)this.gbFilter);
+            this.Controls.Add(this.gbSessionDetail);
+            this.Controls.Add(this.gbFreeSessions);
+            this.Controls.Add(this.gbSessionOption);
+            this.Controls.Add(this.gbFilter);
             this.Icon = (Icon)componentResourceManager.GetObject(AppResources.ResourceStrings.iwWmcP5Z8(54418));
             this.Name = AppResources.ResourceStrings.iwWmcP5Z8(54442);
             this.Padding = new Padding(4);
@@ -501,35 +501,35 @@ namespace LiveSupport.Forms
             this.detailDocument = this.wbSessionDetail.Document;
             // The new element is appended under the first element found with this tag, and its
             // attribute is set to MyApp.BaseUrl.
-            IHTMLDOMNode parentNode = (IHTMLDOMNode)((DispHTMLDocument)this.detailDocument).getElementsByTagName(AppResources.ResourceStrings.iwWmcP5Z8(54498)).item((object)0, (object)0);
-            IHTMLElement element = ((DispHTMLDocument)this.detailDocument).createElement(AppResources.ResourceStrings.iwWmcP5Z8(54510));
-            element.setAttribute(AppResources.ResourceStrings.iwWmcP5Z8(54522), (object)MyApp.BaseUrl, 0);
+            IHTMLDOMNode parentNode = (IHTMLDOMNode)this.detailDocument.getElementsByTagName(AppResources.ResourceStrings.iwWmcP5Z8(54498)).item(0, 0);
+            IHTMLElement element = this.detailDocument.createElement(AppResources.ResourceStrings.iwWmcP5Z8(54510));
+            element.setAttribute(AppResources.ResourceStrings.iwWmcP5Z8(54522), MyApp.BaseUrl, 0);
             parentNode.appendChild((IHTMLDOMNode)element);
-            this.detailWindow = (HTMLWindow2)((DispHTMLDocument)this.detailDocument).parentWindow;
-            this.detailBody = (HTMLBody)((DispHTMLDocument)this.detailDocument).body;
-            ((DispHTMLBody)this.detailBody).style.margin = AppResources.ResourceStrings.iwWmcP5Z8(54534);
-            ((DispHTMLBody)this.detailBody).style.padding = AppResources.ResourceStrings.iwWmcP5Z8(54544);
-            ((DispHTMLBody)this.detailBody).style.border = AppResources.ResourceStrings.iwWmcP5Z8(54554);
-            ((DispHTMLBody)this.detailBody).style.overflow = AppResources.ResourceStrings.iwWmcP5Z8(54564);
-            this.messageTable = (HTMLTable)((DispHTMLDocument)this.detailDocument).createElement(AppResources.ResourceStrings.iwWmcP5Z8(54576));
-            ((DispHTMLTable)this.messageTable).cellSpacing = (object)1;
-            ((DispHTMLTable)this.messageTable).cellPadding = (object)2;
-            ((DispHTMLTable)this.messageTable).style.fontSize = (object)AppResources.ResourceStrings.iwWmcP5Z8(54590);
-            ((DispHTMLTable)this.messageTable).style.width = (object)AppResources.ResourceStrings.iwWmcP5Z8(54600);
-            ((DispHTMLTable)this.messageTable).style.backgroundColor = (object)AppResources.ResourceStrings.iwWmcP5Z8(54612);
+            this.detailWindow = (HTMLWindow2)this.detailDocument.parentWindow;
+            this.detailBody = (HTMLBody)this.detailDocument.body;
+            this.detailBody.style.margin = AppResources.ResourceStrings.iwWmcP5Z8(54534);
+            this.detailBody.style.padding = AppResources.ResourceStrings.iwWmcP5Z8(54544);
+            this.detailBody.style.border = AppResources.ResourceStrings.iwWmcP5Z8(54554);
+            this.detailBody.style.overflow = AppResources.ResourceStrings.iwWmcP5Z8(54564);
+            this.messageTable = (HTMLTable)this.detailDocument.createElement(AppResources.ResourceStrings.iwWmcP5Z8(54576));
+            this.messageTable.cellSpacing = 1;
+            this.messageTable.cellPadding = 2;
+            this.messageTable.style.fontSize = AppResources.ResourceStrings.iwWmcP5Z8(54590);
+            this.messageTable.style.width = AppResources.ResourceStrings.iwWmcP5Z8(54600);
+            this.messageTable.style.backgroundColor = AppResources.ResourceStrings.iwWmcP5Z8(54612);
             // The header row is row 0, and message rows are inserted below it at index 1.
-            this.headerRow = (HTMLTableRow)((DispHTMLTable)this.messageTable).insertRow(-1);
-            this.currentCell = (HTMLTableCell)((DispHTMLTableRow)this.headerRow).insertCell(-1);
-            ((DispHTMLTableCell)this.currentCell).innerText = AppResources.ResourceStrings.iwWmcP5Z8(54630);
-            ((DispHTMLTableCell)this.currentCell).style.width = (object)AppResources.ResourceStrings.iwWmcP5Z8(54642);
-            this.currentCell = (HTMLTableCell)((DispHTMLTableRow)this.headerRow).insertCell(-1);
-            ((DispHTMLTableCell)this.currentCell).innerText = AppResources.ResourceStrings.iwWmcP5Z8(54654);
-            ((DispHTMLTableCell)this.currentCell).style.width = (object)AppResources.ResourceStrings.iwWmcP5Z8(54666);
-            this.currentCell = (HTMLTableCell)((DispHTMLTableRow)this.headerRow).insertCell(-1);
-            ((DispHTMLTableCell)this.currentCell).innerText = AppResources.ResourceStrings.iwWmcP5Z8(54678);
-            ((DispHTMLTableCell)this.currentCell).style.width = (object)AppResources.ResourceStrings.iwWmcP5Z8(54696);
-            ((DispHTMLTableCell)this.currentCell).innerHTML = ((DispHTMLTableCell)this.currentCell).innerHTML + AppResources.ResourceStrings.iwWmcP5Z8(54710);
-            ((DispHTMLBody)this.detailBody).appendChild((IHTMLDOMNode)this.messageTable);
+            this.headerRow = (HTMLTableRow)this.messageTable.insertRow(-1);
+            this.currentCell = (HTMLTableCell)this.headerRow.insertCell(-1);
+            this.currentCell.innerText = AppResources.ResourceStrings.iwWmcP5Z8(54630);
+            this.currentCell.style.width = AppResources.ResourceStrings.iwWmcP5Z8(54642);
+            this.currentCell = (HTMLTableCell)this.headerRow.insertCell(-1);
+            this.currentCell.innerText = AppResources.ResourceStrings.iwWmcP5Z8(54654);
+            this.currentCell.style.width = AppResources.ResourceStrings.iwWmcP5Z8(54666);
+            this.currentCell = (HTMLTableCell)this.headerRow.insertCell(-1);
+            this.currentCell.innerText = AppResources.ResourceStrings.iwWmcP5Z8(54678);
+            this.currentCell.style.width = AppResources.ResourceStrings.iwWmcP5Z8(54696);
+            this.currentCell.innerHTML = this.currentCell.innerHTML + AppResources.ResourceStrings.iwWmcP5Z8(54710);
+            this.detailBody.appendChild((IHTMLDOMNode)this.messageTable);
         }
 
         private void lvFreeSessions_DoubleClick(object sender, EventArgs e)
@@ -549,7 +549,7 @@ namespace LiveSupport.Forms
                 // The message history is requested first, and the client-data request follows. The
                 // reply to that request updates the note button.
                 MyApp.AppClient.LoadSessionMessages(tag.SessionId);
-                MyApp.AppClient.PushCTSMessage(AppResources.ResourceStrings.iwWmcP5Z8(54942), (NameValueCollection)null, new string[2]
+                MyApp.AppClient.PushCTSMessage(AppResources.ResourceStrings.iwWmcP5Z8(54942), null, new string[2]
                 {
           AppResources.ResourceStrings.iwWmcP5Z8(54976),
           tag.SessionId.ToString()
@@ -585,7 +585,7 @@ namespace LiveSupport.Forms
                 {
                     sendMailForm.SendTo = tag.Email;
                     sendMailForm.Subject = AppResources.ResourceStrings.iwWmcP5Z8(55148) + tag.DisplayName;
-                    sendMailForm.ShowDialog((IWin32Window)this);
+                    sendMailForm.ShowDialog(this);
                 }
             }
         }
@@ -598,7 +598,7 @@ namespace LiveSupport.Forms
                 using (CustomerDataForm customerDataForm = new CustomerDataForm())
                 {
                     customerDataForm.LoadSession(tag);
-                    customerDataForm.ShowDialog((IWin32Window)this);
+                    customerDataForm.ShowDialog(this);
                 }
             }
         }
@@ -615,7 +615,7 @@ namespace LiveSupport.Forms
             string text2 = this.tbLocation.Text.Trim();
             string text3 = this.tbIpAddress.Text.Trim();
             string text4 = this.tbClientName.Text.Trim();
-            MyApp.AppClient.PushCTSMessage(AppResources.ResourceStrings.iwWmcP5Z8(55206), (NameValueCollection)null, new string[9]
+            MyApp.AppClient.PushCTSMessage(AppResources.ResourceStrings.iwWmcP5Z8(55206), null, new string[9]
       {
         AppResources.ResourceStrings.iwWmcP5Z8(55240),
         str1,
@@ -668,13 +668,13 @@ namespace LiveSupport.Forms
             // entry, meaning "any".
             SessionsForm.DropDownItem dropDownItem = new SessionsForm.DropDownItem();
             dropDownItem.Name = AppResources.ResourceStrings.iwWmcP5Z8(55396);
-            this.cbAgent.Items.Add((object)dropDownItem);
+            this.cbAgent.Items.Add(dropDownItem);
             foreach (SessionsForm.DropDownItem dropDownItem1 in this.agents.Values)
-                this.cbAgent.Items.Add((object)dropDownItem1);
+                this.cbAgent.Items.Add(dropDownItem1);
             this.cbAgent.SelectedIndex = 0;
-            this.cbDepartment.Items.Add((object)dropDownItem);
+            this.cbDepartment.Items.Add(dropDownItem);
             foreach (SessionsForm.DropDownItem dropDownItem1 in this.departments.Values)
-                this.cbDepartment.Items.Add((object)dropDownItem1);
+                this.cbDepartment.Items.Add(dropDownItem1);
             this.cbDepartment.SelectedIndex = 0;
         }
 
@@ -700,7 +700,7 @@ namespace LiveSupport.Forms
             {
                 if (MyApp.AppClient.IsMyInfo(dropDownItem.Id))
                 {
-                    this.cbAgent.SelectedItem = (object)dropDownItem;
+                    this.cbAgent.SelectedItem = dropDownItem;
                     break;
                 }
             }

@@ -117,22 +117,21 @@ namespace LiveSupport.Forms
                 if (action == AppResources.ResourceStrings.iwWmcP5Z8(53242))
                 {
                     SupportSession supportSession = (SupportSession)data;
-                    ListViewItem listViewItem1 = new ListViewItem();
-                    listViewItem1.Tag = supportSession;
-                    ListViewItem listViewItem2 = listViewItem1;
+                    ListViewItem listViewItem = new ListViewItem();
+                    listViewItem.Tag = supportSession;
                     // Ten subitems are created up front so that the indexed writes to 0 through 4
                     // below never go out of range.
-                    while (listViewItem2.SubItems.Count < 10)
-                        listViewItem2.SubItems.Add("");
-                    listViewItem2.SubItems[0].Text = supportSession.IPAddress;
-                    listViewItem2.SubItems[1].Text = supportSession.DisplayName;
-                    listViewItem2.SubItems[2].Text = supportSession.BeginTime.ToLongDateString();
+                    while (listViewItem.SubItems.Count < 10)
+                        listViewItem.SubItems.Add("");
+                    listViewItem.SubItems[0].Text = supportSession.IPAddress;
+                    listViewItem.SubItems[1].Text = supportSession.DisplayName;
+                    listViewItem.SubItems[2].Text = supportSession.BeginTime.ToLongDateString();
                     // Whole hours (days included), then the Minutes and Seconds components.
                     TimeSpan timeSpan = supportSession.ActiveTime - supportSession.BeginTime;
-                    listViewItem2.SubItems[3].Text = ((int)timeSpan.TotalHours).ToString(AppResources.ResourceStrings.iwWmcP5Z8(53252)) + AppResources.ResourceStrings.iwWmcP5Z8(53260) + timeSpan.Minutes.ToString(AppResources.ResourceStrings.iwWmcP5Z8(53266)) + AppResources.ResourceStrings.iwWmcP5Z8(53274) + timeSpan.Seconds.ToString(AppResources.ResourceStrings.iwWmcP5Z8(53280));
-                    listViewItem2.SubItems[4].Text = supportSession.AgentRating.ToString();
+                    listViewItem.SubItems[3].Text = ((int)timeSpan.TotalHours).ToString(AppResources.ResourceStrings.iwWmcP5Z8(53252)) + AppResources.ResourceStrings.iwWmcP5Z8(53260) + timeSpan.Minutes.ToString(AppResources.ResourceStrings.iwWmcP5Z8(53266)) + AppResources.ResourceStrings.iwWmcP5Z8(53274) + timeSpan.Seconds.ToString(AppResources.ResourceStrings.iwWmcP5Z8(53280));
+                    listViewItem.SubItems[4].Text = supportSession.AgentRating.ToString();
                     // Inserting at index 0 keeps the newest session first.
-                    this.lvFreeSessions.Items.Insert(0, listViewItem2);
+                    this.lvFreeSessions.Items.Insert(0, listViewItem);
                 }
             }
             if (source == AppResources.ResourceStrings.iwWmcP5Z8(53288))
@@ -159,10 +158,9 @@ namespace LiveSupport.Forms
             if (source == AppResources.ResourceStrings.iwWmcP5Z8(53372) && action == AppResources.ResourceStrings.iwWmcP5Z8(53394))
             {
                 string[] strArray = (string[])data;
-                string str;
                 // The first element selects the kind of reply. Element 1 must equal a session id
                 // and element 2 must hold customer XML.
-                if ((str = strArray[0]) != null && str == AppResources.ResourceStrings.iwWmcP5Z8(53428))
+                if (strArray[0] == AppResources.ResourceStrings.iwWmcP5Z8(53428))
                 {
                     foreach (ListViewItem listViewItem in this.lvFreeSessions.SelectedItems)
                     {
@@ -632,13 +630,8 @@ namespace LiveSupport.Forms
         private void SessionsForm_Load(object sender, EventArgs e)
         {
             this.ResetSessionDetail();
-            DateTimePicker dateTimePicker = this.dpBegin;
-            DateTime now = DateTime.Now;
             // Date drops the time of day, so the start filter defaults to midnight seven days ago.
-            DateTime dateTime = now.Date;
-            now = dateTime.AddDays(-7.0);
-            DateTime dateTimeValue = now;
-            dateTimePicker.Value = dateTimeValue;
+            this.dpBegin.Value = DateTime.Now.Date.AddDays(-7.0);
             // The handler is subscribed here and removed in SessionsForm_Disposed. Without the
             // removal, AppClient would keep this form alive and call into disposed controls.
             MyApp.AppClient.AllEvent += new ChatEventHandler(this.AppClient_AllEvent);
@@ -651,18 +644,16 @@ namespace LiveSupport.Forms
                 SessionsForm.DropDownItem dropDownItem1 = new SessionsForm.DropDownItem();
                 dropDownItem1.Id = xmlElement.GetAttribute(AppResources.ResourceStrings.iwWmcP5Z8(55300));
                 dropDownItem1.Name = xmlElement.GetAttribute(AppResources.ResourceStrings.iwWmcP5Z8(55316));
-                SessionsForm.DropDownItem dropDownItem2 = dropDownItem1;
                 // The indexer overwrites entries rather than throwing, so for a duplicate id the
                 // last entry wins.
-                this.agents[dropDownItem2.Id] = dropDownItem2;
+                this.agents[dropDownItem1.Id] = dropDownItem1;
             }
             foreach (XmlElement xmlElement in xmlDocument.SelectNodes(AppResources.ResourceStrings.iwWmcP5Z8(55328)))
             {
                 SessionsForm.DropDownItem dropDownItem1 = new SessionsForm.DropDownItem();
                 dropDownItem1.Id = xmlElement.GetAttribute(AppResources.ResourceStrings.iwWmcP5Z8(55356));
                 dropDownItem1.Name = xmlElement.GetAttribute(AppResources.ResourceStrings.iwWmcP5Z8(55384));
-                SessionsForm.DropDownItem dropDownItem2 = dropDownItem1;
-                this.departments[dropDownItem2.Id] = dropDownItem2;
+                this.departments[dropDownItem1.Id] = dropDownItem1;
             }
             // A single placeholder item with a null Id is shared by both combos as their first
             // entry, meaning "any".

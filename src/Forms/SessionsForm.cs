@@ -72,27 +72,27 @@ namespace LiveSupport.Forms
         {
             if (MyApp.Confirm(this, AppResources.ResourceStrings.iwWmcP5Z8(53060), this.confirmCaption))
             {
-                string str1 = this.dpBegin.Value.ToString(AppResources.ResourceStrings.iwWmcP5Z8(53076));
-                string str2 = this.dpEnd.Value.ToString(AppResources.ResourceStrings.iwWmcP5Z8(53100));
+                string beginDate = this.dpBegin.Value.ToString(AppResources.ResourceStrings.iwWmcP5Z8(53076));
+                string endDate = this.dpEnd.Value.ToString(AppResources.ResourceStrings.iwWmcP5Z8(53100));
                 // Both combos need a selected item, and the placeholder item's Id is null. A null
                 // id is passed on as part of the filter.
-                string id1 = ((SessionsForm.DropDownItem)this.cbAgent.SelectedItem).Id;
-                string id2 = ((SessionsForm.DropDownItem)this.cbDepartment.SelectedItem).Id;
-                string text1 = this.tbSearch.Text.Trim();
-                string text2 = this.tbLocation.Text.Trim();
-                string text3 = this.tbIpAddress.Text.Trim();
-                string text4 = this.tbClientName.Text.Trim();
+                string agentId = ((SessionsForm.DropDownItem)this.cbAgent.SelectedItem).Id;
+                string departmentId = ((SessionsForm.DropDownItem)this.cbDepartment.SelectedItem).Id;
+                string search = this.tbSearch.Text.Trim();
+                string location = this.tbLocation.Text.Trim();
+                string ipAddress = this.tbIpAddress.Text.Trim();
+                string clientName = this.tbClientName.Text.Trim();
                 MyApp.AppClient.PushCTSMessage(AppResources.ResourceStrings.iwWmcP5Z8(53124), null, new string[9]
       {
         AppResources.ResourceStrings.iwWmcP5Z8(53158),
-        str1,
-        str2,
-        id1,
-        id2,
-        text1,
-        text2,
-        text3,
-        text4
+        beginDate,
+        endDate,
+        agentId,
+        departmentId,
+        search,
+        location,
+        ipAddress,
+        clientName
       });
                 // After a request, the list and the detail view are emptied so results from the
                 // earlier query are not mixed in. Results arrive later through AppClient_AllEvent.
@@ -185,10 +185,10 @@ namespace LiveSupport.Forms
                                 // characters is cut to 10 plus an ellipsis, so a 15-character note
                                 // shows as 11 characters. Notes of 11 or 12 characters are shown
                                 // whole.
-                                string str1 = customerData.Note[customerData.Note.Count - 1].NoteText.Trim();
-                                if (str1.Length > 12)
-                                    str1 = str1.Substring(0, 10) + "…";
-                                this.bt4Note.Text = str1;
+                                string lastNote = customerData.Note[customerData.Note.Count - 1].NoteText.Trim();
+                                if (lastNote.Length > 12)
+                                    lastNote = lastNote.Substring(0, 10) + "…";
+                                this.bt4Note.Text = lastNote;
                                 StringBuilder stringBuilder = new StringBuilder();
                                 // The tooltip lists every note in row order. The outer Trim drops
                                 // the separator after the last one.
@@ -553,17 +553,17 @@ namespace LiveSupport.Forms
           tag.SessionId.ToString()
                 });
                 StringBuilder stringBuilder = new StringBuilder();
-                string index1 = tag.AgentUserId;
+                string agentName = tag.AgentUserId;
                 SessionsForm.DropDownItem foundItem;
                 // When the agent or department is not in the lookup, the raw id is shown instead
                 // of a name.
-                if (this.agents.TryGetValue(index1, out foundItem))
-                    index1 = foundItem.Name;
-                string index3 = tag.DepartmentId.ToString();
-                if (this.departments.TryGetValue(index3, out foundItem))
-                    index3 = foundItem.Name;
-                stringBuilder.Append(AppResources.ResourceStrings.iwWmcP5Z8(55010)).Append(index1).Append(AppResources.ResourceStrings.iwWmcP5Z8(55024));
-                stringBuilder.Append(AppResources.ResourceStrings.iwWmcP5Z8(55032)).Append(index3).Append(AppResources.ResourceStrings.iwWmcP5Z8(55044));
+                if (this.agents.TryGetValue(agentName, out foundItem))
+                    agentName = foundItem.Name;
+                string departmentName = tag.DepartmentId.ToString();
+                if (this.departments.TryGetValue(departmentName, out foundItem))
+                    departmentName = foundItem.Name;
+                stringBuilder.Append(AppResources.ResourceStrings.iwWmcP5Z8(55010)).Append(agentName).Append(AppResources.ResourceStrings.iwWmcP5Z8(55024));
+                stringBuilder.Append(AppResources.ResourceStrings.iwWmcP5Z8(55032)).Append(departmentName).Append(AppResources.ResourceStrings.iwWmcP5Z8(55044));
                 stringBuilder.Append(AppResources.ResourceStrings.iwWmcP5Z8(55052)).Append(tag.Email).Append(AppResources.ResourceStrings.iwWmcP5Z8(55072));
                 stringBuilder.Append(AppResources.ResourceStrings.iwWmcP5Z8(55080) + tag.Culture + AppResources.ResourceStrings.iwWmcP5Z8(55094));
                 stringBuilder.Append(AppResources.ResourceStrings.iwWmcP5Z8(55102) + tag.Browser + AppResources.ResourceStrings.iwWmcP5Z8(55118));
@@ -603,27 +603,27 @@ namespace LiveSupport.Forms
 
         private void btFind_Click(object sender, EventArgs e)
         {
-            string str1 = this.dpBegin.Value.ToString(AppResources.ResourceStrings.iwWmcP5Z8(55158));
-            string str2 = this.dpEnd.Value.ToString(AppResources.ResourceStrings.iwWmcP5Z8(55182));
+            string beginDate = this.dpBegin.Value.ToString(AppResources.ResourceStrings.iwWmcP5Z8(55158));
+            string endDate = this.dpEnd.Value.ToString(AppResources.ResourceStrings.iwWmcP5Z8(55182));
             // This reads the same filter fields, in the same order, as btFindClosed_Click. The two
             // argument arrays must keep the same layout.
-            string id1 = ((SessionsForm.DropDownItem)this.cbAgent.SelectedItem).Id;
-            string id2 = ((SessionsForm.DropDownItem)this.cbDepartment.SelectedItem).Id;
-            string text1 = this.tbSearch.Text.Trim();
-            string text2 = this.tbLocation.Text.Trim();
-            string text3 = this.tbIpAddress.Text.Trim();
-            string text4 = this.tbClientName.Text.Trim();
+            string agentId = ((SessionsForm.DropDownItem)this.cbAgent.SelectedItem).Id;
+            string departmentId = ((SessionsForm.DropDownItem)this.cbDepartment.SelectedItem).Id;
+            string search = this.tbSearch.Text.Trim();
+            string location = this.tbLocation.Text.Trim();
+            string ipAddress = this.tbIpAddress.Text.Trim();
+            string clientName = this.tbClientName.Text.Trim();
             MyApp.AppClient.PushCTSMessage(AppResources.ResourceStrings.iwWmcP5Z8(55206), null, new string[9]
       {
         AppResources.ResourceStrings.iwWmcP5Z8(55240),
-        str1,
-        str2,
-        id1,
-        id2,
-        text1,
-        text2,
-        text3,
-        text4
+        beginDate,
+        endDate,
+        agentId,
+        departmentId,
+        search,
+        location,
+        ipAddress,
+        clientName
       });
         }
 

@@ -393,10 +393,7 @@ namespace LiveSupport
             this.label_p_weight.Text = "接单权重:";
             this.label_p_weight.TextAlign = ContentAlignment.MiddleLeft;
             this.numE.Location = new Point(8, 0x33);
-            NumericUpDown upDown = this.numE;
-            int[] bits = new int[4];
-            bits[0] = 0x3e8;
-            upDown.Maximum = new Decimal(bits);
+            this.numE.Maximum = new decimal(new int[] { 1000, 0, 0, 0 });
             this.numE.Name = "numE";
             this.numE.Size = new Size(120, 0x15);
             this.numE.TabIndex = 6;

@@ -68,8 +68,8 @@ namespace LiveSupport
         {
             string txt = this.txt_p_homeURL.Text.Trim();
             string baseURL = txt;
-            // The home URL is made absolute only for the reachability check; the saved value at
-            // line 91 is the trimmed text as typed.
+            // The home URL is made absolute only for the reachability check; the saved value below
+            // is the trimmed text as typed.
             if (!(txt.ToLower().StartsWith("http://") || txt.ToLower().StartsWith("https://")))
             {
                 if (txt.StartsWith("/"))
@@ -125,11 +125,11 @@ namespace LiveSupport
         /// exception, such as DNS failure, an HTTP error status or a bad URI, counts as not a web
         /// page.
         /// </summary>
-        private static bool IsWeb(string Url)
+        private static bool IsWeb(string url)
         {
             try
             {
-                using (WebResponse response = WebRequest.Create(Url).GetResponse())
+                using (WebResponse response = WebRequest.Create(url).GetResponse())
                 {
                     using (response.GetResponseStream())
                     {
@@ -148,7 +148,7 @@ namespace LiveSupport
         /// are still in the controls, so they must be saved under its prefix before oldT changes
         /// and the new mode is loaded.
         /// </summary>
-        private void tabControl1_SelectedIndexChanged(object sender, EventArgs e)
+        private void comTariffType_SelectedIndexChanged(object sender, EventArgs e)
         {
             if (this.oldT == 0)
             {
@@ -410,7 +410,7 @@ namespace LiveSupport
             this.comTariffType.Name = "comTariffType";
             this.comTariffType.Size = new Size(406, 20);
             this.comTariffType.TabIndex = 0;
-            this.comTariffType.SelectedIndexChanged += new EventHandler(this.tabControl1_SelectedIndexChanged);
+            this.comTariffType.SelectedIndexChanged += new EventHandler(this.comTariffType_SelectedIndexChanged);
             base.ClientSize = new Size(450, 0x215);
             base.Controls.Add(this.tabcontrol);
             base.Controls.Add(this.btnOk);

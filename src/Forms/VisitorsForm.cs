@@ -376,17 +376,16 @@ namespace LiveSupport.Forms
                 ListViewItem item = new ListViewItem();
                 item.Tag = customer;
                 item.Text = customer.DisplayName;
-                ListViewItem.ListViewSubItem subItem;
-                subItem = item.SubItems.Add(customer.BeginTime.ToString("HH:mm:ss"));
+                item.SubItems.Add(customer.BeginTime.ToString("HH:mm:ss"));
                 // "mm:ss" drops hours, so an active time of 1:05:30 shows as 05:30.
-                subItem = item.SubItems.Add(customer.ActiveTime.ToString("mm:ss"));
-                subItem = item.SubItems.Add(customer.Department + "-" + customer.AgentUserName);
-                subItem = item.SubItems.Add(customer.IPAddress);
-                subItem = item.SubItems.Add(customer.Culture);
-                subItem = item.SubItems.Add(customer.Platform);
-                subItem = item.SubItems.Add(customer.Browser);
-                subItem = item.SubItems.Add(customer.Url);
-                subItem = item.SubItems.Add(customer.Referrer);
+                item.SubItems.Add(customer.ActiveTime.ToString("mm:ss"));
+                item.SubItems.Add(customer.Department + "-" + customer.AgentUserName);
+                item.SubItems.Add(customer.IPAddress);
+                item.SubItems.Add(customer.Culture);
+                item.SubItems.Add(customer.Platform);
+                item.SubItems.Add(customer.Browser);
+                item.SubItems.Add(customer.Url);
+                item.SubItems.Add(customer.Referrer);
                 this.visitorsView.Items.Add(item);
             }
 

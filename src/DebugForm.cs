@@ -232,10 +232,8 @@ public void Run()
             try
             {
 
-                using (System.CodeDom.Compiler.CodeDomProvider Provider = new Microsoft.CSharp.CSharpCodeProvider())
+                using (System.CodeDom.Compiler.CodeDomProvider provider = new Microsoft.CSharp.CSharpCodeProvider())
                 {
-                    System.CodeDom.Compiler.CodeDomProvider p = Provider;
-
                     System.Collections.ArrayList sysReferences = new System.Collections.ArrayList();
 
                     // References every assembly already loaded, so typed-in code can use the
@@ -259,7 +257,7 @@ public void Run()
                     // remove them along with the output DLL.
                     cp.TempFiles = new System.CodeDom.Compiler.TempFileCollection(compiledPath, true);
                     cp.OutputAssembly = System.IO.Path.Combine(compiledPath, "Debug" + classname + ".dll");
-                    System.CodeDom.Compiler.CompilerResults cr = p.CompileAssemblyFromSource(cp, new string[] { rcode });
+                    System.CodeDom.Compiler.CompilerResults cr = provider.CompileAssemblyFromSource(cp, new string[] { rcode });
                     // Only the first error is reported. The line lookup can go out of range, and
                     // any failure there falls back to the plain compiler message.
                     if (cr.Errors.Count != 0)

@@ -192,13 +192,13 @@ namespace LiveSupport
         /// Only connection attempts and connection errors are logged. For ConnectError, p1 must be
         /// an Exception or the cast throws.
         /// </summary>
-        void OnEvent(string e, string t, object p1, object p2, object p3)
+        void OnEvent(string type, string name, object p1, object p2, object p3)
         {
-            if (e == "NetworkChange" && t == "Connecting")
+            if (type == "NetworkChange" && name == "Connecting")
             {
                 DebugItem("connecting to " + p1);
             }
-            if (e == "Network" && t == "ConnectError")
+            if (type == "Network" && name == "ConnectError")
             {
                 DebugItem("connecting error: " + ((Exception)p1).ToString());
             }

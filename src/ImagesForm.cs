@@ -74,11 +74,11 @@ namespace LiveSupport
 			Doc.AppendChild(imgAdd);
 			Save();
 		}
-		private void AppClient_AllEvent(string subject, string name, object sender, object value1, object value2)
+		private void AppClient_AllEvent(string subject, string name, object data, object value1, object value2)
 		{
 			if (subject == "settings")
 			{
-				string[] entry = (string[])sender;
+				string[] entry = (string[])data;
 				// Each handler removes itself once its own reply arrives, so a later settings
 				// event is not handled twice.
 				if (name == "get" && entry[0] == "imageitems")

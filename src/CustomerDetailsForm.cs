@@ -409,9 +409,8 @@ namespace LiveSupport
 
             if (customermail.Length >= 2)
             {
-                foreach (string oneEmail in customermail)
+                foreach (string currentmail in customermail)
                 {
-                    string currentmail = oneEmail;
                     ToolStripMenuItem item = (new System.Windows.Forms.ToolStripMenuItem
                     {
                         Text = currentmail

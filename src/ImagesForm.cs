@@ -69,7 +69,7 @@ namespace LiveSupport
 				}
 			}
 			// Doc is the root element, so OwnerDocument is used to create the new node.
-			XmlElement imgAdd = (XmlElement)Doc.OwnerDocument.CreateElement("image");
+			XmlElement imgAdd = Doc.OwnerDocument.CreateElement("image");
 			imgAdd.SetAttribute("url", url);
 			Doc.AppendChild(imgAdd);
 			Save();

@@ -31,7 +31,7 @@ namespace LiveSupport
         private Label label_p_userPushText;
         private Label label_p_userPushURL;
         private Label label_p_weight;
-        private int oldT;
+        private int shownMode;
         private NumericUpDown numE;
         private TabControl tabcontrol;
         private TabPage tabPage_p_connection;
@@ -50,7 +50,7 @@ namespace LiveSupport
             AutoInviteItem = "自动邀请";
             InvalidUrl =
                 "提示：【{0}】 \r\n不是网页地址，请 修改成网页地址。\r\n如果确定是网页地址，请刷新网页或检出网络设置！";
-            this.oldT = -1;
+            this.shownMode = -1;
             this.oldProperties = new NameValueCollection();
             InitializeComponent();
             Localizer.Instance.Register(this);
@@ -100,11 +100,11 @@ namespace LiveSupport
                                                this.cb_p_showMessageStarted.Checked.ToString());
             MyApp.AppClient.SetPrivateProperty("p_responseAlertPanelVisible",
                                                this.cb_p_responseAlertPanelVisible.Checked.ToString());
-            if (this.oldT == 0)
+            if (this.shownMode == 0)
             {
                 this.SetNewProperty("AppClient.AcceptMode.");
             }
-            if (this.oldT == 1)
+            if (this.shownMode == 1)
             {
                 this.SetNewProperty("AppClient.InviteMode.");
             }
@@ -144,28 +144,27 @@ namespace LiveSupport
         }
 
         /// <summary>
-        /// This is wired to the mode combo box, not the tab control. oldT is the mode whose values
-        /// are still in the controls, so they must be saved under its prefix before oldT changes
-        /// and the new mode is loaded.
+        /// shownMode is the mode whose values are still in the controls, so they must be saved under
+        /// its prefix before shownMode changes and the new mode is loaded.
         /// </summary>
         private void comTariffType_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (this.oldT == 0)
+            if (this.shownMode == 0)
             {
                 this.SetNewProperty("AppClient.AcceptMode.");
             }
-            if (this.oldT == 1)
+            if (this.shownMode == 1)
             {
                 this.SetNewProperty("AppClient.InviteMode.");
             }
-            // oldT starts at -1, so the first selection made in Load saves nothing and only loads
+            // shownMode starts at -1, so the first selection made in Load saves nothing and only loads
             // the accept mode.
-            this.oldT = this.comTariffType.SelectedIndex;
-            if (this.oldT == 0)
+            this.shownMode = this.comTariffType.SelectedIndex;
+            if (this.shownMode == 0)
             {
                 this.InitSettings("AppClient.AcceptMode.");
             }
-            if (this.oldT == 1)
+            if (this.shownMode == 1)
             {
                 this.InitSettings("AppClient.InviteMode.");
             }

@@ -71,15 +71,15 @@ namespace LiveSupport.Forms
 
                 // Tooltips are read only from the designer region, or from the constructor region
                 // if there is none. The slice ends at the first "}" after the marker.
-                int iF = content.IndexOf("#region Component Designer");
-                if (iF == -1)
+                int start = content.IndexOf("#region Component Designer");
+                if (start == -1)
                 {
-                    iF = content.IndexOf("#region Constructor");
+                    start = content.IndexOf("#region Constructor");
                 }
-                if (iF != -1)
+                if (start != -1)
                 {
-                    int iT = content.IndexOf("}", iF);
-                    string sub = content.Substring(iF, iT - iF);
+                    int end = content.IndexOf("}", start);
+                    string sub = content.Substring(start, end - start);
                     foreach (Match m in this.rgxToolTip.Matches(sub))
                     {
                         string name = m.Groups[1].Value;

@@ -74,14 +74,14 @@ namespace LiveSupport.Forms
             {
                 return;
             }
-            string[] da = data as string[];
-            if (da == null || da.Length < 3 || string.IsNullOrEmpty(this.userId)
-                || !string.Equals(da[1], this.userId, StringComparison.OrdinalIgnoreCase))
+            string[] reply = data as string[];
+            if (reply == null || reply.Length < 3 || string.IsNullOrEmpty(this.userId)
+                || !string.Equals(reply[1], this.userId, StringComparison.OrdinalIgnoreCase))
             {
                 return;
             }
             CustomerData notes = new CustomerData();
-            notes.FromXml(da[2]);
+            notes.FromXml(reply[2]);
             this.lvNotes.BeginUpdate();
             this.lvNotes.Items.Clear();
             foreach (CustomerData.NoteRow row in notes.Note.Rows)

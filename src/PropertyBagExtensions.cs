@@ -13,7 +13,7 @@ namespace LiveSupport
         /// </summary>
         public static object ToPropertyBag(this object obj)
         {
-            return new IKORxn3t5R994jwLNR.ArrayHolder(obj);
+            return new PropertyDescriptors.ArrayHolder(obj);
         }
     }
 }

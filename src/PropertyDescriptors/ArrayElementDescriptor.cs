@@ -19,7 +19,7 @@ namespace PropertyDescriptors.DataBinding
 
         public override object GetValue(object component)
         {
-            return IKORxn3t5R994jwLNR.ArrayHolder.ev(((Array)((ArrayHolder)component).GetValue()).GetValue(index));
+            return ArrayHolder.ToGridValue(((Array)((ArrayHolder)component).GetValue()).GetValue(index));
         }
 
         public override void SetValue(object component, object value)
@@ -29,12 +29,12 @@ namespace PropertyDescriptors.DataBinding
 
         public override bool IsReadOnly
         {
-            get { return !IKORxn3t5R994jwLNR.ArrayHolder.ew(arrayType.GetElementType()).Equals(arrayType.GetElementType()); }
+            get { return !ArrayHolder.ToGridType(arrayType.GetElementType()).Equals(arrayType.GetElementType()); }
         }
 
         public override Type PropertyType
         {
-            get { return IKORxn3t5R994jwLNR.ArrayHolder.ew(arrayType.GetElementType()); }
+            get { return ArrayHolder.ToGridType(arrayType.GetElementType()); }
         }
     }
 }

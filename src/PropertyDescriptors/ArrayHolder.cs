@@ -6,14 +6,13 @@ namespace PropertyDescriptors
     /// <summary>
     /// Holds one object (or array) for the property grid. ReflectionTypeConverter lists the held
     /// object's public properties and fields, or an array's elements, as the holder's properties.
-    /// Instances are always IKORxn3t5R994jwLNR.ArrayHolder, the other name the descriptors use.
     /// </summary>
     [TypeConverter(typeof(ReflectionTypeConverter))]
     public class ArrayHolder
     {
         private readonly object m_value;
 
-        protected ArrayHolder(object value)
+        public ArrayHolder(object value)
         {
             if (value == null)
             {
@@ -39,35 +38,12 @@ namespace PropertyDescriptors
             }
             return m_value.ToString();
         }
-    }
-}
-
-namespace IKORxn3t5R994jwLNR
-{
-    /// <summary>
-    /// The same holder under the name the field descriptors use, with their member names.
-    /// </summary>
-    [TypeConverter(typeof(PropertyDescriptors.ReflectionTypeConverter))]
-    public class ArrayHolder : PropertyDescriptors.ArrayHolder
-    {
-        public ArrayHolder(object value)
-            : base(value)
-        {
-        }
-
-        /// <summary>
-        /// The held object.
-        /// </summary>
-        public object wQAOxlsf7()
-        {
-            return GetValue();
-        }
 
         /// <summary>
         /// A member value as the grid shows it: values of simple types as they are, any other
         /// object wrapped in a holder so that the grid can expand it.
         /// </summary>
-        public static object ev(object value)
+        public static object ToGridValue(object value)
         {
             if (value == null || IsSimple(value.GetType()))
             {
@@ -77,9 +53,9 @@ namespace IKORxn3t5R994jwLNR
         }
 
         /// <summary>
-        /// The type the grid sees for a member of the given type (see ev).
+        /// The type the grid sees for a member of the given type (see ToGridValue).
         /// </summary>
-        public static Type ew(Type type)
+        public static Type ToGridType(Type type)
         {
             return IsSimple(type) ? type : typeof(ArrayHolder);
         }

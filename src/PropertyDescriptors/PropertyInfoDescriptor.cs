@@ -18,7 +18,7 @@ namespace PropertyDescriptors.Reflection
 
         public override object GetValue(object component)
         {
-            return IKORxn3t5R994jwLNR.ArrayHolder.ev(property.GetValue(((ArrayHolder)component).GetValue(), null));
+            return ArrayHolder.ToGridValue(property.GetValue(((ArrayHolder)component).GetValue(), null));
         }
 
         public override void SetValue(object component, object value)
@@ -28,12 +28,12 @@ namespace PropertyDescriptors.Reflection
 
         public override bool IsReadOnly
         {
-            get { return !property.CanWrite || !IKORxn3t5R994jwLNR.ArrayHolder.ew(property.PropertyType).Equals(property.PropertyType); }
+            get { return !property.CanWrite || !ArrayHolder.ToGridType(property.PropertyType).Equals(property.PropertyType); }
         }
 
         public override Type PropertyType
         {
-            get { return IKORxn3t5R994jwLNR.ArrayHolder.ew(property.PropertyType); }
+            get { return ArrayHolder.ToGridType(property.PropertyType); }
         }
     }
 }

@@ -17,14 +17,14 @@ namespace App.Descriptors
 
 		public override object GetValue(object e)
 		{
-			// Reads from the wrapped object, then passes the raw value through ev before display.
-			return IKORxn3t5R994jwLNR.ArrayHolder.ev(this.field.GetValue(((IKORxn3t5R994jwLNR.ArrayHolder)e).wQAOxlsf7()));
+			// Reads from the wrapped object, then passes the raw value through ToGridValue before display.
+			return PropertyDescriptors.ArrayHolder.ToGridValue(this.field.GetValue(((PropertyDescriptors.ArrayHolder)e).GetValue()));
 		}
 
 		public override void SetValue(object e, object m)
 		{
-			// Writes the edited value straight to the field without reversing the ev step.
-			this.field.SetValue(((IKORxn3t5R994jwLNR.ArrayHolder)e).wQAOxlsf7(), m);
+			// Writes the edited value straight to the field without reversing the ToGridValue step.
+			this.field.SetValue(((PropertyDescriptors.ArrayHolder)e).GetValue(), m);
 		}
 
 		public override bool IsReadOnly
@@ -39,7 +39,7 @@ namespace App.Descriptors
 		{
 			get
 			{
-				return IKORxn3t5R994jwLNR.ArrayHolder.ew(this.field.FieldType);
+				return PropertyDescriptors.ArrayHolder.ToGridType(this.field.FieldType);
 			}
 		}
 

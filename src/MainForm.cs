@@ -15,7 +15,7 @@ namespace LiveSupport
   public class MainForm : CSharpWin.DialogSkinForm
   {
     private const int WM_CLOSE = 0x0010;
-    private const int WM_QUERYENDSESSION = 0x0011;
+    internal const int WM_QUERYENDSESSION = 0x0011;
 
     private System.ComponentModel.IContainer components;
 

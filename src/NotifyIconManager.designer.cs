@@ -394,7 +394,7 @@ namespace LiveSupport
 
         protected override void WndProc(ref System.Windows.Forms.Message m)
         {
-            if (m.Msg == 17) m.Result = new System.IntPtr(1);
+            if (m.Msg == MainForm.WM_QUERYENDSESSION) m.Result = new System.IntPtr(1);
             else base.WndProc(ref m);
         }
 

@@ -37,7 +37,7 @@ namespace LiveSupport
       // iniciar
       MainLayout MyMainLayout = new MainLayout();
       MyMainLayout.Dock = DockStyle.Fill;
-      this.Controls.Add((Control)MyMainLayout);
+      this.Controls.Add(MyMainLayout);
 
       // Iniciar windows controls
       InitializeComponent();

@@ -82,12 +82,12 @@ namespace LiveSupport
         /// <summary>
         /// 显示调试窗体。
         /// </summary>
-        private static void ShowDebugFormInDesigner(object sender, EventArgs e)
+        private static void RecreateDebugForm(object sender, EventArgs e)
         {
             debugForm = new DebugForm();
             // Disposing the debug form makes a new hidden one, so a debug form instance stays
             // available for ShowDebugForm to show again.
-            debugForm.Disposed += ShowDebugFormInDesigner;
+            debugForm.Disposed += RecreateDebugForm;
             debugForm.Show();
             debugForm.Hide();
         }
@@ -745,9 +745,9 @@ namespace LiveSupport
             if (debugForm == null)
             {
                 debugForm = new DebugForm();
-                // Each new debug form is recreated on disposal through ShowDebugFormInDesigner, so
+                // Each new debug form is recreated on disposal through RecreateDebugForm, so
                 // later calls to this method always have an instance to show.
-                debugForm.Disposed += ShowDebugFormInDesigner;
+                debugForm.Disposed += RecreateDebugForm;
             }
             debugForm.Show();
         }

@@ -350,12 +350,12 @@ namespace LiveSupport
         {
             // The "Host" value holds the logon name. The "LogonName" value holds the
             // DPAPI-protected password, which is unprotected into the password box.
-            string saveLogin = (string)Registry.GetValue(regpath, "Host", "");
-            string saveName = UnprotectSetting((string)Registry.GetValue(regpath, "LogonName", ""));
+            string savedName = (string)Registry.GetValue(regpath, "Host", "");
+            string savedPassword = UnprotectSetting((string)Registry.GetValue(regpath, "LogonName", ""));
             // The box is ticked only when both stored values are non-empty.
-            cbSaveLogin.Checked = !string.IsNullOrEmpty(saveLogin) && !string.IsNullOrEmpty(saveName);
-            cbLogonName.Text = saveLogin;
-            tbLogonPassword.Text = saveName;
+            cbSaveLogin.Checked = !string.IsNullOrEmpty(savedName) && !string.IsNullOrEmpty(savedPassword);
+            cbLogonName.Text = savedName;
+            tbLogonPassword.Text = savedPassword;
             if (cbSaveLogin.Checked)
             {
                 // The stored site address is applied only for a remembered sign-in. If SetSiteUrl

@@ -579,7 +579,7 @@ namespace LiveSupport
                         AddUser(user);
                         if (!climain.IsMyInfo(user))
                         {
-                            string location = string.Concat(IPInfo.info2.Country, " ", IPInfo.info2.City);
+                            string location = string.Concat(IPInfo.Latest.Country, " ", IPInfo.Latest.City);
                             MyApp.ShowBalloonInfo(user.DisplayName, string.Format(UserEnterRoom, string.Concat(user.DisplayName, "(", location, ")")), new System.EventHandler(ShowChat));
                             AppendHtml(string.Format(UserEnterRoom, MsgCardHtml(user)), "info");
                             NotifyNewEvent();

@@ -25,7 +25,7 @@ namespace LiveSupport
         private event EventHandler eventEndCalc;
         private static Dictionary<string, IPInfo> addressCache;
         private static string googleMapApiKey;
-        public static IPInfo info2 = new IPInfo();
+        public static IPInfo Latest = new IPInfo();
 
         public IPInfo()
         {
@@ -42,7 +42,7 @@ namespace LiveSupport
             : this()
         {
             _ip = ip ?? "";
-            info2 = this;
+            Latest = this;
             IPInfo info;
             lock (addressCache)
             {

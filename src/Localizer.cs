@@ -48,7 +48,7 @@ namespace LiveSupport
 
         private void ApplyResource(Control ctrl, string name, string resource)
         {
-            object obj2;
+            object value;
             object innerObj = ctrl;
             string memberName = name;
             // A dotted name such as "a.b.Text" sets Text on the object reached by walking "a.b"
@@ -68,10 +68,10 @@ namespace LiveSupport
             if (property != null)
             {
                 // Values that cannot be converted come back null and leave the member unchanged.
-                obj2 = ChangeType(resource, property.PropertyType);
-                if (obj2 != null)
+                value = ChangeType(resource, property.PropertyType);
+                if (value != null)
                 {
-                    property.SetValue(innerObj, obj2, null);
+                    property.SetValue(innerObj, value, null);
                 }
             }
             else
@@ -79,10 +79,10 @@ namespace LiveSupport
                 FieldInfo field = type.GetField(memberName, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
                 if (field != null)
                 {
-                    obj2 = ChangeType(resource, field.FieldType);
-                    if (obj2 != null)
+                    value = ChangeType(resource, field.FieldType);
+                    if (value != null)
                     {
-                        field.SetValue(innerObj, obj2);
+                        field.SetValue(innerObj, value);
                     }
                 }
             }
@@ -131,14 +131,14 @@ namespace LiveSupport
                 {
                     break;
                 }
-                string str = (type.Name + ".");
-                foreach (string str2 in resource.Keys)
+                string prefix = (type.Name + ".");
+                foreach (string key in resource.Keys)
                 {
-                    if (str2.StartsWith(str, StringComparison.OrdinalIgnoreCase))
+                    if (key.StartsWith(prefix, StringComparison.OrdinalIgnoreCase))
                     {
                         // The class prefix is stripped; the rest names a member or path on the
                         // control.
-                        ApplyResource(ctrl, str2.Remove(0, str.Length), resource[str2]);
+                        ApplyResource(ctrl, key.Remove(0, prefix.Length), resource[key]);
                     }
                 }
             }
@@ -156,7 +156,7 @@ namespace LiveSupport
 
         public static object ChangeType(string value, Type type)
         {
-            object obj2;
+            object result;
             if (object.Equals(type, typeof(string)))
             {
                 return value;
@@ -176,13 +176,13 @@ namespace LiveSupport
             }
             try
             {
-                obj2 = Convert.ChangeType(value, type);
+                result = Convert.ChangeType(value, type);
             }
             catch
             {
-                obj2 = null;
+                result = null;
             }
-            return obj2;
+            return result;
         }
 
         private void ControlDisposed(object sender, EventArgs e)
@@ -216,10 +216,10 @@ namespace LiveSupport
                     }
                     if (!(control is UserControl))
                     {
-                        Control control2 = FindChildControl(control, name);
-                        if (control2 != null)
+                        Control found = FindChildControl(control, name);
+                        if (found != null)
                         {
-                            return control2;
+                            return found;
                         }
                     }
                 }
@@ -233,10 +233,10 @@ namespace LiveSupport
         /// </summary>
         public static object FindInnerObject(object obj, string propexp)
         {
-            string[] strArray = propexp.Split(new char[] { '.' });
-            for (int i = 0; i < strArray.Length; i++)
+            string[] names = propexp.Split(new char[] { '.' });
+            for (int i = 0; i < names.Length; i++)
             {
-                string name = strArray[i];
+                string name = names[i];
                 if (obj == null)
                 {
                     return null;
@@ -257,10 +257,10 @@ namespace LiveSupport
                 Control control = obj as Control;
                 if (control != null)
                 {
-                    Control control2 = FindChildControl(control, name);
-                    if (control2 != null)
+                    Control found = FindChildControl(control, name);
+                    if (found != null)
                     {
-                        obj = control2;
+                        obj = found;
                         continue;
                     }
                 }
@@ -287,31 +287,31 @@ namespace LiveSupport
                 // Locale.en-US entries win, and Common fills the gaps.
                 if (string.IsNullOrEmpty(culture.Name))
                 {
-                    Dictionary<string, string> dictionary2 = this.ReadResource("Common");
-                    Dictionary<string, string> dictionary3 = this.ReadResource("Locale.en-US");
-                    foreach (KeyValuePair<string, string> pair in dictionary2)
+                    Dictionary<string, string> common = this.ReadResource("Common");
+                    Dictionary<string, string> english = this.ReadResource("Locale.en-US");
+                    foreach (KeyValuePair<string, string> pair in common)
                     {
-                        if (!dictionary3.ContainsKey(pair.Key))
+                        if (!english.ContainsKey(pair.Key))
                         {
-                            dictionary3.Add(pair.Key, pair.Value);
+                            english.Add(pair.Key, pair.Value);
                         }
                     }
-                    dictionary = dictionary3;
+                    dictionary = english;
                 }
                 else
                 {
                     // Recurses through parent cultures, for example zh-CN to zh to invariant, reading
                     // Locale.<name> for each. The more specific file wins on duplicate keys.
                     Dictionary<string, string> resources = this.GetResources(culture.Parent);
-                    Dictionary<string, string> dictionary5 = this.ReadResource("Locale." + culture.Name);
-                    foreach (KeyValuePair<string, string> pair2 in resources)
+                    Dictionary<string, string> own = this.ReadResource("Locale." + culture.Name);
+                    foreach (KeyValuePair<string, string> pair in resources)
                     {
-                        if (!dictionary5.ContainsKey(pair2.Key))
+                        if (!own.ContainsKey(pair.Key))
                         {
-                            dictionary5.Add(pair2.Key, pair2.Value);
+                            own.Add(pair.Key, pair.Value);
                         }
                     }
-                    dictionary = dictionary5;
+                    dictionary = own;
                 }
                 // Each culture is cached until LoadDirectory clears the cache.
                 this.m_resources.Add(culture, dictionary);

@@ -15,16 +15,16 @@ namespace App.Descriptors
 			this.field = field;
 		}
 
-		public override object GetValue(object e)
+		public override object GetValue(object component)
 		{
 			// Reads from the wrapped object, then passes the raw value through ToGridValue before display.
-			return PropertyDescriptors.ArrayHolder.ToGridValue(this.field.GetValue(((PropertyDescriptors.ArrayHolder)e).GetValue()));
+			return PropertyDescriptors.ArrayHolder.ToGridValue(this.field.GetValue(((PropertyDescriptors.ArrayHolder)component).GetValue()));
 		}
 
-		public override void SetValue(object e, object m)
+		public override void SetValue(object component, object value)
 		{
 			// Writes the edited value straight to the field without reversing the ToGridValue step.
-			this.field.SetValue(((PropertyDescriptors.ArrayHolder)e).GetValue(), m);
+			this.field.SetValue(((PropertyDescriptors.ArrayHolder)component).GetValue(), value);
 		}
 
 		public override bool IsReadOnly

@@ -63,7 +63,7 @@ namespace LiveSupport.Controls
             {
                 // In this result, param1 is a string array whose first element is the department
                 // XML.
-                SetDepartment((string)(((string[])param1)[0]));
+                SetDepartment(((string[])param1)[0]);
             }
 
             if (command == ChatCommand.Server && sub == ChatServerCommand.NewAgentResult && ((string[])param1)[0] == ChatResult.UserIdNotFound)
@@ -156,21 +156,21 @@ namespace LiveSupport.Controls
                     // A previous node matches on the same "id" attribute or, failing that, on the
                     // same "name". For example, a department that was renamed but kept its id
                     // still finds its old node. The first match in tree order wins.
-                    foreach (TreeNode lastComputer in lastNodes)
+                    foreach (TreeNode lastDepartmentNode in lastNodes)
                     {
-                        XmlElement lastElement = lastComputer.Tag as XmlElement;
+                        XmlElement lastElement = lastDepartmentNode.Tag as XmlElement;
                         if (lastElement != null)
                         {
                             if (element.GetAttribute("id") == lastElement.GetAttribute("id"))
                             {
-                                lastNode = lastComputer;
+                                lastNode = lastDepartmentNode;
                                 break;
                             }
                             else
                             {
                                 if (element.GetAttribute("name") == lastElement.GetAttribute("name"))
                                 {
-                                    lastNode = lastComputer;
+                                    lastNode = lastDepartmentNode;
                                     break;
                                 }
                             }
@@ -297,7 +297,7 @@ namespace LiveSupport.Controls
 
             foreach (TreeNode node in countryStateCityPicker.Nodes)
             {
-                FindDepartment(chatCustomer, remove, node);
+                ApplyCustomer(chatCustomer, remove, node);
             }
         }
 
@@ -307,29 +307,29 @@ namespace LiveSupport.Controls
         /// other agent, or under every agent when removing, are deleted. Other nodes (departments,
         /// nested departments) are only searched for agents.
         /// </summary>
-        private void FindDepartment(ChatCustomer customer, bool remove, TreeNode node)
+        private void ApplyCustomer(ChatCustomer customer, bool remove, TreeNode node)
         {
-            XmlElement department = node.Tag as XmlElement;
-            if (department != null && department.LocalName == "user")
+            XmlElement element = node.Tag as XmlElement;
+            if (element != null && element.LocalName == "user")
             {
-                string id = department.GetAttribute("userid");
+                string id = element.GetAttribute("userid");
                 bool isMine = string.Equals(customer.AgentUserId, id, StringComparison.InvariantCultureIgnoreCase);
                 TreeNode foundNode = null;
 
-                // The children are copied into an ArrayList first because agent.Remove() changes
+                // The children are copied into an ArrayList first because Remove() changes
                 // node.Nodes during the loop.
-                foreach (TreeNode agent in new ArrayList(node.Nodes))
+                foreach (TreeNode customerNode in new ArrayList(node.Nodes))
                 {
-                    ChatCustomer localCustomer = agent.Tag as ChatCustomer;
+                    ChatCustomer localCustomer = customerNode.Tag as ChatCustomer;
                     if (localCustomer != null && string.Equals(localCustomer.UserId, customer.UserId, StringComparison.InvariantCultureIgnoreCase))
                     {
                         if (!remove && isMine)
                         {
-                            foundNode = agent;
+                            foundNode = customerNode;
                         }
                         else
                         {
-                            agent.Remove();
+                            customerNode.Remove();
                         }
                     }
                 }
@@ -367,7 +367,7 @@ namespace LiveSupport.Controls
             {
                 foreach (TreeNode each in node.Nodes)
                 {
-                    FindDepartment(customer, remove, each);
+                    ApplyCustomer(customer, remove, each);
                 }
             }
         }
@@ -479,25 +479,24 @@ namespace LiveSupport.Controls
 
             bool isMine = string.Equals(customer.AgentUserId, MyApp.AppClient.MyInfo.UserId, StringComparison.InvariantCultureIgnoreCase);
 
-            List<ChatUser> invities = new List<ChatUser>();
+            List<ChatUser> invitees = new List<ChatUser>();
             foreach (ChatUser user in MyApp.AppClient.Users)
             {
-                ChatUser ch = user;
-                if (!string.Equals(customer.AgentUserId, ch.UserId, StringComparison.InvariantCultureIgnoreCase))
-                    invities.Add(ch);
+                if (!string.Equals(customer.AgentUserId, user.UserId, StringComparison.InvariantCultureIgnoreCase))
+                    invitees.Add(user);
             }
 
             inviteToolStripMenuItem.DropDownItems.Clear();
             transferToolStripMenuItem.DropDownItems.Clear();
 
-            if ((isMine || MyApp.AppClient.MyInfo.IsAdmin) && invities.Count > 0)
+            if ((isMine || MyApp.AppClient.MyInfo.IsAdmin) && invitees.Count > 0)
             {
                 inviteToolStripMenuItem.Enabled = true;
                 transferToolStripMenuItem.Enabled = true;
 
                 // Sort order puts yourself first, then others by DisplayName. Returning 0 for
                 // equal UserIds keeps the comparer consistent.
-                invities.Sort(delegate (ChatUser left, ChatUser right)
+                invitees.Sort(delegate (ChatUser left, ChatUser right)
                 {
                     if (left.UserId == right.UserId)
                         return 0;
@@ -508,23 +507,21 @@ namespace LiveSupport.Controls
                     return string.Compare(left.DisplayName, right.DisplayName);
                 });
 
-                foreach (ChatUser r in invities)
+                foreach (ChatUser user in invitees)
                 {
-                    var user = r;
-
                     string name = user.DisplayName;
                     if (user.OnlineStatus != OnlineStatus.Online)
                     {
                         name = name + "(" + user.OnlineStatus + ")";
                     }
 
-                    ToolStripMenuItem inviteItem = new ToolStripMenuItem(name, Properties.Resources.agent, new EventHandler(yqtm_Click));
+                    ToolStripMenuItem inviteItem = new ToolStripMenuItem(name, Properties.Resources.agent, new EventHandler(agentItem_Click));
                     inviteItem.Tag = user;
                     inviteToolStripMenuItem.DropDownItems.Add(inviteItem);
 
-                    // Both submenus use yqtm_Click. The handler tells invite from transfer by
+                    // Both submenus use agentItem_Click. The handler tells invite from transfer by
                     // OwnerItem, so items must stay direct children of those two menu items.
-                    ToolStripMenuItem transferItem = new ToolStripMenuItem(name, inviteItem.Image, new EventHandler(yqtm_Click));
+                    ToolStripMenuItem transferItem = new ToolStripMenuItem(name, inviteItem.Image, new EventHandler(agentItem_Click));
                     transferItem.Tag = user;
                     transferToolStripMenuItem.DropDownItems.Add(transferItem);
                 }
@@ -841,7 +838,7 @@ namespace LiveSupport.Controls
         {
         }
 
-        private void yqtm_Click(object sender, EventArgs e)
+        private void agentItem_Click(object sender, EventArgs e)
         {
             TreeNode node = countryStateCityPicker.SelectedNode;
             if (node == null)

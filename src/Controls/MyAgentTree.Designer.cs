@@ -40,7 +40,7 @@ namespace LiveSupport.Controls
             treeNode4,
             treeNode5});
             System.Windows.Forms.TreeNode treeNode7 = new System.Windows.Forms.TreeNode("隐藏客服");
-            this.countryStateCityPicker = new System.Windows.Forms.TreeView();
+            this.agentTreeView = new System.Windows.Forms.TreeView();
             this.departmentContextMenuStrip = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.agentContextMenuStrip = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.customerContextMenuStrip = new System.Windows.Forms.ContextMenuStrip(this.components);
@@ -71,12 +71,12 @@ namespace LiveSupport.Controls
             this.myContextMenuStrip.SuspendLayout();
             this.SuspendLayout();
             // 
-            // countryStateCityPicker
+            // agentTreeView
             // 
-            this.countryStateCityPicker.ContextMenuStrip = this.departmentContextMenuStrip;
-            this.countryStateCityPicker.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.countryStateCityPicker.Location = new System.Drawing.Point(0, 0);
-            this.countryStateCityPicker.Name = "countryStateCityPicker";
+            this.agentTreeView.ContextMenuStrip = this.departmentContextMenuStrip;
+            this.agentTreeView.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.agentTreeView.Location = new System.Drawing.Point(0, 0);
+            this.agentTreeView.Name = "countryStateCityPicker";
             treeNode1.Name = "节点3";
             treeNode1.Text = "好友";
             treeNode2.Name = "节点4";
@@ -91,15 +91,15 @@ namespace LiveSupport.Controls
             treeNode6.Text = "默认部门";
             treeNode7.Name = "节点5";
             treeNode7.Text = "隐藏客服";
-            this.countryStateCityPicker.Nodes.AddRange(new System.Windows.Forms.TreeNode[] {
+            this.agentTreeView.Nodes.AddRange(new System.Windows.Forms.TreeNode[] {
             treeNode3,
             treeNode6,
             treeNode7});
-            this.countryStateCityPicker.ShowNodeToolTips = true;
-            this.countryStateCityPicker.Size = new System.Drawing.Size(307, 309);
-            this.countryStateCityPicker.TabIndex = 0;
-            this.countryStateCityPicker.DoubleClick += new System.EventHandler(this.countryStateCityPicker_DoubleClick);
-            this.countryStateCityPicker.MouseDown += new System.Windows.Forms.MouseEventHandler(this.countryStateCityPicker_MouseDoubleClick);
+            this.agentTreeView.ShowNodeToolTips = true;
+            this.agentTreeView.Size = new System.Drawing.Size(307, 309);
+            this.agentTreeView.TabIndex = 0;
+            this.agentTreeView.DoubleClick += new System.EventHandler(this.agentTreeView_DoubleClick);
+            this.agentTreeView.MouseDown += new System.Windows.Forms.MouseEventHandler(this.agentTreeView_MouseDown);
             // 
             // departmentContextMenuStrip
             // 
@@ -308,7 +308,7 @@ namespace LiveSupport.Controls
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.Controls.Add(this.countryStateCityPicker);
+            this.Controls.Add(this.agentTreeView);
             this.Name = "MyAgentTree";
             this.Size = new System.Drawing.Size(307, 309);
             this.Load += new System.EventHandler(this.MyAgentTree_Load);
@@ -322,7 +322,7 @@ namespace LiveSupport.Controls
 
         #endregion
 
-        private System.Windows.Forms.TreeView countryStateCityPicker;
+        private System.Windows.Forms.TreeView agentTreeView;
         private System.Windows.Forms.ContextMenuStrip agentContextMenuStrip;
         private System.Windows.Forms.ContextMenuStrip customerContextMenuStrip;
         private System.Windows.Forms.ContextMenuStrip allContextMenuStrip;

@@ -109,7 +109,7 @@ namespace LiveSupport.Controls
         {
             List<TreeNode> lastDepartment = new List<TreeNode>();
 
-            foreach (TreeNode node in countryStateCityPicker.Nodes)
+            foreach (TreeNode node in agentTreeView.Nodes)
             {
                 lastDepartment.Add(node);
             }
@@ -117,12 +117,12 @@ namespace LiveSupport.Controls
             XmlDocument doc = new XmlDocument();
             doc.LoadXml(xml);
 
-            countryStateCityPicker.BeginUpdate();
+            agentTreeView.BeginUpdate();
             // Mono collapses the selected node when it is removed, which would lose its state.
-            countryStateCityPicker.SelectedNode = null;
-            countryStateCityPicker.Nodes.Clear();
+            agentTreeView.SelectedNode = null;
+            agentTreeView.Nodes.Clear();
 
-            SetDepartment(doc.DocumentElement, countryStateCityPicker.Nodes, lastDepartment);
+            SetDepartment(doc.DocumentElement, agentTreeView.Nodes, lastDepartment);
             UpdateAgentStatus();
 
             foreach (ChatCustomer customer in MyApp.AppClient.Customers)
@@ -130,7 +130,7 @@ namespace LiveSupport.Controls
                 ApplyCustomer(customer, false);
             }
 
-            countryStateCityPicker.EndUpdate();
+            agentTreeView.EndUpdate();
         }
 
         /// <summary>
@@ -206,7 +206,7 @@ namespace LiveSupport.Controls
 
         private void UpdateAgentStatus()
         {
-            foreach (TreeNode node in countryStateCityPicker.Nodes)
+            foreach (TreeNode node in agentTreeView.Nodes)
             {
                 UpdateAgentStatus(node);
             }
@@ -237,7 +237,7 @@ namespace LiveSupport.Controls
 
                         node.ForeColor = System.Drawing.Color.Red;
                         if (node.NodeFont == null)
-                            node.NodeFont = new System.Drawing.Font(countryStateCityPicker.Font, System.Drawing.FontStyle.Bold);
+                            node.NodeFont = new System.Drawing.Font(agentTreeView.Font, System.Drawing.FontStyle.Bold);
 
                         // AppearOffline takes precedence over OnlineStatus. Statuses other than
                         // Online, Away and Busy show the enum name in parentheses.
@@ -295,7 +295,7 @@ namespace LiveSupport.Controls
                 remove = true;
             }
 
-            foreach (TreeNode node in countryStateCityPicker.Nodes)
+            foreach (TreeNode node in agentTreeView.Nodes)
             {
                 ApplyCustomer(chatCustomer, remove, node);
             }
@@ -378,9 +378,9 @@ namespace LiveSupport.Controls
 
         #region Event Handling
 
-        private void countryStateCityPicker_DoubleClick(object sender, EventArgs e)
+        private void agentTreeView_DoubleClick(object sender, EventArgs e)
         {
-            TreeNode node = countryStateCityPicker.SelectedNode;
+            TreeNode node = agentTreeView.SelectedNode;
             if (node == null)
             {
                 return;
@@ -433,7 +433,7 @@ namespace LiveSupport.Controls
         /// </summary>
         private void customerContextMenuStrip_Opening(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            TreeNode node = countryStateCityPicker.SelectedNode;
+            TreeNode node = agentTreeView.SelectedNode;
             if (node == null)
             {
                 return;
@@ -465,7 +465,7 @@ namespace LiveSupport.Controls
         /// </summary>
         private void allContextMenuStrip_Opening(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            TreeNode node = countryStateCityPicker.SelectedNode;
+            TreeNode node = agentTreeView.SelectedNode;
             if (node == null)
             {
                 return;
@@ -555,7 +555,7 @@ namespace LiveSupport.Controls
 
         private void removeAgentToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            TreeNode node = countryStateCityPicker.SelectedNode;
+            TreeNode node = agentTreeView.SelectedNode;
             if (node == null)
             {
                 return;
@@ -587,7 +587,7 @@ namespace LiveSupport.Controls
             if (MyApp.AppClient.MyInfo.IsAdmin)
             {
                 int adminCount = 0;
-                foreach (TreeNode node in countryStateCityPicker.Nodes)
+                foreach (TreeNode node in agentTreeView.Nodes)
                 {
                     foreach (TreeNode departmentNode in node.Nodes)
                     {
@@ -624,7 +624,7 @@ namespace LiveSupport.Controls
 
         private void renameDepartmentToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            TreeNode node = countryStateCityPicker.SelectedNode;
+            TreeNode node = agentTreeView.SelectedNode;
             if (node == null)
             {
                 return;
@@ -654,7 +654,7 @@ namespace LiveSupport.Controls
 
         private void removeDepartmentToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            TreeNode node = countryStateCityPicker.SelectedNode;
+            TreeNode node = agentTreeView.SelectedNode;
             if (node == null)
             {
                 return;
@@ -676,7 +676,7 @@ namespace LiveSupport.Controls
 
         private void addAgentToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            TreeNode node = countryStateCityPicker.SelectedNode;
+            TreeNode node = agentTreeView.SelectedNode;
             if (node == null)
             {
                 return;
@@ -706,7 +706,7 @@ namespace LiveSupport.Controls
 
         private void deleteToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            TreeNode node = countryStateCityPicker.SelectedNode;
+            TreeNode node = agentTreeView.SelectedNode;
             if (node == null)
             {
                 return;
@@ -728,7 +728,7 @@ namespace LiveSupport.Controls
 
         private void offableToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            TreeNode node = countryStateCityPicker.SelectedNode;
+            TreeNode node = agentTreeView.SelectedNode;
 
             if (node == null)
             {
@@ -746,7 +746,7 @@ namespace LiveSupport.Controls
 
         private void setMessageToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            TreeNode node = countryStateCityPicker.SelectedNode;
+            TreeNode node = agentTreeView.SelectedNode;
 
             if (node == null)
             {
@@ -765,7 +765,7 @@ namespace LiveSupport.Controls
 
         private void detailtoolStripMenuItem_Click(object sender, EventArgs e)
         {
-            TreeNode node = countryStateCityPicker.SelectedNode;
+            TreeNode node = agentTreeView.SelectedNode;
 
             if (node == null)
             {
@@ -789,7 +789,7 @@ namespace LiveSupport.Controls
 
         private void chatWithToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            TreeNode node = countryStateCityPicker.SelectedNode;
+            TreeNode node = agentTreeView.SelectedNode;
 
             if (node == null)
             {
@@ -807,7 +807,7 @@ namespace LiveSupport.Controls
 
         private void sendMessageToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            TreeNode node = countryStateCityPicker.SelectedNode;
+            TreeNode node = agentTreeView.SelectedNode;
 
             if (node == null)
             {
@@ -840,7 +840,7 @@ namespace LiveSupport.Controls
 
         private void agentItem_Click(object sender, EventArgs e)
         {
-            TreeNode node = countryStateCityPicker.SelectedNode;
+            TreeNode node = agentTreeView.SelectedNode;
             if (node == null)
             {
                 return;
@@ -873,9 +873,9 @@ namespace LiveSupport.Controls
             }
         }
 
-        private void countryStateCityPicker_MouseDoubleClick(object sender, MouseEventArgs e)
+        private void agentTreeView_MouseDown(object sender, MouseEventArgs e)
         {
-            countryStateCityPicker.SelectedNode = countryStateCityPicker.GetNodeAt(e.X, e.Y);
+            agentTreeView.SelectedNode = agentTreeView.GetNodeAt(e.X, e.Y);
         }
 
         private void MyAgentTree_Disposed(object sender, EventArgs e)
@@ -887,7 +887,7 @@ namespace LiveSupport.Controls
 
         private void pingToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            TreeNode node = countryStateCityPicker.SelectedNode;
+            TreeNode node = agentTreeView.SelectedNode;
             if (node == null)
             {
                 return;

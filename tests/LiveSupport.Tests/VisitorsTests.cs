@@ -143,7 +143,7 @@ namespace LiveSupport.Tests
 
         private static TreeView Tree()
         {
-            return Ui.Field<TreeView>(Main<MyAgentTree>(), "countryStateCityPicker");
+            return Ui.Field<TreeView>(Main<MyAgentTree>(), "agentTreeView");
         }
 
         private static TreeNode Node(string kind, string attribute, string value)

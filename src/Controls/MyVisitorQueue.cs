@@ -17,7 +17,7 @@ namespace LiveSupport.Controls
 		private System.Windows.Forms.Panel toolbar;
 		private System.Windows.Forms.ColumnHeader VisitorIdHeader;
 		private System.Windows.Forms.ColumnHeader DepartmentHeader;
-		private System.Windows.Forms.ColumnHeader WaitedSecondsHeader;
+		private System.Windows.Forms.ColumnHeader AgentHeader;
 		/// <summary>
 		/// 必需的设计器变量。
 		/// </summary>
@@ -25,7 +25,7 @@ namespace LiveSupport.Controls
 		private System.Windows.Forms.Timer timer1;
 		private CSharpWin.ButtonEx btnAcceptVisitor;
 		private CSharpWin.ButtonEx cmdAcceptVisitor;
-		private CSharpWin.ButtonEx btnAcceptSendVisitor;
+		private CSharpWin.ButtonEx btnShowVisitorInfo;
 		/// <summary>
 		/// Format strings: {0} takes the waited seconds here, and the display name in
 		/// CustomerWaitingForHelp.
@@ -77,7 +77,7 @@ namespace LiveSupport.Controls
 			}
 			// The refill leaves nothing selected, so the selection-based buttons start disabled.
 			this.btnAcceptVisitor.Enabled = false;
-			this.btnAcceptSendVisitor.Enabled = false;
+			this.btnShowVisitorInfo.Enabled = false;
 			this.cmdAcceptVisitor.Enabled = lstVisitors.Items.Count > 0;
 		}
 
@@ -160,19 +160,15 @@ namespace LiveSupport.Controls
 					ListViewItem item=new ListViewItem();
 					item.Tag=c;
 					item.Text=c.DisplayName;
-					ListViewItem item1 = item;
-					item1.SubItems.Add(c.Department);
-					item1.SubItems.Add(c.AgentUserName);
-					this.lstVisitors.Items.Add(item1);
+					item.SubItems.Add(c.Department);
+					item.SubItems.Add(c.AgentUserName);
+					this.lstVisitors.Items.Add(item);
 					this.cmdAcceptVisitor.Enabled = this.lstVisitors.Items.Count > 0;
-					EventHandler handler = null;
 		
 					// A visitor who is not ignored brings the main window forward. It waits in the
 					// queue for the agent, or for the auto mode in handleWaitingQueueChange.
 					if(!LiveSupport.Forms.IgnoreForm.IsIgnore(c))
 					{
-						if(handler == null)
-							handler = new EventHandler(ShowMainWindowThreeAlways);
 						MyApp.MainForm.Show();
 						MyApp.MainForm.Focus();
 						this.lstVisitors.Focus();
@@ -359,11 +355,11 @@ namespace LiveSupport.Controls
 			this.lstVisitors = new System.Windows.Forms.ListView();
 			this.VisitorIdHeader = new System.Windows.Forms.ColumnHeader();
 			this.DepartmentHeader = new System.Windows.Forms.ColumnHeader();
-			this.WaitedSecondsHeader = new System.Windows.Forms.ColumnHeader();
+			this.AgentHeader = new System.Windows.Forms.ColumnHeader();
 			this.toolbar = new System.Windows.Forms.Panel();
 			this.cmdOptions = new CSharpWin.ButtonEx();
 			this.btnIgnore = new CSharpWin.ButtonEx();
-			this.btnAcceptSendVisitor = new CSharpWin.ButtonEx();
+			this.btnShowVisitorInfo = new CSharpWin.ButtonEx();
 			this.btnAcceptVisitor = new CSharpWin.ButtonEx();
 			this.cmdAcceptVisitor = new CSharpWin.ButtonEx();
 			this.timer1 = new System.Windows.Forms.Timer(this.components);
@@ -375,7 +371,7 @@ namespace LiveSupport.Controls
 			this.lstVisitors.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
 																						  this.VisitorIdHeader,
 																						  this.DepartmentHeader,
-																						  this.WaitedSecondsHeader});
+																						  this.AgentHeader});
 			this.lstVisitors.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.lstVisitors.ForeColor = System.Drawing.Color.Firebrick;
 			this.lstVisitors.FullRowSelect = true;
@@ -399,17 +395,17 @@ namespace LiveSupport.Controls
 			this.DepartmentHeader.Text = "部门";
 			this.DepartmentHeader.Width = 80;
 			// 
-			// WaitedSecondsHeader
+			// AgentHeader
 			// 
-			this.WaitedSecondsHeader.Text = "座席";
-			this.WaitedSecondsHeader.Width = 70;
+			this.AgentHeader.Text = "座席";
+			this.AgentHeader.Width = 70;
 			// 
 			// toolbar
 			// 
 			this.toolbar.Controls.Add(this.cmdAcceptVisitor);
 			this.toolbar.Controls.Add(this.cmdOptions);
 			this.toolbar.Controls.Add(this.btnIgnore);
-			this.toolbar.Controls.Add(this.btnAcceptSendVisitor);
+			this.toolbar.Controls.Add(this.btnShowVisitorInfo);
 			this.toolbar.Controls.Add(this.btnAcceptVisitor);
 			this.toolbar.Dock = System.Windows.Forms.DockStyle.Bottom;
 			this.toolbar.Location = new System.Drawing.Point(0, 204);
@@ -444,18 +440,18 @@ namespace LiveSupport.Controls
 			this.btnIgnore.UseVisualStyleBackColor = true;
 			this.btnIgnore.Click += new System.EventHandler(this.btnIgnore_Click);
 			// 
-			// btnAcceptSendVisitor
+			// btnShowVisitorInfo
 			// 
-			this.btnAcceptSendVisitor.ForeColor = System.Drawing.Color.White;
-			this.btnAcceptSendVisitor.Image = global::LiveSupport.Properties.Resources.profile;
-			this.btnAcceptSendVisitor.Location = new System.Drawing.Point(86, 34);
-			this.btnAcceptSendVisitor.Name = "btnAcceptSendVisitor";
-			this.btnAcceptSendVisitor.Size = new System.Drawing.Size(72, 24);
-			this.btnAcceptSendVisitor.TabIndex = 4;
-			this.btnAcceptSendVisitor.Text = "详情";
-			this.btnAcceptSendVisitor.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageBeforeText;
-			this.btnAcceptSendVisitor.UseVisualStyleBackColor = true;
-			this.btnAcceptSendVisitor.Click += new System.EventHandler(this.mnuShowVisitorInfo);
+			this.btnShowVisitorInfo.ForeColor = System.Drawing.Color.White;
+			this.btnShowVisitorInfo.Image = global::LiveSupport.Properties.Resources.profile;
+			this.btnShowVisitorInfo.Location = new System.Drawing.Point(86, 34);
+			this.btnShowVisitorInfo.Name = "btnAcceptSendVisitor";
+			this.btnShowVisitorInfo.Size = new System.Drawing.Size(72, 24);
+			this.btnShowVisitorInfo.TabIndex = 4;
+			this.btnShowVisitorInfo.Text = "详情";
+			this.btnShowVisitorInfo.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageBeforeText;
+			this.btnShowVisitorInfo.UseVisualStyleBackColor = true;
+			this.btnShowVisitorInfo.Click += new System.EventHandler(this.mnuShowVisitorInfo);
 			// 
 			// btnAcceptVisitor
 			// 
@@ -550,14 +546,14 @@ namespace LiveSupport.Controls
 		private void lstVisitors_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
 			this.btnAcceptVisitor.Enabled = false;
-			this.btnAcceptSendVisitor.Enabled = false;
+			this.btnShowVisitorInfo.Enabled = false;
 			this.btnIgnore.Enabled = false;
 
 			foreach(ListViewItem li in this.lstVisitors.SelectedItems)
 			{
 				this.btnIgnore.Enabled = true;
 				this.btnAcceptVisitor.Enabled = true;
-				this.btnAcceptSendVisitor.Enabled = true;
+				this.btnShowVisitorInfo.Enabled = true;
 			}
 		}
 
@@ -572,18 +568,18 @@ namespace LiveSupport.Controls
             foreach (ListViewItem item in this.lstVisitors.Items)
             {
                 TimeSpan span;
-                ChatCustomer tag = (ChatCustomer) item.Tag;
-                if (!LiveSupport.Forms.IgnoreForm.IsIgnore(tag))
+                ChatCustomer customer = (ChatCustomer) item.Tag;
+                if (!LiveSupport.Forms.IgnoreForm.IsIgnore(customer))
                 {
-                    span = (TimeSpan) (DateTime.Now - tag.BeginTime);
+                    span = DateTime.Now - customer.BeginTime;
                     if (span.TotalSeconds > 60)
                     {
                         if (handler == null)
                         {
                             handler = new EventHandler(this.ShowMainWindowFromBalloon);
                         }
-                        MyApp.ShowBalloonInfo(tag.Department,
-                            string.Format(this.CustomerWaitingForHelp, tag.DisplayName) +
+                        MyApp.ShowBalloonInfo(customer.Department,
+                            string.Format(this.CustomerWaitingForHelp, customer.DisplayName) +
                             string.Format(this.CustomerWaitedSeconds, (int)span.TotalSeconds), handler);
                         // Ticks come every 1000 ms, so the sound plays about every 5 s, on
                         // wall-clock seconds 0, 5, 10 and so on.
@@ -602,16 +598,16 @@ namespace LiveSupport.Controls
         /// </summary>
         private void updateListViewItem(ListViewItem item)
         {
-            ChatCustomer tag = (ChatCustomer) item.Tag;
-            item.Text = tag.DisplayName;
-            item.SubItems[1].Text = tag.Department;
-            item.SubItems[2].Text = tag.AgentUserName;
-            if (LiveSupport.Forms.IgnoreForm.IsIgnore(tag))
+            ChatCustomer customer = (ChatCustomer) item.Tag;
+            item.Text = customer.DisplayName;
+            item.SubItems[1].Text = customer.Department;
+            item.SubItems[2].Text = customer.AgentUserName;
+            if (LiveSupport.Forms.IgnoreForm.IsIgnore(customer))
             {
-                item.Text = tag.DisplayName + this.TextIgnored;
+                item.Text = customer.DisplayName + this.TextIgnored;
             }
         }
-		private void ShowMainWindowThreeAlways(object sender , System.EventArgs e)
+		private void ShowMainWindow(object sender , System.EventArgs e)
 		{
 			MyApp.MainForm.Show();
 			MyApp.MainForm.Focus();

@@ -285,7 +285,7 @@ namespace LiveSupport.Tests
                 () => Is(idb, "Accepted", "agent2") && QueueRow(b) == null,
                 () => { idc = Join(c, 2); Ask(idc); return true; },
                 () => QueueRow(c) != null,
-                () => { Select(QueueRow(c)); Ui.Click(queue, "btnAcceptSendVisitor"); return true; },
+                () => { Select(QueueRow(c)); Ui.Click(queue, "btnShowVisitorInfo"); return true; },
                 () =>
                 {
                     CustomerDetailsForm details = Ui.Find<CustomerDetailsForm>();

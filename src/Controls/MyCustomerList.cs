@@ -17,14 +17,14 @@ namespace LiveSupport.Controls
     /// </summary>
     public class MyCustomerList : UserControl
     {
-        private ToolStripMenuItem accessServerDenyToolStripMenuItem;
+        private ToolStripMenuItem acceptToolStripMenuItem;
         private CustomerRow currentrow;
         private HTMLBody HTMLBody;
         private ButtonEx ImgFilterButton;
         private ButtonEx ImgSortButton;
         private HTMLTableRow HTMLTableRow_Header;
         private HTMLTableCell HTMLTableCell_Temp;
-        private Guid UpdateVisible_CurrentTime = Guid.Empty;
+        private Guid UpdateVisible_CurrentToken = Guid.Empty;
         private CheckBoxEx showAnon;
         private CheckBoxEx showIgnore;
         private CheckBoxEx showService;
@@ -83,15 +83,15 @@ namespace LiveSupport.Controls
             this.SortEngine.SelectedIndex = 0;
         }
 
-        private void accessServerDenyToolStripMenuItem_Click(object sender, EventArgs e)
+        private void acceptToolStripMenuItem_Click(object sender, EventArgs e)
         {
             MyApp.DoAcceptCustomer(this.currentrow.Customer.UserId);
         }
 
-        private void AddSortItem(string Name, Comparison<ChatCustomer> comparer)
+        private void AddSortItem(string text, Comparison<ChatCustomer> comparer)
         {
             SortItem item = new SortItem {
-                Text = Name,
+                Text = text,
                 Comparer = comparer
             };
             this.SortOrder.Items.Add(item);
@@ -167,7 +167,7 @@ namespace LiveSupport.Controls
             {
                 this.通过ToolStripMenuItem.Enabled = false;
                 this.打开用户资料ToolStripMenuItem1.Enabled = false;
-                this.accessServerDenyToolStripMenuItem.Enabled = false;
+                this.acceptToolStripMenuItem.Enabled = false;
                 this.监视ToolStripMenuItem.Enabled = false;
                 this.高级访问ToolStripMenuItem.Enabled = false;
             }
@@ -183,9 +183,9 @@ namespace LiveSupport.Controls
                 this.打开用户资料ToolStripMenuItem1.Enabled = true;
 
                 if (this.currentrow.Customer.Status == "Waiting")
-                    this.accessServerDenyToolStripMenuItem.Enabled = true;
+                    this.acceptToolStripMenuItem.Enabled = true;
                 else
-                    this.accessServerDenyToolStripMenuItem.Enabled = false;
+                    this.acceptToolStripMenuItem.Enabled = false;
                 if (this.currentrow.Customer.Status == "Accepted")
                 {
                     this.监视ToolStripMenuItem.Enabled = true;
@@ -240,7 +240,7 @@ namespace LiveSupport.Controls
             this.VisitorList_RightMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.打开用户资料ToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
             this.通过ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.accessServerDenyToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.acceptToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.监视ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.高级访问ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.VisitorList_UpdateTimer = new System.Windows.Forms.Timer(this.components);
@@ -267,7 +267,7 @@ namespace LiveSupport.Controls
             this.VisitorList_RightMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.打开用户资料ToolStripMenuItem1,
             this.通过ToolStripMenuItem,
-            this.accessServerDenyToolStripMenuItem,
+            this.acceptToolStripMenuItem,
             this.监视ToolStripMenuItem,
             this.高级访问ToolStripMenuItem});
             this.VisitorList_RightMenu.Name = "ContextMenuStrip_Crosshair";
@@ -292,13 +292,13 @@ namespace LiveSupport.Controls
             this.通过ToolStripMenuItem.Text = Resources.MyCustomerList_Chart;
             this.通过ToolStripMenuItem.Click += new System.EventHandler(this.ChartButton_Click);
             // 
-            // accessServerDenyToolStripMenuItem
+            // acceptToolStripMenuItem
             // 
-            this.accessServerDenyToolStripMenuItem.Image = Resources.accept;
-            this.accessServerDenyToolStripMenuItem.Name = "ToolStripMenuItem_Accept";
-            this.accessServerDenyToolStripMenuItem.Size = new System.Drawing.Size(124, 22);
-            this.accessServerDenyToolStripMenuItem.Text = Resources.MyCustomerList_Accept;
-            this.accessServerDenyToolStripMenuItem.Click += new System.EventHandler(this.accessServerDenyToolStripMenuItem_Click);
+            this.acceptToolStripMenuItem.Image = Resources.accept;
+            this.acceptToolStripMenuItem.Name = "ToolStripMenuItem_Accept";
+            this.acceptToolStripMenuItem.Size = new System.Drawing.Size(124, 22);
+            this.acceptToolStripMenuItem.Text = Resources.MyCustomerList_Accept;
+            this.acceptToolStripMenuItem.Click += new System.EventHandler(this.acceptToolStripMenuItem_Click);
             // 
             // 监视ToolStripMenuItem
             // 
@@ -649,15 +649,15 @@ namespace LiveSupport.Controls
             }
         }
 
-        private void AttachLinkEvent(HTMLTableCell div, string name)
+        private void AttachLinkEvent(HTMLTableCell cell, string name)
         {
             // Each header cell gets a click handler that sorts by that column's name.
-            div.attachEvent("onclick", new DelegateDispatcher(new MethodInvoker(delegate()
+            cell.attachEvent("onclick", new DelegateDispatcher(new MethodInvoker(delegate()
             {
                 this.SortItemClick(name);
             }), new object[0]));
-            div.style.cursor = "pointer";
-            div.style.textDecoration = "underline";
+            cell.style.cursor = "pointer";
+            cell.style.textDecoration = "underline";
         }
 
         public void Sort(Comparison<ChatCustomer> comparer)
@@ -742,14 +742,14 @@ namespace LiveSupport.Controls
             // Debounce. Each keystroke stores a new token, and only the callback whose token is
             // still current after 0.5 s refilters. For example, typing three characters within 0.5
             // s runs UpdateVisible once.
-            Guid currenttime = Guid.NewGuid();
-            this.UpdateVisible_CurrentTime = currenttime;
+            Guid token = Guid.NewGuid();
+            this.UpdateVisible_CurrentToken = token;
 
             TimeSpan dueTime = TimeSpan.FromSeconds(0.5);
 
             AsyncManager.SetTimeout(dueTime, () =>
                 {
-                    if (this.UpdateVisible_CurrentTime == currenttime)
+                    if (this.UpdateVisible_CurrentToken == token)
                     {
                         this.UpdateVisible();
                     }
@@ -902,15 +902,15 @@ namespace LiveSupport.Controls
             return null;
         }
 
-        private void UpdateRow(string e, ChatCustomer m)
+        private void UpdateRow(string action, ChatCustomer customer)
         {
             CustomerRow row;
             // Any event other than CustomerRemoved creates the row if it is missing, then
             // refreshes it. Removal deletes both DOM rows and the dictionary entry. Removing an
             // unknown id does nothing.
-            if (e != SupportCommand.CustomerRemoved)
+            if (action != SupportCommand.CustomerRemoved)
             {
-                if (this.m_CustomerRows.TryGetValue(m.UserId, out row) == false)
+                if (this.m_CustomerRows.TryGetValue(customer.UserId, out row) == false)
                 {
                     row = new CustomerRow { Parent = this };
 
@@ -952,16 +952,16 @@ namespace LiveSupport.Controls
                     row.SecondRow.insertCell(-1);
                     ((HTMLTableCell)row.SecondRow.insertCell(-1)).colSpan = ncell - 1;
 
-                    this.m_CustomerRows.Add(m.UserId, row);
+                    this.m_CustomerRows.Add(customer.UserId, row);
                 }
-                row.Customer = m;
+                row.Customer = customer;
                 row.Update();
             }
             else
             {
-                if (this.m_CustomerRows.TryGetValue(m.UserId, out row))
+                if (this.m_CustomerRows.TryGetValue(customer.UserId, out row))
                 {
-                    this.m_CustomerRows.Remove(m.UserId);
+                    this.m_CustomerRows.Remove(customer.UserId);
                     row.TableRow.removeNode(true);
                     row.SecondRow.removeNode(true);
                 }
@@ -976,7 +976,7 @@ namespace LiveSupport.Controls
         public class CustomerRow
         {
             public ChatCustomer Customer;
-            private string cachedHostname;
+            private string cachedFilter;
             private bool cachedMatch;
             public MyCustomerList Parent;
             public HTMLTableRow SecondRow;
@@ -1278,10 +1278,10 @@ namespace LiveSupport.Controls
                         // The filter result is cached per search text. A customer whose fields
                         // change under the same search text keeps its old match result until the
                         // text changes.
-                        if (this.cachedHostname != search)
+                        if (this.cachedFilter != search)
                         {
                             this.cachedMatch = this.IsMatch(search);
-                            this.cachedHostname = search;
+                            this.cachedFilter = search;
                         }
                         if (!this.cachedMatch)
                         {

@@ -378,7 +378,7 @@ namespace LiveSupport.Tests
                 () =>
                 {
                     RightClickRow(list, ida);
-                    Assert.Equal(new[] { true, true, false, false }, new[] { "打开用户资料ToolStripMenuItem1", "通过ToolStripMenuItem", "accessServerDenyToolStripMenuItem", "监视ToolStripMenuItem" }.Select(i => Enabled(list, i)));
+                    Assert.Equal(new[] { true, true, false, false }, new[] { "打开用户资料ToolStripMenuItem1", "通过ToolStripMenuItem", "acceptToolStripMenuItem", "监视ToolStripMenuItem" }.Select(i => Enabled(list, i)));
                     Ui.Click(list, "通过ToolStripMenuItem");
                     return true;
                 },
@@ -391,7 +391,7 @@ namespace LiveSupport.Tests
                     CapAt(1);
                     RightClickRow(list, idc);
                     Assert.False(Enabled(list, "通过ToolStripMenuItem"));
-                    Ui.Click(list, "accessServerDenyToolStripMenuItem");
+                    Ui.Click(list, "acceptToolStripMenuItem");
                     return true;
                 },
                 () => Is(idc, "Accepted", "admin"),
@@ -411,7 +411,7 @@ namespace LiveSupport.Tests
                 {
                     RightClickRow(list, idd);
                     Assert.True(Enabled(list, "监视ToolStripMenuItem") && Enabled(list, "高级访问ToolStripMenuItem"));
-                    Assert.False(Enabled(list, "accessServerDenyToolStripMenuItem"));
+                    Assert.False(Enabled(list, "acceptToolStripMenuItem"));
                     Ui.Click(list, "监视ToolStripMenuItem");
                     return true;
                 },

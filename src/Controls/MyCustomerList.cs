@@ -31,9 +31,9 @@ namespace LiveSupport.Controls
         private CheckBoxEx showVisitor;
         private CheckBoxEx showWaiting;
         private CheckBoxEx showWatch;
-        private ComboBox SortDepartment;
-        private ComboBox SortEngine;
-        private ComboBox SortOperator;
+        private ComboBox AgentFilter;
+        private ComboBox RegionFilter;
+        private ComboBox DepartmentFilter;
         private ComboBox SortOrder;
         private IContainer components;
         private ContextMenuStrip VisitorList_RightMenu;
@@ -75,12 +75,12 @@ namespace LiveSupport.Controls
             this.SortOrder.SelectedIndex = 0;
 
             // Index 0 of each filter box means "no filter"; ComboBoxAdd appends the values.
-            this.SortOperator.Items.Add("(全部部门)");
-            this.SortOperator.SelectedIndex = 0;
-            this.SortDepartment.Items.Add("(全部客服)");
-            this.SortDepartment.SelectedIndex = 0;
-            this.SortEngine.Items.Add("(全部地区)");
-            this.SortEngine.SelectedIndex = 0;
+            this.DepartmentFilter.Items.Add("(全部部门)");
+            this.DepartmentFilter.SelectedIndex = 0;
+            this.AgentFilter.Items.Add("(全部客服)");
+            this.AgentFilter.SelectedIndex = 0;
+            this.RegionFilter.Items.Add("(全部地区)");
+            this.RegionFilter.SelectedIndex = 0;
         }
 
         private void acceptToolStripMenuItem_Click(object sender, EventArgs e)
@@ -255,9 +255,9 @@ namespace LiveSupport.Controls
             this.showService = new CSharpWin.CheckBoxEx();
             this.showAnon = new CSharpWin.CheckBoxEx();
             this.showWatch = new CSharpWin.CheckBoxEx();
-            this.SortOperator = new System.Windows.Forms.ComboBox();
-            this.SortDepartment = new System.Windows.Forms.ComboBox();
-            this.SortEngine = new System.Windows.Forms.ComboBox();
+            this.DepartmentFilter = new System.Windows.Forms.ComboBox();
+            this.AgentFilter = new System.Windows.Forms.ComboBox();
+            this.RegionFilter = new System.Windows.Forms.ComboBox();
             this.m_wb = new HtmlControl();
             this.VisitorList_RightMenu.SuspendLayout();
             this.SuspendLayout();
@@ -444,30 +444,30 @@ namespace LiveSupport.Controls
             // 
             // SortOperator
             // 
-            this.SortOperator.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.SortOperator.FormattingEnabled = true;
-            this.SortOperator.Location = new System.Drawing.Point(3, 3);
-            this.SortOperator.Name = "SortOperator";
-            this.SortOperator.Size = new System.Drawing.Size(79, 20);
-            this.SortOperator.TabIndex = 1;
+            this.DepartmentFilter.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this.DepartmentFilter.FormattingEnabled = true;
+            this.DepartmentFilter.Location = new System.Drawing.Point(3, 3);
+            this.DepartmentFilter.Name = "SortOperator";
+            this.DepartmentFilter.Size = new System.Drawing.Size(79, 20);
+            this.DepartmentFilter.TabIndex = 1;
             // 
             // SortDepartment
             // 
-            this.SortDepartment.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.SortDepartment.FormattingEnabled = true;
-            this.SortDepartment.Location = new System.Drawing.Point(88, 3);
-            this.SortDepartment.Name = "SortDepartment";
-            this.SortDepartment.Size = new System.Drawing.Size(79, 20);
-            this.SortDepartment.TabIndex = 2;
+            this.AgentFilter.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this.AgentFilter.FormattingEnabled = true;
+            this.AgentFilter.Location = new System.Drawing.Point(88, 3);
+            this.AgentFilter.Name = "SortDepartment";
+            this.AgentFilter.Size = new System.Drawing.Size(79, 20);
+            this.AgentFilter.TabIndex = 2;
             // 
             // SortEngine
             // 
-            this.SortEngine.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.SortEngine.FormattingEnabled = true;
-            this.SortEngine.Location = new System.Drawing.Point(173, 3);
-            this.SortEngine.Name = "SortEngine";
-            this.SortEngine.Size = new System.Drawing.Size(79, 20);
-            this.SortEngine.TabIndex = 3;
+            this.RegionFilter.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this.RegionFilter.FormattingEnabled = true;
+            this.RegionFilter.Location = new System.Drawing.Point(173, 3);
+            this.RegionFilter.Name = "SortEngine";
+            this.RegionFilter.Size = new System.Drawing.Size(79, 20);
+            this.RegionFilter.TabIndex = 3;
             // 
             // m_wb
             // 
@@ -496,9 +496,9 @@ namespace LiveSupport.Controls
             this.Controls.Add(this.showAnon);
             this.Controls.Add(this.VisitorList_Filter);
             this.Controls.Add(this.SortFilterLabel);
-            this.Controls.Add(this.SortEngine);
-            this.Controls.Add(this.SortDepartment);
-            this.Controls.Add(this.SortOperator);
+            this.Controls.Add(this.RegionFilter);
+            this.Controls.Add(this.AgentFilter);
+            this.Controls.Add(this.DepartmentFilter);
             this.Controls.Add(this.m_wb);
             this.Name = "CustomerListBox";
             this.Size = new System.Drawing.Size(872, 338);
@@ -611,22 +611,22 @@ namespace LiveSupport.Controls
             // Null values are stored as "" so one blank entry stands for "missing". ValueEquals
             // treats a null customer value as equal to a blank selection.
             string val = c.Department ?? "";
-            if (!this.SortOperator.Items.Contains(val))
+            if (!this.DepartmentFilter.Items.Contains(val))
             {
-                this.SortOperator.Items.Add(val);
+                this.DepartmentFilter.Items.Add(val);
             }
             val = c.AgentUserName ?? "";
-            if (!this.SortDepartment.Items.Contains(val))
+            if (!this.AgentFilter.Items.Contains(val))
             {
-                this.SortDepartment.Items.Add(val);
+                this.AgentFilter.Items.Add(val);
             }
             IPInfo info = new IPInfo(c.IPAddress);
             if (info.Loaded)
             {
                 val = info.Country ?? "";
-                if (!this.SortEngine.Items.Contains(val))
+                if (!this.RegionFilter.Items.Contains(val))
                 {
-                    this.SortEngine.Items.Add(val);
+                    this.RegionFilter.Items.Add(val);
                 }
             }
         }
@@ -1290,15 +1290,15 @@ namespace LiveSupport.Controls
                     }
                     // Selected index 0 (or none) is treated as "no filter" for these three combo boxes. Each
                     // box is compared with the customer field that ComboBoxAdd fills it from.
-                    if ((this.Parent.SortOperator.SelectedIndex > 0) && !ValueEquals(this.Parent.SortOperator, this.Customer.Department))
+                    if ((this.Parent.DepartmentFilter.SelectedIndex > 0) && !ValueEquals(this.Parent.DepartmentFilter, this.Customer.Department))
                     {
                         return true;
                     }
-                    if ((this.Parent.SortDepartment.SelectedIndex > 0) && !ValueEquals(this.Parent.SortDepartment, this.Customer.AgentUserName))
+                    if ((this.Parent.AgentFilter.SelectedIndex > 0) && !ValueEquals(this.Parent.AgentFilter, this.Customer.AgentUserName))
                     {
                         return true;
                     }
-                    return ((this.Parent.SortEngine.SelectedIndex > 0) && !ValueEquals(this.Parent.SortEngine, new IPInfo(this.Customer.IPAddress).Country));
+                    return ((this.Parent.RegionFilter.SelectedIndex > 0) && !ValueEquals(this.Parent.RegionFilter, new IPInfo(this.Customer.IPAddress).Country));
                 }
             }
         }

@@ -352,14 +352,14 @@ namespace LiveSupport.Tests
                 () =>
                 {
                     Ui.Field<TextBox>(list, "VisitorList_Filter").Text = "";
-                    Ui.Field<ComboBox>(list, "SortOperator").SelectedItem = "售后服务";
+                    Ui.Field<ComboBox>(list, "DepartmentFilter").SelectedItem = "售后服务";
                     Ui.Click(list, "ImgFilterButton");
                     return true;
                 },
                 () => Shown(list).Contains(b) && !Shown(list).Contains(a),
                 () =>
                 {
-                    Ui.Field<ComboBox>(list, "SortOperator").SelectedIndex = 0;
+                    Ui.Field<ComboBox>(list, "DepartmentFilter").SelectedIndex = 0;
                     Ui.Click(list, "ImgFilterButton");
                     StandIn.Get("/visitor/leave?id=" + idb);
                     return true;
@@ -438,7 +438,7 @@ namespace LiveSupport.Tests
                 {
                     list = Main<MyCustomerList>();
                     if (list == null) return false;
-                    region = Ui.Field<ComboBox>(list, "SortEngine");
+                    region = Ui.Field<ComboBox>(list, "RegionFilter");
                     ida = Join(a, 1, "&ip=198.51.100.7");
                     idb = Join(b, 1, "&ip=203.0.113.9");
                     idc = Join(c, 1, "&ip=192.0.2.1");

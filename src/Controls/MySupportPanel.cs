@@ -93,9 +93,9 @@ namespace LiveSupport.Controls {
 				frm.ShowDialog(this);
 			}
 		}
-		void btnCoBrowse_MouseHover(object sender, EventArgs e) {
+		void btnCustomerData_MouseHover(object sender, EventArgs e) {
 		}
-		void tsbStatus_MouseLeave(object sender, EventArgs e) {
+		void btnCustomerData_MouseLeave(object sender, EventArgs e) {
 		}
 		protected override void Dispose(bool disposing) {
 			if (disposing && (components != null)) {
@@ -143,8 +143,8 @@ namespace LiveSupport.Controls {
 			this.btnCustomerData.Size = new System.Drawing.Size(52, 22);
 			this.btnCustomerData.Text = "资料";
 			this.btnCustomerData.Click += new System.EventHandler(this.btnCustomerData_Click);
-			this.btnCustomerData.MouseLeave += new System.EventHandler(this.tsbStatus_MouseLeave);
-			this.btnCustomerData.MouseHover += new System.EventHandler(this.btnCoBrowse_MouseHover);
+			this.btnCustomerData.MouseLeave += new System.EventHandler(this.btnCustomerData_MouseLeave);
+			this.btnCustomerData.MouseHover += new System.EventHandler(this.btnCustomerData_MouseHover);
 			// 
 			// LblRatingLevel
 			// 

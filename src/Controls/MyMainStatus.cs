@@ -82,9 +82,9 @@ namespace LiveSupport.Controls
         #region Menu Events
         private void options_Click(object sender, EventArgs e)
         {
-            using (OptionsForm frm2 = new OptionsForm())
+            using (OptionsForm form = new OptionsForm())
             {
-                frm2.ShowDialog(this);
+                form.ShowDialog(this);
             }
         }
 

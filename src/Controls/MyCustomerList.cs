@@ -158,7 +158,7 @@ namespace LiveSupport.Controls
             this.Reload();
         }
 
-        private void ColSelectorDropDown_Crosshair_Opening(object sender, CancelEventArgs e)
+        private void VisitorList_RightMenu_Opening(object sender, CancelEventArgs e)
         {
             // The current row is resolved from the browser's active element each time the menu
             // opens. The Click handlers below use this cached value.
@@ -273,7 +273,7 @@ namespace LiveSupport.Controls
             this.VisitorList_RightMenu.Name = "ContextMenuStrip_Crosshair";
             this.VisitorList_RightMenu.RenderMode = System.Windows.Forms.ToolStripRenderMode.Professional;
             this.VisitorList_RightMenu.Size = new System.Drawing.Size(125, 114);
-            this.VisitorList_RightMenu.Opening += new System.ComponentModel.CancelEventHandler(this.ColSelectorDropDown_Crosshair_Opening);
+            this.VisitorList_RightMenu.Opening += new System.ComponentModel.CancelEventHandler(this.VisitorList_RightMenu_Opening);
             // 
             // 打开用户资料ToolStripMenuItem1
             // 

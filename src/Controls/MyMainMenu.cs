@@ -82,7 +82,7 @@ namespace LiveSupport.Controls
 		/// Connect and disconnect both need a full refresh, since MyInfo and IsConnected change
 		/// together.
 		/// </summary>
-		private void OnChatEvent(string evt, string fromNode, object guidObj, object param2, object param3)
+		private void OnChatEvent(string evt, string name, object param1, object param2, object param3)
 		{
 			if (evt == ChatClientOpCodes.ev_Connected)
 				SetupComponent();

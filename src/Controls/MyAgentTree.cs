@@ -586,18 +586,18 @@ namespace LiveSupport.Controls
         {
             if (MyApp.AppClient.MyInfo.IsAdmin)
             {
-                int adminCount = 0;
+                int myNodeCount = 0;
                 foreach (TreeNode node in agentTreeView.Nodes)
                 {
                     foreach (TreeNode departmentNode in node.Nodes)
                     {
                         XmlElement element = departmentNode.Tag as XmlElement;
                         if (element != null && element.LocalName == "user" && string.Equals(element.GetAttribute("userid"), MyApp.AppClient.MyInfo.UserId, StringComparison.OrdinalIgnoreCase))
-                            adminCount++;
+                            myNodeCount++;
                     }
                 }
 
-                deleteToolStripMenuItem.Enabled = adminCount > 1;
+                deleteToolStripMenuItem.Enabled = myNodeCount > 1;
             }
             else
                 deleteToolStripMenuItem.Enabled = false;

@@ -17,23 +17,23 @@ namespace LiveSupport.Controls
     /// </summary>
     public class MyCustomerList : UserControl
     {
-        private ToolStripMenuItem accessServerDenyToolStripMenuItem;
+        private ToolStripMenuItem acceptToolStripMenuItem;
         private CustomerRow currentrow;
         private HTMLBody HTMLBody;
         private ButtonEx ImgFilterButton;
         private ButtonEx ImgSortButton;
         private HTMLTableRow HTMLTableRow_Header;
         private HTMLTableCell HTMLTableCell_Temp;
-        private Guid UpdateVisible_CurrentTime = Guid.Empty;
+        private Guid UpdateVisible_CurrentToken = Guid.Empty;
         private CheckBoxEx showAnon;
         private CheckBoxEx showIgnore;
         private CheckBoxEx showService;
         private CheckBoxEx showVisitor;
         private CheckBoxEx showWaiting;
         private CheckBoxEx showWatch;
-        private ComboBox SortDepartment;
-        private ComboBox SortEngine;
-        private ComboBox SortOperator;
+        private ComboBox AgentFilter;
+        private ComboBox RegionFilter;
+        private ComboBox DepartmentFilter;
         private ComboBox SortOrder;
         private IContainer components;
         private ContextMenuStrip VisitorList_RightMenu;
@@ -75,23 +75,23 @@ namespace LiveSupport.Controls
             this.SortOrder.SelectedIndex = 0;
 
             // Index 0 of each filter box means "no filter"; ComboBoxAdd appends the values.
-            this.SortOperator.Items.Add("(全部部门)");
-            this.SortOperator.SelectedIndex = 0;
-            this.SortDepartment.Items.Add("(全部客服)");
-            this.SortDepartment.SelectedIndex = 0;
-            this.SortEngine.Items.Add("(全部地区)");
-            this.SortEngine.SelectedIndex = 0;
+            this.DepartmentFilter.Items.Add("(全部部门)");
+            this.DepartmentFilter.SelectedIndex = 0;
+            this.AgentFilter.Items.Add("(全部客服)");
+            this.AgentFilter.SelectedIndex = 0;
+            this.RegionFilter.Items.Add("(全部地区)");
+            this.RegionFilter.SelectedIndex = 0;
         }
 
-        private void accessServerDenyToolStripMenuItem_Click(object sender, EventArgs e)
+        private void acceptToolStripMenuItem_Click(object sender, EventArgs e)
         {
             MyApp.DoAcceptCustomer(this.currentrow.Customer.UserId);
         }
 
-        private void AddSortItem(string Name, Comparison<ChatCustomer> comparer)
+        private void AddSortItem(string text, Comparison<ChatCustomer> comparer)
         {
             SortItem item = new SortItem {
-                Text = Name,
+                Text = text,
                 Comparer = comparer
             };
             this.SortOrder.Items.Add(item);
@@ -158,7 +158,7 @@ namespace LiveSupport.Controls
             this.Reload();
         }
 
-        private void ColSelectorDropDown_Crosshair_Opening(object sender, CancelEventArgs e)
+        private void VisitorList_RightMenu_Opening(object sender, CancelEventArgs e)
         {
             // The current row is resolved from the browser's active element each time the menu
             // opens. The Click handlers below use this cached value.
@@ -167,7 +167,7 @@ namespace LiveSupport.Controls
             {
                 this.通过ToolStripMenuItem.Enabled = false;
                 this.打开用户资料ToolStripMenuItem1.Enabled = false;
-                this.accessServerDenyToolStripMenuItem.Enabled = false;
+                this.acceptToolStripMenuItem.Enabled = false;
                 this.监视ToolStripMenuItem.Enabled = false;
                 this.高级访问ToolStripMenuItem.Enabled = false;
             }
@@ -183,9 +183,9 @@ namespace LiveSupport.Controls
                 this.打开用户资料ToolStripMenuItem1.Enabled = true;
 
                 if (this.currentrow.Customer.Status == "Waiting")
-                    this.accessServerDenyToolStripMenuItem.Enabled = true;
+                    this.acceptToolStripMenuItem.Enabled = true;
                 else
-                    this.accessServerDenyToolStripMenuItem.Enabled = false;
+                    this.acceptToolStripMenuItem.Enabled = false;
                 if (this.currentrow.Customer.Status == "Accepted")
                 {
                     this.监视ToolStripMenuItem.Enabled = true;
@@ -240,7 +240,7 @@ namespace LiveSupport.Controls
             this.VisitorList_RightMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.打开用户资料ToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
             this.通过ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.accessServerDenyToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.acceptToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.监视ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.高级访问ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.VisitorList_UpdateTimer = new System.Windows.Forms.Timer(this.components);
@@ -255,9 +255,9 @@ namespace LiveSupport.Controls
             this.showService = new CSharpWin.CheckBoxEx();
             this.showAnon = new CSharpWin.CheckBoxEx();
             this.showWatch = new CSharpWin.CheckBoxEx();
-            this.SortOperator = new System.Windows.Forms.ComboBox();
-            this.SortDepartment = new System.Windows.Forms.ComboBox();
-            this.SortEngine = new System.Windows.Forms.ComboBox();
+            this.DepartmentFilter = new System.Windows.Forms.ComboBox();
+            this.AgentFilter = new System.Windows.Forms.ComboBox();
+            this.RegionFilter = new System.Windows.Forms.ComboBox();
             this.m_wb = new HtmlControl();
             this.VisitorList_RightMenu.SuspendLayout();
             this.SuspendLayout();
@@ -267,13 +267,13 @@ namespace LiveSupport.Controls
             this.VisitorList_RightMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.打开用户资料ToolStripMenuItem1,
             this.通过ToolStripMenuItem,
-            this.accessServerDenyToolStripMenuItem,
+            this.acceptToolStripMenuItem,
             this.监视ToolStripMenuItem,
             this.高级访问ToolStripMenuItem});
             this.VisitorList_RightMenu.Name = "ContextMenuStrip_Crosshair";
             this.VisitorList_RightMenu.RenderMode = System.Windows.Forms.ToolStripRenderMode.Professional;
             this.VisitorList_RightMenu.Size = new System.Drawing.Size(125, 114);
-            this.VisitorList_RightMenu.Opening += new System.ComponentModel.CancelEventHandler(this.ColSelectorDropDown_Crosshair_Opening);
+            this.VisitorList_RightMenu.Opening += new System.ComponentModel.CancelEventHandler(this.VisitorList_RightMenu_Opening);
             // 
             // 打开用户资料ToolStripMenuItem1
             // 
@@ -292,13 +292,13 @@ namespace LiveSupport.Controls
             this.通过ToolStripMenuItem.Text = Resources.MyCustomerList_Chart;
             this.通过ToolStripMenuItem.Click += new System.EventHandler(this.ChartButton_Click);
             // 
-            // accessServerDenyToolStripMenuItem
+            // acceptToolStripMenuItem
             // 
-            this.accessServerDenyToolStripMenuItem.Image = Resources.accept;
-            this.accessServerDenyToolStripMenuItem.Name = "ToolStripMenuItem_Accept";
-            this.accessServerDenyToolStripMenuItem.Size = new System.Drawing.Size(124, 22);
-            this.accessServerDenyToolStripMenuItem.Text = Resources.MyCustomerList_Accept;
-            this.accessServerDenyToolStripMenuItem.Click += new System.EventHandler(this.accessServerDenyToolStripMenuItem_Click);
+            this.acceptToolStripMenuItem.Image = Resources.accept;
+            this.acceptToolStripMenuItem.Name = "ToolStripMenuItem_Accept";
+            this.acceptToolStripMenuItem.Size = new System.Drawing.Size(124, 22);
+            this.acceptToolStripMenuItem.Text = Resources.MyCustomerList_Accept;
+            this.acceptToolStripMenuItem.Click += new System.EventHandler(this.acceptToolStripMenuItem_Click);
             // 
             // 监视ToolStripMenuItem
             // 
@@ -444,30 +444,30 @@ namespace LiveSupport.Controls
             // 
             // SortOperator
             // 
-            this.SortOperator.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.SortOperator.FormattingEnabled = true;
-            this.SortOperator.Location = new System.Drawing.Point(3, 3);
-            this.SortOperator.Name = "SortOperator";
-            this.SortOperator.Size = new System.Drawing.Size(79, 20);
-            this.SortOperator.TabIndex = 1;
+            this.DepartmentFilter.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this.DepartmentFilter.FormattingEnabled = true;
+            this.DepartmentFilter.Location = new System.Drawing.Point(3, 3);
+            this.DepartmentFilter.Name = "SortOperator";
+            this.DepartmentFilter.Size = new System.Drawing.Size(79, 20);
+            this.DepartmentFilter.TabIndex = 1;
             // 
             // SortDepartment
             // 
-            this.SortDepartment.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.SortDepartment.FormattingEnabled = true;
-            this.SortDepartment.Location = new System.Drawing.Point(88, 3);
-            this.SortDepartment.Name = "SortDepartment";
-            this.SortDepartment.Size = new System.Drawing.Size(79, 20);
-            this.SortDepartment.TabIndex = 2;
+            this.AgentFilter.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this.AgentFilter.FormattingEnabled = true;
+            this.AgentFilter.Location = new System.Drawing.Point(88, 3);
+            this.AgentFilter.Name = "SortDepartment";
+            this.AgentFilter.Size = new System.Drawing.Size(79, 20);
+            this.AgentFilter.TabIndex = 2;
             // 
             // SortEngine
             // 
-            this.SortEngine.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.SortEngine.FormattingEnabled = true;
-            this.SortEngine.Location = new System.Drawing.Point(173, 3);
-            this.SortEngine.Name = "SortEngine";
-            this.SortEngine.Size = new System.Drawing.Size(79, 20);
-            this.SortEngine.TabIndex = 3;
+            this.RegionFilter.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this.RegionFilter.FormattingEnabled = true;
+            this.RegionFilter.Location = new System.Drawing.Point(173, 3);
+            this.RegionFilter.Name = "SortEngine";
+            this.RegionFilter.Size = new System.Drawing.Size(79, 20);
+            this.RegionFilter.TabIndex = 3;
             // 
             // m_wb
             // 
@@ -496,9 +496,9 @@ namespace LiveSupport.Controls
             this.Controls.Add(this.showAnon);
             this.Controls.Add(this.VisitorList_Filter);
             this.Controls.Add(this.SortFilterLabel);
-            this.Controls.Add(this.SortEngine);
-            this.Controls.Add(this.SortDepartment);
-            this.Controls.Add(this.SortOperator);
+            this.Controls.Add(this.RegionFilter);
+            this.Controls.Add(this.AgentFilter);
+            this.Controls.Add(this.DepartmentFilter);
             this.Controls.Add(this.m_wb);
             this.Name = "CustomerListBox";
             this.Size = new System.Drawing.Size(872, 338);
@@ -611,22 +611,22 @@ namespace LiveSupport.Controls
             // Null values are stored as "" so one blank entry stands for "missing". ValueEquals
             // treats a null customer value as equal to a blank selection.
             string val = c.Department ?? "";
-            if (!this.SortOperator.Items.Contains(val))
+            if (!this.DepartmentFilter.Items.Contains(val))
             {
-                this.SortOperator.Items.Add(val);
+                this.DepartmentFilter.Items.Add(val);
             }
             val = c.AgentUserName ?? "";
-            if (!this.SortDepartment.Items.Contains(val))
+            if (!this.AgentFilter.Items.Contains(val))
             {
-                this.SortDepartment.Items.Add(val);
+                this.AgentFilter.Items.Add(val);
             }
             IPInfo info = new IPInfo(c.IPAddress);
             if (info.Loaded)
             {
                 val = info.Country ?? "";
-                if (!this.SortEngine.Items.Contains(val))
+                if (!this.RegionFilter.Items.Contains(val))
                 {
-                    this.SortEngine.Items.Add(val);
+                    this.RegionFilter.Items.Add(val);
                 }
             }
         }
@@ -649,15 +649,15 @@ namespace LiveSupport.Controls
             }
         }
 
-        private void AttachLinkEvent(HTMLTableCell div, string name)
+        private void AttachLinkEvent(HTMLTableCell cell, string name)
         {
             // Each header cell gets a click handler that sorts by that column's name.
-            div.attachEvent("onclick", new DelegateDispatcher(new MethodInvoker(delegate()
+            cell.attachEvent("onclick", new DelegateDispatcher(new MethodInvoker(delegate()
             {
                 this.SortItemClick(name);
             }), new object[0]));
-            div.style.cursor = "pointer";
-            div.style.textDecoration = "underline";
+            cell.style.cursor = "pointer";
+            cell.style.textDecoration = "underline";
         }
 
         public void Sort(Comparison<ChatCustomer> comparer)
@@ -742,14 +742,14 @@ namespace LiveSupport.Controls
             // Debounce. Each keystroke stores a new token, and only the callback whose token is
             // still current after 0.5 s refilters. For example, typing three characters within 0.5
             // s runs UpdateVisible once.
-            Guid currenttime = Guid.NewGuid();
-            this.UpdateVisible_CurrentTime = currenttime;
+            Guid token = Guid.NewGuid();
+            this.UpdateVisible_CurrentToken = token;
 
             TimeSpan dueTime = TimeSpan.FromSeconds(0.5);
 
             AsyncManager.SetTimeout(dueTime, () =>
                 {
-                    if (this.UpdateVisible_CurrentTime == currenttime)
+                    if (this.UpdateVisible_CurrentToken == token)
                     {
                         this.UpdateVisible();
                     }
@@ -902,15 +902,15 @@ namespace LiveSupport.Controls
             return null;
         }
 
-        private void UpdateRow(string e, ChatCustomer m)
+        private void UpdateRow(string action, ChatCustomer customer)
         {
             CustomerRow row;
             // Any event other than CustomerRemoved creates the row if it is missing, then
             // refreshes it. Removal deletes both DOM rows and the dictionary entry. Removing an
             // unknown id does nothing.
-            if (e != SupportCommand.CustomerRemoved)
+            if (action != SupportCommand.CustomerRemoved)
             {
-                if (this.m_CustomerRows.TryGetValue(m.UserId, out row) == false)
+                if (this.m_CustomerRows.TryGetValue(customer.UserId, out row) == false)
                 {
                     row = new CustomerRow { Parent = this };
 
@@ -952,16 +952,16 @@ namespace LiveSupport.Controls
                     row.SecondRow.insertCell(-1);
                     ((HTMLTableCell)row.SecondRow.insertCell(-1)).colSpan = ncell - 1;
 
-                    this.m_CustomerRows.Add(m.UserId, row);
+                    this.m_CustomerRows.Add(customer.UserId, row);
                 }
-                row.Customer = m;
+                row.Customer = customer;
                 row.Update();
             }
             else
             {
-                if (this.m_CustomerRows.TryGetValue(m.UserId, out row))
+                if (this.m_CustomerRows.TryGetValue(customer.UserId, out row))
                 {
-                    this.m_CustomerRows.Remove(m.UserId);
+                    this.m_CustomerRows.Remove(customer.UserId);
                     row.TableRow.removeNode(true);
                     row.SecondRow.removeNode(true);
                 }
@@ -976,7 +976,7 @@ namespace LiveSupport.Controls
         public class CustomerRow
         {
             public ChatCustomer Customer;
-            private string cachedHostname;
+            private string cachedFilter;
             private bool cachedMatch;
             public MyCustomerList Parent;
             public HTMLTableRow SecondRow;
@@ -1278,10 +1278,10 @@ namespace LiveSupport.Controls
                         // The filter result is cached per search text. A customer whose fields
                         // change under the same search text keeps its old match result until the
                         // text changes.
-                        if (this.cachedHostname != search)
+                        if (this.cachedFilter != search)
                         {
                             this.cachedMatch = this.IsMatch(search);
-                            this.cachedHostname = search;
+                            this.cachedFilter = search;
                         }
                         if (!this.cachedMatch)
                         {
@@ -1290,15 +1290,15 @@ namespace LiveSupport.Controls
                     }
                     // Selected index 0 (or none) is treated as "no filter" for these three combo boxes. Each
                     // box is compared with the customer field that ComboBoxAdd fills it from.
-                    if ((this.Parent.SortOperator.SelectedIndex > 0) && !ValueEquals(this.Parent.SortOperator, this.Customer.Department))
+                    if ((this.Parent.DepartmentFilter.SelectedIndex > 0) && !ValueEquals(this.Parent.DepartmentFilter, this.Customer.Department))
                     {
                         return true;
                     }
-                    if ((this.Parent.SortDepartment.SelectedIndex > 0) && !ValueEquals(this.Parent.SortDepartment, this.Customer.AgentUserName))
+                    if ((this.Parent.AgentFilter.SelectedIndex > 0) && !ValueEquals(this.Parent.AgentFilter, this.Customer.AgentUserName))
                     {
                         return true;
                     }
-                    return ((this.Parent.SortEngine.SelectedIndex > 0) && !ValueEquals(this.Parent.SortEngine, new IPInfo(this.Customer.IPAddress).Country));
+                    return ((this.Parent.RegionFilter.SelectedIndex > 0) && !ValueEquals(this.Parent.RegionFilter, new IPInfo(this.Customer.IPAddress).Country));
                 }
             }
         }

@@ -82,7 +82,7 @@ namespace LiveSupport
 
                 // Keeps the emptied leftQ so it can be swapped back as the new incoming queue,
                 // which avoids allocating a queue on every round.
-                Queue<Callback> x = leftQ;
+                Queue<Callback> emptied = leftQ;
 
                 if (timedq.Count == 0)
                 {
@@ -91,16 +91,16 @@ namespace LiveSupport
                     // throws is not run again; it is unlinked under lockTimeQ, as SetTimeout links.
                     while (headtimed != null && headtimed.DueTicks < DateTime.Now.Ticks)
                     {
-                        TimerEntry y;
+                        TimerEntry due;
                         lock (lockTimeQ)
                         {
-                            y = headtimed;
+                            due = headtimed;
                             headtimed = headtimed.Next;
                             if (headtimed == null) tailtimed = null;
                         }
 
 
-                        y.Work();
+                        due.Work();
 
                         TimeSpan elapsed = DateTime.Now - start;
                         if (elapsed > timeout)
@@ -119,7 +119,7 @@ namespace LiveSupport
                             return;
                         }
                         leftQ = q;
-                        q = x;
+                        q = emptied;
                     }
                     // if enough time then return
                     if (DateTime.Now - start > timeout)
@@ -130,7 +130,7 @@ namespace LiveSupport
                 else
                 {
                     leftQ = timedq;
-                    timedq = x;
+                    timedq = emptied;
                 }
 
                 // With newProcess false, at most one batch is taken per call. The rest waits for
@@ -144,15 +144,15 @@ namespace LiveSupport
         {
             Instance().SetTimeout(callback, timeout);
         }
-        private void SetTimeout(Callback e, TimeSpan m)
+        private void SetTimeout(Callback e, TimeSpan delay)
         {
-            DateTime dTime = DateTime.Now + m;
+            DateTime dueTime = DateTime.Now + delay;
 
-            long time1 = dTime.Ticks;
+            long dueTicks = dueTime.Ticks;
 
             TimerEntry payload = new TimerEntry();
             payload.Work = e;
-            payload.DueTicks = time1;
+            payload.DueTicks = dueTicks;
             // Keeps the list sorted by DueTicks. The head and tail checks make the common cases
             // O(1): an entry due at 10:00:05 goes before a head due at 10:00:07, and one at or
             // after the tail's time is appended. Equal times keep insertion order.
@@ -163,12 +163,12 @@ namespace LiveSupport
                 {
                     tailtimed = headtimed = payload;
                 }
-                else if (time1 < headtimed.DueTicks)
+                else if (dueTicks < headtimed.DueTicks)
                 {
                     payload.Next = headtimed;
                     headtimed = payload;
                 }
-                else if (time1 >= tailtimed.DueTicks)
+                else if (dueTicks >= tailtimed.DueTicks)
                 {
                     tailtimed.Next = payload;
                     tailtimed = payload;
@@ -176,12 +176,12 @@ namespace LiveSupport
                 else
                 {
 
-                    // Only reached when head <= time1 < tail, so some prev.Next has a later
+                    // Only reached when head <= dueTicks < tail, so some prev.Next has a later
                     // DueTicks before the tail. The loop returns before prev.Next can be null.
                     TimerEntry prev = headtimed;
                     for (; prev != null; prev = prev.Next)
                     {
-                        if (time1 < prev.Next.DueTicks)
+                        if (dueTicks < prev.Next.DueTicks)
                         {
                             payload.Next = prev.Next;
                             prev.Next = payload;

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Windows.Forms;
-using System.Diagnostics;
 
 namespace LiveSupport
 {
@@ -1509,8 +1508,6 @@ namespace LiveSupport
                     SendMessages();
                 }
                 this.m_refreshCount++;
-                Stopwatch sw = new Stopwatch();
-                sw.Start();
                 // Each server message is handled on its own. An exception from one is reported
                 // through OnError and the rest of the batch is still processed.
                 foreach (string message in this._res.Messages)
@@ -1519,12 +1516,11 @@ namespace LiveSupport
                     {
                         this._HandleChatMessage(message);
                     }
-                    catch (Exception ex2)
+                    catch (Exception ex)
                     {
-                        OnError(ex2);
+                        OnError(ex);
                     }
                 }
-                sw.Stop();
             }
             else
             {

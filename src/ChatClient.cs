@@ -16,9 +16,9 @@ namespace LiveSupport
     {
         private DateTime m_reconntime;
 
-        private bool m_reconnect;
+        private bool m_disconnectPending;
 
-        private bool m_connectok;
+        private bool m_asyncConnect;
 
         private bool m_isconnecting;
 
@@ -252,10 +252,10 @@ namespace LiveSupport
             {
                 m_responseTime = DateTime.Now;
                 m_isconnecting = true;
-                m_reconnect = false;
-                // m_connectok holds the waiting flag. Only a call with now true (m_connectok
+                m_disconnectPending = false;
+                // m_asyncConnect holds the waiting flag. Only a call with now true (m_asyncConnect
                 // false) schedules an automatic retry on an invalid-token reply.
-                m_connectok = waiting;
+                m_asyncConnect = waiting;
                 if (this.m_user != null)
                 {
                     // The current status is read before _ClearChatCache sets m_user to null. The
@@ -308,9 +308,9 @@ namespace LiveSupport
                 m_reconning = false;
                 // Disconnect was called while the login was pending. The login that just succeeded
                 // is immediately undone with a logout instead of being reported.
-                if (m_reconnect)
+                if (m_disconnectPending)
                 {
-                    m_reconnect = false;
+                    m_disconnectPending = false;
                     SendRequest(ChatCommands.ChatLogoutMessage, null, null, false, null, null);
                 }
                 else
@@ -351,7 +351,7 @@ namespace LiveSupport
                                 // The retry sets m_isconnecting and m_reconning again and arms the
                                 // timer for m_staytime (1000 ms). When the timer fires,
                                 // _OfflineTimer_TimesUp calls Connect again.
-                                if (!this.m_connectok)
+                                if (!this.m_asyncConnect)
                                 {
                                     this.m_isconnecting = true;
                                     this.m_reconning = true;
@@ -407,11 +407,11 @@ namespace LiveSupport
             m_isconnecting = false;
             m_isconnected = false;
             m_reconning = false;
-            // A transport failure after Disconnect raises no event; the pending reconnect flag is
+            // A transport failure after Disconnect raises no event; the pending disconnect flag is
             // just cleared.
-            if (m_reconnect)
+            if (m_disconnectPending)
             {
-                m_reconnect = false;
+                m_disconnectPending = false;
             }
             else
             {
@@ -478,7 +478,7 @@ namespace LiveSupport
             // connecting.
             if (m_isconnecting)
             {
-                m_reconnect = true;
+                m_disconnectPending = true;
                 m_reconning = false;
             }
             // Disconnect events and the online-ask only happen once per session, because

@@ -349,7 +349,7 @@ namespace LiveSupport
                                     chatcookie = _res.Cookie;
                                 }
                                 // The retry sets m_isconnecting and m_reconning again and arms the
-                                // timer for m_staytime (1000 ms). When the timer fires,
+                                // timer for the polling interval (m_stamp). When the timer fires,
                                 // _OfflineTimer_TimesUp calls Connect again.
                                 if (!this.m_asyncConnect)
                                 {

@@ -15,16 +15,16 @@ namespace App.Descriptors
 			this.field = field;
 		}
 
-		public override object GetValue(object e)
+		public override object GetValue(object component)
 		{
-			// Reads from the wrapped object, then passes the raw value through ev before display.
-			return IKORxn3t5R994jwLNR.ArrayHolder.ev(this.field.GetValue(((IKORxn3t5R994jwLNR.ArrayHolder)e).wQAOxlsf7()));
+			// Reads from the wrapped object, then passes the raw value through ToGridValue before display.
+			return PropertyDescriptors.ArrayHolder.ToGridValue(this.field.GetValue(((PropertyDescriptors.ArrayHolder)component).GetValue()));
 		}
 
-		public override void SetValue(object e, object m)
+		public override void SetValue(object component, object value)
 		{
-			// Writes the edited value straight to the field without reversing the ev step.
-			this.field.SetValue(((IKORxn3t5R994jwLNR.ArrayHolder)e).wQAOxlsf7(), m);
+			// Writes the edited value straight to the field without reversing the ToGridValue step.
+			this.field.SetValue(((PropertyDescriptors.ArrayHolder)component).GetValue(), value);
 		}
 
 		public override bool IsReadOnly
@@ -39,7 +39,7 @@ namespace App.Descriptors
 		{
 			get
 			{
-				return IKORxn3t5R994jwLNR.ArrayHolder.ew(this.field.FieldType);
+				return PropertyDescriptors.ArrayHolder.ToGridType(this.field.FieldType);
 			}
 		}
 

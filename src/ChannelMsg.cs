@@ -193,24 +193,22 @@ namespace LiveSupport
             sendfile.DisplayStyle = ToolStripItemDisplayStyle.Image;
             sendfile.Text = mnuSendFile.Text;
             sendfile.Image = mnuSendFile.Image;
-            ToolStripButton mnusend = sendfile;
-            mnusend.Click += delegate
+            sendfile.Click += delegate
             {
                 mnuSendFile.PerformClick();
             };
 
-            htmlBox.TopToolStrip.Items.Add(mnusend);
+            htmlBox.TopToolStrip.Items.Add(sendfile);
             ToolStripButton nudge = new ToolStripButton();
             nudge.DisplayStyle = ToolStripItemDisplayStyle.Image;
             nudge.Text = mnuNudge.Text;
             nudge.Image = mnuNudge.Image;
-            ToolStripButton mnunudge = nudge;
 
-            mnunudge.Click += delegate
+            nudge.Click += delegate
             {
                 mnuNudge.PerformClick();
             };
-            htmlBox.TopToolStrip.Items.Add(mnunudge);
+            htmlBox.TopToolStrip.Items.Add(nudge);
         }
 
         private void htmlBox_PaintDropDown(object sender, PaintEventArgs e)
@@ -1009,7 +1007,7 @@ namespace LiveSupport
             }
             Chat.EnsureDocument();
             object missing = Missing.Value;
-            IHTMLDocument2 document = (IHTMLDocument2)(object)Chat.Document;
+            IHTMLDocument2 document = (IHTMLDocument2)Chat.Document;
             document.open("text/html", missing, missing, missing);
             document.write(new object[] { "<!DOCTYPE html PUBLIC \"-//W3C//DTD XHTML 1.0 Strict//EN\" \"http://www.w3.org/TR/xhtml1/DTD/xhtml-strict.dtd\">" });
             document.write(new object[] { "<html xmlns=\"http://www.w3.org/1999/xhtml\" xmlns:ext=\"http://www.chatdesk.example/xhtml\"> <head> <base id=\"base__id\" href=\"" + MyApp.BaseUrl + "\" />" });
@@ -1181,7 +1179,7 @@ namespace LiveSupport
                 System.IO.FileInfo file = new System.IO.FileInfo(path);
                 if (file.Length <= 3000000)
                 {
-                    if (MyApp.Confirm(this, string.Format(SendFileConfirm, path, file.Length / 1024), (string)path))
+                    if (MyApp.Confirm(this, string.Format(SendFileConfirm, path, file.Length / 1024), path))
                     {
                         try
                         {
@@ -1278,14 +1276,12 @@ namespace LiveSupport
         {
             mnuListView.DropDownItems.Clear();
             ChatUser myInfo = climain.MyInfo;
-            ChatUser item;
             AddListViewItem(myInfo);
             foreach (ChatUser user in climain.Users)
             {
-                item = user;
-                if (!ChatClient.UserEquals(item, myInfo))
+                if (!ChatClient.UserEquals(user, myInfo))
                 {
-                    AddListViewItem(item);
+                    AddListViewItem(user);
                 }
             }
         }
@@ -1309,13 +1305,9 @@ namespace LiveSupport
             {
                 user = climain.MyInfo;
             }
-            ToolStripMenuItem item;
-            ChatUser item2;
-            foreach (ToolStripItem item_ in mnuListView.DropDownItems)
+            foreach (ToolStripMenuItem item in mnuListView.DropDownItems)
             {
-                item = (ToolStripMenuItem)item_;
-                item2 = (ChatUser)item.Tag;
-                if (ChatClient.UserEquals(item2, user))
+                if (ChatClient.UserEquals((ChatUser)item.Tag, user))
                 {
                     SetUserInfo(user, item);
                     break;
@@ -1326,8 +1318,7 @@ namespace LiveSupport
         private void UserStatusCheck()
         {
             List<string> names = new List<string>();
-            TypingEntry[] arr = lastMessageList.ToArray();
-            foreach (TypingEntry message in arr)
+            foreach (TypingEntry message in lastMessageList.ToArray())
             {
                 if (DateTime.Now - message.LastTime > TimeSpan.FromSeconds(4))
                 {

@@ -54,7 +54,7 @@ namespace LiveSupport
                 AddListViewItem(user);
         }
 
-        private void mnuStatus_Click(object sender, EventArgs e)
+        private void mnuOnline_Click(object sender, EventArgs e)
         {
             climain.SetOnlineStatus(OnlineStatus.Online);
         }
@@ -656,7 +656,7 @@ namespace LiveSupport
             this.mnuConnect = new System.Windows.Forms.ToolStripMenuItem();
             this.listView = new System.Windows.Forms.ToolStrip();
             this.mnuListView = new System.Windows.Forms.ToolStripDropDownButton();
-            this.mnuClear = new CSharpWin.ButtonEx();
+            this.btnSend = new CSharpWin.ButtonEx();
             this.htmlHost = new System.Windows.Forms.Panel();
             this.htmlBox = new LiveSupport.HtmlBox();
             this.colorDialog = new System.Windows.Forms.ColorDialog();
@@ -719,7 +719,7 @@ namespace LiveSupport
             // 
             this.panel2.Controls.Add(this.chatMenuStrip);
             this.panel2.Controls.Add(this.listView);
-            this.panel2.Controls.Add(this.mnuClear);
+            this.panel2.Controls.Add(this.btnSend);
             this.panel2.Dock = System.Windows.Forms.DockStyle.Right;
             this.panel2.Location = new System.Drawing.Point(457, 0);
             this.panel2.Margin = new System.Windows.Forms.Padding(0);
@@ -781,7 +781,7 @@ namespace LiveSupport
             this.mnumsbq.Name = "mnumsbq";
             this.mnumsbq.Size = new System.Drawing.Size(161, 22);
             this.mnumsbq.Text = "忙碌";
-            this.mnumsbq.Click += new System.EventHandler(this.Screen_Click);
+            this.mnumsbq.Click += new System.EventHandler(this.mnumsbq_Click);
             // 
             // mnuBusy
             // 
@@ -802,7 +802,7 @@ namespace LiveSupport
             this.mnuOnline.Name = "mnuOnline";
             this.mnuOnline.Size = new System.Drawing.Size(152, 22);
             this.mnuOnline.Text = "在线";
-            this.mnuOnline.Click += new System.EventHandler(this.mnuStatus_Click);
+            this.mnuOnline.Click += new System.EventHandler(this.mnuOnline_Click);
             // 
             // mnuSmiley
             // 
@@ -927,17 +927,17 @@ namespace LiveSupport
             this.mnuListView.Size = new System.Drawing.Size(85, 22);
             this.mnuListView.Text = "在线访客";
             // 
-            // mnuClear
+            // btnSend
             // 
-            this.mnuClear.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
-            this.mnuClear.ForeColor = System.Drawing.Color.White;
-            this.mnuClear.Location = new System.Drawing.Point(0, 53);
-            this.mnuClear.Name = "mnuClear";
-            this.mnuClear.Size = new System.Drawing.Size(110, 45);
-            this.mnuClear.TabIndex = 2;
-            this.mnuClear.Text = "Smile";
-            this.mnuClear.UseVisualStyleBackColor = false;
-            this.mnuClear.Click += new System.EventHandler(this.SendMessage);
+            this.btnSend.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this.btnSend.ForeColor = System.Drawing.Color.White;
+            this.btnSend.Location = new System.Drawing.Point(0, 53);
+            this.btnSend.Name = "mnuClear";
+            this.btnSend.Size = new System.Drawing.Size(110, 45);
+            this.btnSend.TabIndex = 2;
+            this.btnSend.Text = "Smile";
+            this.btnSend.UseVisualStyleBackColor = false;
+            this.btnSend.Click += new System.EventHandler(this.SendMessage);
             // 
             // htmlHost
             // 
@@ -1112,7 +1112,7 @@ namespace LiveSupport
             mnuStatus_DropDownOpening(mnuStatus, e);
         }
 
-        private void Screen_Click(object sender, EventArgs e)
+        private void mnumsbq_Click(object sender, EventArgs e)
         {
             climain.SetOnlineStatus(OnlineStatus.Busy);
         }
@@ -1400,7 +1400,7 @@ namespace LiveSupport
         private ToolStripMenuItem mnuBold;
         private ToolStripMenuItem mnuSmiley;
         private ToolStripMenuItem mnuFont;
-        private CSharpWin.ButtonEx mnuClear;
+        private CSharpWin.ButtonEx btnSend;
         private IContainer components;
         private ToolStripMenuItem mnuNudge;
 

@@ -243,11 +243,11 @@ namespace LiveSupport.Tests
                 },
                 Transcript(() => id, "客服小王: first line\r\nsecond line"),
                 () => Editor(channel).Text == "" && ShowsLine(channel, "客服小王", "first line" + Environment.NewLine + "second line"),
-                () => { Ui.Click(channel, "mnuClear"); return true; },
+                () => { Ui.Click(channel, "btnSend"); return true; },
                 () =>
                 {
                     Editor(channel).SelectedText = "third";
-                    Ui.Click(channel, "mnuClear");
+                    Ui.Click(channel, "btnSend");
                     return true;
                 },
                 Until(() => "/visitor/read?id=" + id, a => a.Contains("客服小王: third") && a.Split('\n').Count(l => l.Contains(" 客服小王: ")) == 2),

@@ -486,7 +486,7 @@ namespace LiveSupport
             return html.ToString();
         }
 
-        private void EventHandler(string type, string name, object arg1, object arg2, object arg3)
+        private void OnChatEvent(string type, string name, object arg1, object arg2, object arg3)
         {
             if (type == "Connection")
             {
@@ -1015,12 +1015,12 @@ namespace LiveSupport
             document.write(new object[] { "</body></html>" });
             document.close();
             climain = channelclient;
-            climain.AttachAllEvent(new ChatEventHandler(EventHandler));
+            climain.AttachAllEvent(new ChatEventHandler(OnChatEvent));
             this.Disposed += delegate
             {
                 if (climain != null)
                 {
-                    climain.DetachAllEvent(new ChatEventHandler(EventHandler));
+                    climain.DetachAllEvent(new ChatEventHandler(OnChatEvent));
                     if (autodispose)
                     {
                         climain.Disconnect(true);
@@ -1040,7 +1040,7 @@ namespace LiveSupport
             }
             else
             {
-                EventHandler("Connection", "Connected", null, null, null);
+                OnChatEvent("Connection", "Connected", null, null, null);
             }
         }
 

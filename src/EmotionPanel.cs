@@ -58,8 +58,7 @@ namespace LiveSupport
                 string[] imgs = SuffixLookup.SuffixTable.LoadLabels();
                 for (int i = 0; i < imgs.Length; i++)
                 {
-                    string img = imgs[i];
-                    AddIcon(i, img);
+                    AddIcon(i, imgs[i]);
                 }
             }
 

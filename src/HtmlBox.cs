@@ -155,8 +155,7 @@ namespace LiveSupport {
 
         private void SpecialCharMenuItem_Click(object sender, EventArgs e) {
             ToolStripMenuItem item = (ToolStripMenuItem)sender;
-            string h = (string)item.Tag;
-            InsertHTML(h);
+            InsertHTML((string)item.Tag);
         }
 
         private void mUpFgBckTopSpyaceToolBar_DropDownOpening(object sender, EventArgs e) {
@@ -238,19 +237,17 @@ namespace LiveSupport {
             // InsertImageMenus is read from app settings. Entries may be separated by '|' or ','.
             // Empty entries are dropped, so "a||b," gives two items.
             string imageNames = ConfigurationManager.AppSettings["InsertImageMenus"];
-            string image;
             if(!string.IsNullOrEmpty(imageNames)) {
                 string[] images = imageNames.Split(new char[] { '|', ',' }, StringSplitOptions.RemoveEmptyEntries);
                 for(int i = 0; i < images.Length; i++) {
-                    image = images[i];
+                    string image = images[i];
                     ToolStripMenuItem item = new ToolStripMenuItem();
                     item.Text = image;
                     item.Tag = image;
-                    ToolStripMenuItem menuItem = item;
                     // Each configured entry is inserted as raw HTML through its Tag, so an entry
                     // may hold markup as well as a plain character.
-                    menuItem.Click += new EventHandler(this.SpecialCharMenuItem_Click);
-                    mUpFgBckTopSpyaceToolBar.DropDownItems.Add(menuItem);
+                    item.Click += new EventHandler(this.SpecialCharMenuItem_Click);
+                    mUpFgBckTopSpyaceToolBar.DropDownItems.Add(item);
                 }
             }
             // The document must exist before it is cast and written, and every step below depends
@@ -292,10 +289,9 @@ namespace LiveSupport {
                 ToolStripMenuItem item = new ToolStripMenuItem();
                 item.Text = image;
                 item.Tag = image;
-                ToolStripMenuItem menuItem = item;
-                MyUtility.LoadImageForMenuItem(menuItem, image);
-                menuItem.Click += new EventHandler(this.insertImgsubmenuItem1_Click);
-                mInsertImageButton.DropDownItems.Add(menuItem);
+                MyUtility.LoadImageForMenuItem(item, image);
+                item.Click += new EventHandler(this.insertImgsubmenuItem1_Click);
+                mInsertImageButton.DropDownItems.Add(item);
             }
             // The organize entry is always added last, even when the list is empty.
             ToolStripMenuItem menu = new ToolStripMenuItem();
@@ -648,7 +644,6 @@ namespace LiveSupport {
         /// back onto the HTML through the handlers below.
         /// </summary>
         public bool ShowSpellCheck(bool showform) {
-            bool flag;
             // The handlers are removed before being added again, so repeated calls keep exactly
             // one subscription and do not apply each correction twice.
             mSpell.DeletedWord -= new Spelling.DeletedWordEventHandler(this.Spell_DeletedWord);
@@ -658,12 +653,7 @@ namespace LiveSupport {
             mSpell.Text = this.TextContent;
             mSpell.SuggestionForm.TopMost = true;
             // ShowDialog is only written when it differs from the requested mode.
-            if(mSpell.ShowDialog == showform) {
-                flag = true;
-            } else {
-                flag = false;
-            }
-            if(!flag) {
+            if(mSpell.ShowDialog != showform) {
                 mSpell.ShowDialog = showform;
             }
             // The value returned is the negation of SpellCheck's result.
@@ -692,9 +682,8 @@ namespace LiveSupport {
                 item.Tag = name;
                 item.ToolTipText = SnippetsForm.GetSnippetHtml(name);
                 item.Image = Properties.Resources.smallnote;
-                ToolStripMenuItem menuItem = item;
-                menuItem.Click += new EventHandler(this.insertLinkToolStripMenuItem_Click);
-                mInsertSnippetButton.DropDownItems.Add(menuItem);
+                item.Click += new EventHandler(this.insertLinkToolStripMenuItem_Click);
+                mInsertSnippetButton.DropDownItems.Add(item);
             }
             ToolStripMenuItem menu = new ToolStripMenuItem();
             menu.Text = "&organize";
@@ -763,8 +752,7 @@ namespace LiveSupport {
 
         private void UrlMenuItem_Click(object sender, EventArgs e) {
             ToolStripMenuItem item = (ToolStripMenuItem)sender;
-            string id = (string)item.Tag;
-            AddLinkToHTML(id);
+            AddLinkToHTML((string)item.Tag);
         }
 
         private void insertLinkToolStripMenuItem_DropDownOpening(object sender, EventArgs e) {
@@ -784,9 +772,8 @@ namespace LiveSupport {
                 }
                 item.Image = Properties.Resources.smalllink;
                 item.Tag = url;
-                ToolStripMenuItem menuItem = item;
-                menuItem.Click += new EventHandler(this.UrlMenuItem_Click);
-                mInsertUrlButton2.DropDownItems.Add(menuItem);
+                item.Click += new EventHandler(this.UrlMenuItem_Click);
+                mInsertUrlButton2.DropDownItems.Add(item);
             }
             ToolStripMenuItem menu = new ToolStripMenuItem();
             menu.Text = "&organize";

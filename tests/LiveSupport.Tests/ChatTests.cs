@@ -446,9 +446,9 @@ namespace LiveSupport.Tests
                     return true;
                 },
                 () => box.HTMLContent == "<b>hello</b> world",
-                press("mRedoButton"),
-                () => box.HTMLContent == "hello world",
                 press("mUndoButton"),
+                () => box.HTMLContent == "hello world",
+                press("mRedoButton"),
                 () => box.HTMLContent == "<b>hello</b> world",
                 () =>
                 {

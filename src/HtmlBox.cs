@@ -18,9 +18,9 @@ namespace LiveSupport {
     public class HtmlBox: UserControl {
         private IContainer components;
         private ToolStrip mDownToolBar;
-        private ToolStripButton mCleanupButton;
+        private ToolStripButton mCutButton;
         private ToolStripButton mCopyButton;
-        private ToolStripButton mInsertTableButton;
+        private ToolStripButton mPasteButton;
         private ToolStripButton mClearButton;
         private ToolStripSeparator mUpBarTopSpace1ToolBarSeparator9;
         private ToolStripButton mUndoButton;
@@ -30,9 +30,9 @@ namespace LiveSupport {
         private ToolStripDropDownButton mInsertSnippetButton;
         private ToolStripDropDownButton mInsertUrlButton2;
         private ToolStripDropDownButton mInsertImageButton;
-        private ToolStripButton mInsertTimeButton2;
-        private ToolStripDropDownButton mUpFgBckTopSpyaceToolBar;
-        private ToolStripButton mCopyButton2;
+        private ToolStripButton mDeleteButton;
+        private ToolStripDropDownButton mSpecialCharButton;
+        private ToolStripButton mKeyboardButton;
         private ToolStrip mTopToolBar;
         private ToolStripButton mBoldButton;
         private ToolStripButton mItalicButton;
@@ -158,7 +158,7 @@ namespace LiveSupport {
             InsertHTML((string)item.Tag);
         }
 
-        private void mUpFgBckTopSpyaceToolBar_DropDownOpening(object sender, EventArgs e) {
+        private void mSpecialCharButton_DropDownOpening(object sender, EventArgs e) {
         }
 
         private void ClearButton_Click(object sender, EventArgs e) {
@@ -247,7 +247,7 @@ namespace LiveSupport {
                     // Each configured entry is inserted as raw HTML through its Tag, so an entry
                     // may hold markup as well as a plain character.
                     item.Click += new EventHandler(this.SpecialCharMenuItem_Click);
-                    mUpFgBckTopSpyaceToolBar.DropDownItems.Add(item);
+                    mSpecialCharButton.DropDownItems.Add(item);
                 }
             }
             // The document must exist before it is cast and written, and every step below depends
@@ -304,9 +304,9 @@ namespace LiveSupport {
 
         private void InitComponents() {
             this.mDownToolBar = new ToolStrip();
-            this.mCleanupButton = new ToolStripButton();
+            this.mCutButton = new ToolStripButton();
             this.mCopyButton = new ToolStripButton();
-            this.mInsertTableButton = new ToolStripButton();
+            this.mPasteButton = new ToolStripButton();
             this.mClearButton = new ToolStripButton();
             this.mUpBarTopSpace1ToolBarSeparator9 = new ToolStripSeparator();
             this.mUndoButton = new ToolStripButton();
@@ -316,9 +316,9 @@ namespace LiveSupport {
             this.mInsertSnippetButton = new ToolStripDropDownButton();
             this.mInsertUrlButton2 = new ToolStripDropDownButton();
             this.mInsertImageButton = new ToolStripDropDownButton();
-            this.mInsertTimeButton2 = new ToolStripButton();
-            this.mUpFgBckTopSpyaceToolBar = new ToolStripDropDownButton();
-            this.mCopyButton2 = new ToolStripButton();
+            this.mDeleteButton = new ToolStripButton();
+            this.mSpecialCharButton = new ToolStripDropDownButton();
+            this.mKeyboardButton = new ToolStripButton();
             this.mTopToolBar = new ToolStrip();
             this.mBoldButton = new ToolStripButton();
             this.mItalicButton = new ToolStripButton();
@@ -338,9 +338,9 @@ namespace LiveSupport {
             base.SuspendLayout();
             this.mDownToolBar.BackColor = SystemColors.MenuBar;
             ToolStripItem[] itemArray1 = new ToolStripItem[12];
-            itemArray1[0] = this.mCleanupButton;
+            itemArray1[0] = this.mCutButton;
             itemArray1[1] = this.mCopyButton;
-            itemArray1[2] = this.mInsertTableButton;
+            itemArray1[2] = this.mPasteButton;
             itemArray1[3] = this.mClearButton;
             itemArray1[4] = this.mUpBarTopSpace1ToolBarSeparator9;
             itemArray1[5] = this.mUndoButton;
@@ -359,13 +359,13 @@ namespace LiveSupport {
             this.mDownToolBar.Size = new Size(0x1fa, 0x19);
             this.mDownToolBar.TabIndex = 6;
             this.mDownToolBar.Text = "toolStrip1";
-            this.mCleanupButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
-            this.mCleanupButton.Image = Properties.Resources.cut;
-            this.mCleanupButton.ImageTransparentColor = Color.Magenta;
-            this.mCleanupButton.Name = "mCleanupButton";
-            this.mCleanupButton.Size = new Size(0x17, 0x16);
-            this.mCleanupButton.Text = "Cut";
-            this.mCleanupButton.Click += new EventHandler(this.CutButton_Click);
+            this.mCutButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
+            this.mCutButton.Image = Properties.Resources.cut;
+            this.mCutButton.ImageTransparentColor = Color.Magenta;
+            this.mCutButton.Name = "mCutButton";
+            this.mCutButton.Size = new Size(0x17, 0x16);
+            this.mCutButton.Text = "Cut";
+            this.mCutButton.Click += new EventHandler(this.CutButton_Click);
             this.mCopyButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
             this.mCopyButton.Image = Properties.Resources.copy;
             this.mCopyButton.ImageTransparentColor = Color.Magenta;
@@ -373,13 +373,13 @@ namespace LiveSupport {
             this.mCopyButton.Size = new Size(0x17, 0x16);
             this.mCopyButton.Text = "Copy";
             this.mCopyButton.Click += new EventHandler(this.CopyButton_Click);
-            this.mInsertTableButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
-            this.mInsertTableButton.Image = Properties.Resources.paste;
-            this.mInsertTableButton.ImageTransparentColor = Color.Magenta;
-            this.mInsertTableButton.Name = "mInsertTableButton";
-            this.mInsertTableButton.Size = new Size(0x17, 0x16);
-            this.mInsertTableButton.Text = "Paste";
-            this.mInsertTableButton.Click += new EventHandler(this.mCopyButton3_Click);
+            this.mPasteButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
+            this.mPasteButton.Image = Properties.Resources.paste;
+            this.mPasteButton.ImageTransparentColor = Color.Magenta;
+            this.mPasteButton.Name = "mPasteButton";
+            this.mPasteButton.Size = new Size(0x17, 0x16);
+            this.mPasteButton.Text = "Paste";
+            this.mPasteButton.Click += new EventHandler(this.mPasteButton_Click);
             this.mClearButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
             this.mClearButton.Image = Properties.Resources.cleanup;
             this.mClearButton.ImageTransparentColor = Color.Magenta;
@@ -433,27 +433,27 @@ namespace LiveSupport {
             this.mInsertImageButton.Size = new Size(0x1d, 0x16);
             this.mInsertImageButton.Text = "Insert Image";
             this.mInsertImageButton.DropDownOpening += new EventHandler(this.insertImgToolStripMenuItem_DropDownOpening);
-            this.mUpFgBckTopSpyaceToolBar.DisplayStyle = ToolStripItemDisplayStyle.Image;
-            this.mUpFgBckTopSpyaceToolBar.Image = Properties.Resources.specialchar;
-            this.mUpFgBckTopSpyaceToolBar.ImageTransparentColor = Color.Magenta;
-            this.mUpFgBckTopSpyaceToolBar.Name = "mUpFgBckTopSpyaceToolBar";
-            this.mUpFgBckTopSpyaceToolBar.Size = new Size(0x1d, 0x16);
-            this.mUpFgBckTopSpyaceToolBar.Text = "Insert Special Char";
-            this.mUpFgBckTopSpyaceToolBar.DropDownOpening += new EventHandler(this.mUpFgBckTopSpyaceToolBar_DropDownOpening);
-            this.mInsertTimeButton2.DisplayStyle = ToolStripItemDisplayStyle.Image;
-            this.mInsertTimeButton2.Image = Properties.Resources.delete;
-            this.mInsertTimeButton2.ImageTransparentColor = Color.Magenta;
-            this.mInsertTimeButton2.Name = "mInsertTimeButton2";
-            this.mInsertTimeButton2.Size = new Size(0x17, 0x16);
-            this.mInsertTimeButton2.Text = "Del";
-            this.mInsertTimeButton2.Click += new EventHandler(this.mInsertTimeButton2_Click);
-            this.mCopyButton2.DisplayStyle = ToolStripItemDisplayStyle.Image;
-            this.mCopyButton2.Image = Properties.Resources.keyboard;
-            this.mCopyButton2.ImageTransparentColor = Color.Magenta;
-            this.mCopyButton2.Name = "mCopyButton2";
-            this.mCopyButton2.Size = new Size(0x17, 0x16);
-            this.mCopyButton2.Text = "Keyboard";
-            this.mCopyButton2.Click += new EventHandler(this.mCopyButton2_Click);
+            this.mSpecialCharButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
+            this.mSpecialCharButton.Image = Properties.Resources.specialchar;
+            this.mSpecialCharButton.ImageTransparentColor = Color.Magenta;
+            this.mSpecialCharButton.Name = "mSpecialCharButton";
+            this.mSpecialCharButton.Size = new Size(0x1d, 0x16);
+            this.mSpecialCharButton.Text = "Insert Special Char";
+            this.mSpecialCharButton.DropDownOpening += new EventHandler(this.mSpecialCharButton_DropDownOpening);
+            this.mDeleteButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
+            this.mDeleteButton.Image = Properties.Resources.delete;
+            this.mDeleteButton.ImageTransparentColor = Color.Magenta;
+            this.mDeleteButton.Name = "mDeleteButton";
+            this.mDeleteButton.Size = new Size(0x17, 0x16);
+            this.mDeleteButton.Text = "Del";
+            this.mDeleteButton.Click += new EventHandler(this.mDeleteButton_Click);
+            this.mKeyboardButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
+            this.mKeyboardButton.Image = Properties.Resources.keyboard;
+            this.mKeyboardButton.ImageTransparentColor = Color.Magenta;
+            this.mKeyboardButton.Name = "mKeyboardButton";
+            this.mKeyboardButton.Size = new Size(0x17, 0x16);
+            this.mKeyboardButton.Text = "Keyboard";
+            this.mKeyboardButton.Click += new EventHandler(this.mKeyboardButton_Click);
             this.mTopToolBar.BackColor = SystemColors.MenuBar;
             ToolStripItem[] itemArray2 = new ToolStripItem[12];
             itemArray2[0] = this.mBoldButton;
@@ -466,8 +466,8 @@ namespace LiveSupport {
             itemArray2[7] = this.mSubScriptButton;
             itemArray2[8] = this.mInsertDateTimeButton;
             itemArray2[9] = this.mInsertTimeButton;
-            itemArray2[10] = this.mUpFgBckTopSpyaceToolBar;
-            itemArray2[11] = this.mCopyButton2;
+            itemArray2[10] = this.mSpecialCharButton;
+            itemArray2[11] = this.mKeyboardButton;
             this.mTopToolBar.Items.AddRange(itemArray2);
             this.mTopToolBar.Location = new Point(0, 0x19);
             this.mTopToolBar.Name = "mTopToolBar";
@@ -563,7 +563,7 @@ namespace LiveSupport {
             base.PerformLayout();
         }
 
-        private void mCopyButton2_Click(object sender, EventArgs e) {
+        private void mKeyboardButton_Click(object sender, EventArgs e) {
             using(KeyboardForm f = new KeyboardForm()) {
                 if(DialogResult.OK == f.ShowDialog(this)) {
                     // Text from the on-screen keyboard is encoded before insertion, so characters
@@ -573,7 +573,7 @@ namespace LiveSupport {
             }
         }
 
-        private void mCopyButton3_Click(object sender, EventArgs e) {
+        private void mPasteButton_Click(object sender, EventArgs e) {
             mBrowser.Document.execCommand("Paste", true, null);
         }
 
@@ -627,7 +627,7 @@ namespace LiveSupport {
             InsertHTML(DateTime.Now.ToShortTimeString());
         }
 
-        private void mInsertTimeButton2_Click(object sender, EventArgs e) {
+        private void mDeleteButton_Click(object sender, EventArgs e) {
             mBrowser.Document.execCommand("Delete", true, null);
         }
 

@@ -462,12 +462,12 @@ namespace LiveSupport.Tests
                 () => box.HTMLContent == "<b>hello</b> <i><u><strike><sup><sub>world</sub></sup></strike></u></i>",
                 press("mRemoveFormatButton"),
                 () => box.HTMLContent == "hello world" && editor.Text == "hello world",
-                () => { editor.Select(0, 6); Ui.Click(box, "mCleanupButton"); return true; },
+                () => { editor.Select(0, 6); Ui.Click(box, "mCutButton"); return true; },
                 () => editor.Text == "world",
-                () => { editor.Select(5, 0); Ui.Click(box, "mInsertTableButton"); return true; },
+                () => { editor.Select(5, 0); Ui.Click(box, "mPasteButton"); return true; },
                 () => editor.Text == "worldhello ",
                 () => { editor.Select(0, 5); Ui.Click(box, "mCopyButton"); return true; },
-                () => { editor.Select(editor.TextLength, 0); Ui.Click(box, "mInsertTableButton"); return true; },
+                () => { editor.Select(editor.TextLength, 0); Ui.Click(box, "mPasteButton"); return true; },
                 () => editor.Text == "worldhello world",
                 press("mClearButton"),
                 () => editor.Text == "",
@@ -477,7 +477,7 @@ namespace LiveSupport.Tests
                 press("mClearButton"),
                 () =>
                 {
-                    ToolStripDropDownButton special = Ui.Field<ToolStripDropDownButton>(box, "mUpFgBckTopSpyaceToolBar");
+                    ToolStripDropDownButton special = Ui.Field<ToolStripDropDownButton>(box, "mSpecialCharButton");
                     Assert.Equal(new[] { "©", "®", "™" }, special.DropDownItems.Cast<ToolStripItem>().Select(i => i.Text));
                     Ui.Later(() => special.DropDownItems[0].PerformClick());
                     Ui.Click(box, "mInsertUrlButton");

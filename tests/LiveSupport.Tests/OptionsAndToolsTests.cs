@@ -376,7 +376,7 @@ namespace LiveSupport.Tests
             HtmlBox box = null;
             KeyboardForm keyboard = null;
             List<Func<bool>> steps = new List<Func<bool>>(OpenEditor(b => box = b));
-            steps.Add(() => { box.TextContent = ""; Ui.Click(box, "mCopyButton2"); return true; });
+            steps.Add(() => { box.TextContent = ""; Ui.Click(box, "mKeyboardButton"); return true; });
             steps.Add(Visible<KeyboardForm>(f => keyboard = f));
             steps.Add(() =>
             {

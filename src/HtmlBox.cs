@@ -193,10 +193,10 @@ namespace LiveSupport {
         }
 
         /// <summary>
-        /// Runs on every keyup, not only when the document finishes loading. It checks the text
+        /// Runs on every keyup. It checks the text
         /// just before the caret for a known shortcut and replaces it in place.
         /// </summary>
-        private void HtmlControl_DocumentComplete(object sender, EventArgs e) {
+        private void HtmlBox_KeyUp(object sender, EventArgs e) {
             string range;
             int i;
             IHTMLTxtRange docSelection = mBrowser.Document.selection.createRange() as IHTMLTxtRange;
@@ -230,7 +230,7 @@ namespace LiveSupport {
         /// Builds the editable document once the control loads. This is skipped in the designer,
         /// where no live document or config is available.
         /// </summary>
-        private void HtmlControl_Load(object sender, EventArgs e) {
+        private void HtmlBox_Load(object sender, EventArgs e) {
             if(MyUtility.IsDesignMode(this)) {
                 return;
             }
@@ -269,10 +269,10 @@ namespace LiveSupport {
             this.mBrowser.Document.body.style.margin = "4px 4px 4px 4px";
             ((IHTMLElement3)((DispHTMLDocument)this.mBrowser.Document).body).contentEditable = "true";
             ((DispHTMLDocument)this.mBrowser.Document).attachEvent("onkeydown", new DelegateDispatcher(new EventHandler(this.HtmlBox_EnterKeyPressed), new Object[] { this, EventArgs.Empty }));
-            ((DispHTMLDocument)this.mBrowser.Document).attachEvent("onkeyup", new DelegateDispatcher(new EventHandler(this.HtmlControl_DocumentComplete), new Object[] { this, EventArgs.Empty }));
+            ((DispHTMLDocument)this.mBrowser.Document).attachEvent("onkeyup", new DelegateDispatcher(new EventHandler(this.HtmlBox_KeyUp), new Object[] { this, EventArgs.Empty }));
         }
 
-        private void insertImgsubmenuItem1_Click(object sender, EventArgs e) {
+        private void ImageMenuItem_Click(object sender, EventArgs e) {
             ToolStripMenuItem item = (ToolStripMenuItem)sender;
             this.InsertHTML("<img src=\"" + ((string)item.Tag) + "\">");
         }
@@ -290,7 +290,7 @@ namespace LiveSupport {
                 item.Text = image;
                 item.Tag = image;
                 MyUtility.LoadImageForMenuItem(item, image);
-                item.Click += new EventHandler(this.insertImgsubmenuItem1_Click);
+                item.Click += new EventHandler(this.ImageMenuItem_Click);
                 mInsertImageButton.DropDownItems.Add(item);
             }
             // The organize entry is always added last, even when the list is empty.
@@ -554,7 +554,7 @@ namespace LiveSupport {
             base.Controls.Add(this.mDownToolBar);
             base.Name = "HtmlBox";
             base.Size = new Size(0x1fa, 0x4b);
-            base.Load += new EventHandler(this.HtmlControl_Load);
+            base.Load += new EventHandler(this.HtmlBox_Load);
             this.mDownToolBar.ResumeLayout(false);
             this.mDownToolBar.PerformLayout();
             this.mTopToolBar.ResumeLayout(false);
@@ -660,7 +660,7 @@ namespace LiveSupport {
             return !mSpell.SpellCheck();
         }
 
-        private void insertLinkToolStripMenuItem_Click(object sender, EventArgs e) {
+        private void SnippetMenuItem_Click(object sender, EventArgs e) {
             ToolStripMenuItem item = (ToolStripMenuItem)sender;
             string html = SnippetsForm.GetSnippetHtml((string)item.Tag);
             if(!string.IsNullOrEmpty(html)) {
@@ -682,7 +682,7 @@ namespace LiveSupport {
                 item.Tag = name;
                 item.ToolTipText = SnippetsForm.GetSnippetHtml(name);
                 item.Image = Properties.Resources.smallnote;
-                item.Click += new EventHandler(this.insertLinkToolStripMenuItem_Click);
+                item.Click += new EventHandler(this.SnippetMenuItem_Click);
                 mInsertSnippetButton.DropDownItems.Add(item);
             }
             ToolStripMenuItem menu = new ToolStripMenuItem();

@@ -22,10 +22,10 @@ namespace LiveSupport {
         private ToolStripButton mCopyButton;
         private ToolStripButton mPasteButton;
         private ToolStripButton mClearButton;
-        private ToolStripSeparator mUpBarTopSpace1ToolBarSeparator9;
+        private ToolStripSeparator mSeparator1;
         private ToolStripButton mUndoButton;
         private ToolStripButton mRedoButton;
-        private ToolStripSeparator mSelectWordsToolBarSeparator1;
+        private ToolStripSeparator mSeparator2;
         private ToolStripButton mInsertUrlButton;
         private ToolStripDropDownButton mInsertSnippetButton;
         private ToolStripDropDownButton mInsertUrlButton2;
@@ -38,7 +38,7 @@ namespace LiveSupport {
         private ToolStripButton mItalicButton;
         private ToolStripButton mUnderlineButton;
         private ToolStripButton mStrikeButton;
-        private ToolStripSeparator mUpStyleToolBarSpace2ToolBarSeparator1;
+        private ToolStripSeparator mSeparator3;
         private ToolStripButton mRemoveFormatButton;
         private ToolStripButton mSuperScriptButton;
         private ToolStripButton mSubScriptButton;
@@ -308,10 +308,10 @@ namespace LiveSupport {
             this.mCopyButton = new ToolStripButton();
             this.mPasteButton = new ToolStripButton();
             this.mClearButton = new ToolStripButton();
-            this.mUpBarTopSpace1ToolBarSeparator9 = new ToolStripSeparator();
+            this.mSeparator1 = new ToolStripSeparator();
             this.mUndoButton = new ToolStripButton();
             this.mRedoButton = new ToolStripButton();
-            this.mSelectWordsToolBarSeparator1 = new ToolStripSeparator();
+            this.mSeparator2 = new ToolStripSeparator();
             this.mInsertUrlButton = new ToolStripButton();
             this.mInsertSnippetButton = new ToolStripDropDownButton();
             this.mInsertUrlButton2 = new ToolStripDropDownButton();
@@ -324,7 +324,7 @@ namespace LiveSupport {
             this.mItalicButton = new ToolStripButton();
             this.mUnderlineButton = new ToolStripButton();
             this.mStrikeButton = new ToolStripButton();
-            this.mUpStyleToolBarSpace2ToolBarSeparator1 = new ToolStripSeparator();
+            this.mSeparator3 = new ToolStripSeparator();
             this.mRemoveFormatButton = new ToolStripButton();
             this.mSuperScriptButton = new ToolStripButton();
             this.mSubScriptButton = new ToolStripButton();
@@ -342,10 +342,10 @@ namespace LiveSupport {
             itemArray1[1] = this.mCopyButton;
             itemArray1[2] = this.mPasteButton;
             itemArray1[3] = this.mClearButton;
-            itemArray1[4] = this.mUpBarTopSpace1ToolBarSeparator9;
+            itemArray1[4] = this.mSeparator1;
             itemArray1[5] = this.mUndoButton;
             itemArray1[6] = this.mRedoButton;
-            itemArray1[7] = this.mSelectWordsToolBarSeparator1;
+            itemArray1[7] = this.mSeparator2;
             itemArray1[8] = this.mInsertUrlButton;
             itemArray1[9] = this.mInsertSnippetButton;
             itemArray1[10] = this.mInsertUrlButton2;
@@ -387,8 +387,8 @@ namespace LiveSupport {
             this.mClearButton.Size = new Size(0x17, 0x16);
             this.mClearButton.Text = "Clear";
             this.mClearButton.Click += new EventHandler(this.ClearButton_Click);
-            this.mUpBarTopSpace1ToolBarSeparator9.Name = "mUpBarTopSpace1ToolBarSeparator9";
-            this.mUpBarTopSpace1ToolBarSeparator9.Size = new Size(6, 0x19);
+            this.mSeparator1.Name = "mSeparator1";
+            this.mSeparator1.Size = new Size(6, 0x19);
             this.mUndoButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
             this.mUndoButton.Image = Properties.Resources.undo;
             this.mUndoButton.ImageTransparentColor = Color.Magenta;
@@ -403,8 +403,8 @@ namespace LiveSupport {
             this.mRedoButton.Size = new Size(0x17, 0x16);
             this.mRedoButton.Text = "Redo";
             this.mRedoButton.Click += new EventHandler(this.Redo_Click);
-            this.mSelectWordsToolBarSeparator1.Name = "mSelectWordsToolBarSeparator1";
-            this.mSelectWordsToolBarSeparator1.Size = new Size(6, 0x19);
+            this.mSeparator2.Name = "mSeparator2";
+            this.mSeparator2.Size = new Size(6, 0x19);
             this.mInsertUrlButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
             this.mInsertUrlButton.Image = Properties.Resources.link;
             this.mInsertUrlButton.ImageTransparentColor = Color.Magenta;
@@ -460,7 +460,7 @@ namespace LiveSupport {
             itemArray2[1] = this.mItalicButton;
             itemArray2[2] = this.mUnderlineButton;
             itemArray2[3] = this.mStrikeButton;
-            itemArray2[4] = this.mUpStyleToolBarSpace2ToolBarSeparator1;
+            itemArray2[4] = this.mSeparator3;
             itemArray2[5] = this.mRemoveFormatButton;
             itemArray2[6] = this.mSuperScriptButton;
             itemArray2[7] = this.mSubScriptButton;
@@ -504,8 +504,8 @@ namespace LiveSupport {
             this.mStrikeButton.Text = "Strikethrough";
             this.mStrikeButton.ToolTipText = "Strike through";
             this.mStrikeButton.Click += new EventHandler(this.mStrikeButton_Click);
-            this.mUpStyleToolBarSpace2ToolBarSeparator1.Name = "mUpStyleToolBarSpace2ToolBarSeparator1";
-            this.mUpStyleToolBarSpace2ToolBarSeparator1.Size = new Size(6, 0x19);
+            this.mSeparator3.Name = "mSeparator3";
+            this.mSeparator3.Size = new Size(6, 0x19);
             this.mRemoveFormatButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
             this.mRemoveFormatButton.Image = Properties.Resources.removeformat;
             this.mRemoveFormatButton.ImageTransparentColor = Color.Magenta;

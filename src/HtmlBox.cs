@@ -197,8 +197,8 @@ namespace LiveSupport {
         /// just before the caret for a known shortcut and replaces it in place.
         /// </summary>
         private void HtmlBox_KeyUp(object sender, EventArgs e) {
-            string range;
-            int i;
+            string suffix;
+            int index;
             IHTMLTxtRange docSelection = mBrowser.Document.selection.createRange() as IHTMLTxtRange;
             if(docSelection == null) {
                 // A selected picture or control gives a control range: there is no text before a caret.
@@ -212,14 +212,14 @@ namespace LiveSupport {
             // Near the start of the document, move and moveEnd stop at the boundary, so the probe
             // can hold fewer than 6 characters.
             qRange.moveEnd("character", 6);
-            if(SuffixLookup.SuffixTable.TryMatchSuffix(qRange.text, out range, out i)) {
+            if(SuffixLookup.SuffixTable.TryMatchSuffix(qRange.text, out suffix, out index)) {
                 // A fresh copy of the caret range is taken so that only the matched suffix, sized
                 // by its own length, gets selected and replaced, not the whole 6-character probe.
                 qRange = docSelection.duplicate();
-                qRange.move("character", -range.Length);
-                qRange.moveEnd("character", range.Length);
+                qRange.move("character", -suffix.Length);
+                qRange.moveEnd("character", suffix.Length);
                 qRange.select();
-                qRange.pasteHTML("<a target=\"_blank\" href=\"" + range + "\">" + i + "</a>");
+                qRange.pasteHTML("<a target=\"_blank\" href=\"" + suffix + "\">" + index + "</a>");
             }
             // Raised after every keyup whether or not a shortcut matched, so overrides see each
             // keystroke as a content change.

@@ -1649,7 +1649,7 @@ namespace mshtml
             HTMLElementClass body = Body;
             string[] before = Snapshot();
             HtmlLayout layout = LayoutOf(body);
-            int length0 = layout.Text.Length;
+            int originalLength = layout.Text.Length;
             // Replacement text goes where the removed text began, so it keeps that text's formatting.
             HtmlLayout.Anchor? replaced = null;
             List<HTMLDOMTextNodeClass> emptied = new List<HTMLDOMTextNodeClass>();
@@ -1665,7 +1665,7 @@ namespace mshtml
                 }
                 emptied = DeleteText(layout, start, end);
             }
-            int length1 = LayoutOf(body).Text.Length;
+            int lengthAfterDelete = LayoutOf(body).Text.Length;
             if (!string.IsNullOrEmpty(html))
             {
                 HtmlLayout.Anchor at = replaced ?? LayoutOf(body).AnchorAt(start);
@@ -1695,8 +1695,8 @@ namespace mshtml
                     node.parent.RemoveChild(node);
                 }
             }
-            int length2 = LayoutOf(body).Text.Length;
-            int newEnd = start + (length2 - length1);
+            int lengthAfterInsert = LayoutOf(body).Text.Length;
+            int newEnd = start + (lengthAfterInsert - lengthAfterDelete);
             undo.Add(before);
             if (undo.Count > UndoLimit)
             {
@@ -1709,7 +1709,7 @@ namespace mshtml
             }
             else if (SelectionStart >= end)
             {
-                SetSelection(SelectionStart + length2 - length0, SelectionLength);
+                SetSelection(SelectionStart + lengthAfterInsert - originalLength, SelectionLength);
             }
             return newEnd;
         }

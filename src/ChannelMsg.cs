@@ -211,7 +211,7 @@ namespace LiveSupport
             htmlBox.TopToolStrip.Items.Add(nudge);
         }
 
-        private void htmlBox_PaintDropDown(object sender, PaintEventArgs e)
+        private void FormatMenuItem_Paint(object sender, PaintEventArgs e)
         {
             ToolStripMenuItem item = (ToolStripMenuItem)sender;
             if (item.Checked)
@@ -824,7 +824,7 @@ namespace LiveSupport
             this.mnuBold.Size = new System.Drawing.Size(152, 22);
             this.mnuBold.Text = "粗体";
             this.mnuBold.CheckedChanged += new System.EventHandler(this.mnuBold_Click);
-            this.mnuBold.Paint += new System.Windows.Forms.PaintEventHandler(this.htmlBox_PaintDropDown);
+            this.mnuBold.Paint += new System.Windows.Forms.PaintEventHandler(this.FormatMenuItem_Paint);
             // 
             // mnuItalic
             // 
@@ -836,7 +836,7 @@ namespace LiveSupport
             this.mnuItalic.Size = new System.Drawing.Size(152, 22);
             this.mnuItalic.Text = "斜体";
             this.mnuItalic.CheckedChanged += new System.EventHandler(this.mnuItalic_Click);
-            this.mnuItalic.Paint += new System.Windows.Forms.PaintEventHandler(this.htmlBox_PaintDropDown);
+            this.mnuItalic.Paint += new System.Windows.Forms.PaintEventHandler(this.FormatMenuItem_Paint);
             // 
             // mnuUnderline
             // 
@@ -847,7 +847,7 @@ namespace LiveSupport
             this.mnuUnderline.Size = new System.Drawing.Size(152, 22);
             this.mnuUnderline.Text = "下划线";
             this.mnuUnderline.CheckedChanged += new System.EventHandler(this.mnuUnderline_Click);
-            this.mnuUnderline.Paint += new System.Windows.Forms.PaintEventHandler(this.htmlBox_PaintDropDown);
+            this.mnuUnderline.Paint += new System.Windows.Forms.PaintEventHandler(this.FormatMenuItem_Paint);
             // 
             // mnuFont
             // 

@@ -54,7 +54,7 @@ namespace LiveSupport
                 AddListViewItem(user);
         }
 
-        private void mnuStatus_Click(object sender, EventArgs e)
+        private void mnuOnline_Click(object sender, EventArgs e)
         {
             climain.SetOnlineStatus(OnlineStatus.Online);
         }
@@ -193,27 +193,25 @@ namespace LiveSupport
             sendfile.DisplayStyle = ToolStripItemDisplayStyle.Image;
             sendfile.Text = mnuSendFile.Text;
             sendfile.Image = mnuSendFile.Image;
-            ToolStripButton mnusend = sendfile;
-            mnusend.Click += delegate
+            sendfile.Click += delegate
             {
                 mnuSendFile.PerformClick();
             };
 
-            htmlBox.TopToolStrip.Items.Add(mnusend);
+            htmlBox.TopToolStrip.Items.Add(sendfile);
             ToolStripButton nudge = new ToolStripButton();
             nudge.DisplayStyle = ToolStripItemDisplayStyle.Image;
             nudge.Text = mnuNudge.Text;
             nudge.Image = mnuNudge.Image;
-            ToolStripButton mnunudge = nudge;
 
-            mnunudge.Click += delegate
+            nudge.Click += delegate
             {
                 mnuNudge.PerformClick();
             };
-            htmlBox.TopToolStrip.Items.Add(mnunudge);
+            htmlBox.TopToolStrip.Items.Add(nudge);
         }
 
-        private void htmlBox_PaintDropDown(object sender, PaintEventArgs e)
+        private void FormatMenuItem_Paint(object sender, PaintEventArgs e)
         {
             ToolStripMenuItem item = (ToolStripMenuItem)sender;
             if (item.Checked)
@@ -488,7 +486,7 @@ namespace LiveSupport
             return html.ToString();
         }
 
-        private void EventHandler(string type, string name, object arg1, object arg2, object arg3)
+        private void OnChatEvent(string type, string name, object arg1, object arg2, object arg3)
         {
             if (type == "Connection")
             {
@@ -658,7 +656,7 @@ namespace LiveSupport
             this.mnuConnect = new System.Windows.Forms.ToolStripMenuItem();
             this.listView = new System.Windows.Forms.ToolStrip();
             this.mnuListView = new System.Windows.Forms.ToolStripDropDownButton();
-            this.mnuClear = new CSharpWin.ButtonEx();
+            this.btnSend = new CSharpWin.ButtonEx();
             this.htmlHost = new System.Windows.Forms.Panel();
             this.htmlBox = new LiveSupport.HtmlBox();
             this.colorDialog = new System.Windows.Forms.ColorDialog();
@@ -721,7 +719,7 @@ namespace LiveSupport
             // 
             this.panel2.Controls.Add(this.chatMenuStrip);
             this.panel2.Controls.Add(this.listView);
-            this.panel2.Controls.Add(this.mnuClear);
+            this.panel2.Controls.Add(this.btnSend);
             this.panel2.Dock = System.Windows.Forms.DockStyle.Right;
             this.panel2.Location = new System.Drawing.Point(457, 0);
             this.panel2.Margin = new System.Windows.Forms.Padding(0);
@@ -783,7 +781,7 @@ namespace LiveSupport
             this.mnumsbq.Name = "mnumsbq";
             this.mnumsbq.Size = new System.Drawing.Size(161, 22);
             this.mnumsbq.Text = "忙碌";
-            this.mnumsbq.Click += new System.EventHandler(this.Screen_Click);
+            this.mnumsbq.Click += new System.EventHandler(this.mnumsbq_Click);
             // 
             // mnuBusy
             // 
@@ -804,7 +802,7 @@ namespace LiveSupport
             this.mnuOnline.Name = "mnuOnline";
             this.mnuOnline.Size = new System.Drawing.Size(152, 22);
             this.mnuOnline.Text = "在线";
-            this.mnuOnline.Click += new System.EventHandler(this.mnuStatus_Click);
+            this.mnuOnline.Click += new System.EventHandler(this.mnuOnline_Click);
             // 
             // mnuSmiley
             // 
@@ -826,7 +824,7 @@ namespace LiveSupport
             this.mnuBold.Size = new System.Drawing.Size(152, 22);
             this.mnuBold.Text = "粗体";
             this.mnuBold.CheckedChanged += new System.EventHandler(this.mnuBold_Click);
-            this.mnuBold.Paint += new System.Windows.Forms.PaintEventHandler(this.htmlBox_PaintDropDown);
+            this.mnuBold.Paint += new System.Windows.Forms.PaintEventHandler(this.FormatMenuItem_Paint);
             // 
             // mnuItalic
             // 
@@ -838,7 +836,7 @@ namespace LiveSupport
             this.mnuItalic.Size = new System.Drawing.Size(152, 22);
             this.mnuItalic.Text = "斜体";
             this.mnuItalic.CheckedChanged += new System.EventHandler(this.mnuItalic_Click);
-            this.mnuItalic.Paint += new System.Windows.Forms.PaintEventHandler(this.htmlBox_PaintDropDown);
+            this.mnuItalic.Paint += new System.Windows.Forms.PaintEventHandler(this.FormatMenuItem_Paint);
             // 
             // mnuUnderline
             // 
@@ -849,7 +847,7 @@ namespace LiveSupport
             this.mnuUnderline.Size = new System.Drawing.Size(152, 22);
             this.mnuUnderline.Text = "下划线";
             this.mnuUnderline.CheckedChanged += new System.EventHandler(this.mnuUnderline_Click);
-            this.mnuUnderline.Paint += new System.Windows.Forms.PaintEventHandler(this.htmlBox_PaintDropDown);
+            this.mnuUnderline.Paint += new System.Windows.Forms.PaintEventHandler(this.FormatMenuItem_Paint);
             // 
             // mnuFont
             // 
@@ -929,17 +927,17 @@ namespace LiveSupport
             this.mnuListView.Size = new System.Drawing.Size(85, 22);
             this.mnuListView.Text = "在线访客";
             // 
-            // mnuClear
+            // btnSend
             // 
-            this.mnuClear.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
-            this.mnuClear.ForeColor = System.Drawing.Color.White;
-            this.mnuClear.Location = new System.Drawing.Point(0, 53);
-            this.mnuClear.Name = "mnuClear";
-            this.mnuClear.Size = new System.Drawing.Size(110, 45);
-            this.mnuClear.TabIndex = 2;
-            this.mnuClear.Text = "Smile";
-            this.mnuClear.UseVisualStyleBackColor = false;
-            this.mnuClear.Click += new System.EventHandler(this.SendMessage);
+            this.btnSend.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this.btnSend.ForeColor = System.Drawing.Color.White;
+            this.btnSend.Location = new System.Drawing.Point(0, 53);
+            this.btnSend.Name = "mnuClear";
+            this.btnSend.Size = new System.Drawing.Size(110, 45);
+            this.btnSend.TabIndex = 2;
+            this.btnSend.Text = "Smile";
+            this.btnSend.UseVisualStyleBackColor = false;
+            this.btnSend.Click += new System.EventHandler(this.SendMessage);
             // 
             // htmlHost
             // 
@@ -1009,7 +1007,7 @@ namespace LiveSupport
             }
             Chat.EnsureDocument();
             object missing = Missing.Value;
-            IHTMLDocument2 document = (IHTMLDocument2)(object)Chat.Document;
+            IHTMLDocument2 document = (IHTMLDocument2)Chat.Document;
             document.open("text/html", missing, missing, missing);
             document.write(new object[] { "<!DOCTYPE html PUBLIC \"-//W3C//DTD XHTML 1.0 Strict//EN\" \"http://www.w3.org/TR/xhtml1/DTD/xhtml-strict.dtd\">" });
             document.write(new object[] { "<html xmlns=\"http://www.w3.org/1999/xhtml\" xmlns:ext=\"http://www.chatdesk.example/xhtml\"> <head> <base id=\"base__id\" href=\"" + MyApp.BaseUrl + "\" />" });
@@ -1017,12 +1015,12 @@ namespace LiveSupport
             document.write(new object[] { "</body></html>" });
             document.close();
             climain = channelclient;
-            climain.AttachAllEvent(new ChatEventHandler(EventHandler));
+            climain.AttachAllEvent(new ChatEventHandler(OnChatEvent));
             this.Disposed += delegate
             {
                 if (climain != null)
                 {
-                    climain.DetachAllEvent(new ChatEventHandler(EventHandler));
+                    climain.DetachAllEvent(new ChatEventHandler(OnChatEvent));
                     if (autodispose)
                     {
                         climain.Disconnect(true);
@@ -1042,7 +1040,7 @@ namespace LiveSupport
             }
             else
             {
-                EventHandler("Connection", "Connected", null, null, null);
+                OnChatEvent("Connection", "Connected", null, null, null);
             }
         }
 
@@ -1114,7 +1112,7 @@ namespace LiveSupport
             mnuStatus_DropDownOpening(mnuStatus, e);
         }
 
-        private void Screen_Click(object sender, EventArgs e)
+        private void mnumsbq_Click(object sender, EventArgs e)
         {
             climain.SetOnlineStatus(OnlineStatus.Busy);
         }
@@ -1181,7 +1179,7 @@ namespace LiveSupport
                 System.IO.FileInfo file = new System.IO.FileInfo(path);
                 if (file.Length <= 3000000)
                 {
-                    if (MyApp.Confirm(this, string.Format(SendFileConfirm, path, file.Length / 1024), (string)path))
+                    if (MyApp.Confirm(this, string.Format(SendFileConfirm, path, file.Length / 1024), path))
                     {
                         try
                         {
@@ -1278,14 +1276,12 @@ namespace LiveSupport
         {
             mnuListView.DropDownItems.Clear();
             ChatUser myInfo = climain.MyInfo;
-            ChatUser item;
             AddListViewItem(myInfo);
             foreach (ChatUser user in climain.Users)
             {
-                item = user;
-                if (!ChatClient.UserEquals(item, myInfo))
+                if (!ChatClient.UserEquals(user, myInfo))
                 {
-                    AddListViewItem(item);
+                    AddListViewItem(user);
                 }
             }
         }
@@ -1309,13 +1305,9 @@ namespace LiveSupport
             {
                 user = climain.MyInfo;
             }
-            ToolStripMenuItem item;
-            ChatUser item2;
-            foreach (ToolStripItem item_ in mnuListView.DropDownItems)
+            foreach (ToolStripMenuItem item in mnuListView.DropDownItems)
             {
-                item = (ToolStripMenuItem)item_;
-                item2 = (ChatUser)item.Tag;
-                if (ChatClient.UserEquals(item2, user))
+                if (ChatClient.UserEquals((ChatUser)item.Tag, user))
                 {
                     SetUserInfo(user, item);
                     break;
@@ -1326,8 +1318,7 @@ namespace LiveSupport
         private void UserStatusCheck()
         {
             List<string> names = new List<string>();
-            TypingEntry[] arr = lastMessageList.ToArray();
-            foreach (TypingEntry message in arr)
+            foreach (TypingEntry message in lastMessageList.ToArray())
             {
                 if (DateTime.Now - message.LastTime > TimeSpan.FromSeconds(4))
                 {
@@ -1409,7 +1400,7 @@ namespace LiveSupport
         private ToolStripMenuItem mnuBold;
         private ToolStripMenuItem mnuSmiley;
         private ToolStripMenuItem mnuFont;
-        private CSharpWin.ButtonEx mnuClear;
+        private CSharpWin.ButtonEx btnSend;
         private IContainer components;
         private ToolStripMenuItem mnuNudge;
 

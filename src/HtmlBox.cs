@@ -18,27 +18,27 @@ namespace LiveSupport {
     public class HtmlBox: UserControl {
         private IContainer components;
         private ToolStrip mDownToolBar;
-        private ToolStripButton mCleanupButton;
+        private ToolStripButton mCutButton;
         private ToolStripButton mCopyButton;
-        private ToolStripButton mInsertTableButton;
+        private ToolStripButton mPasteButton;
         private ToolStripButton mClearButton;
-        private ToolStripSeparator mUpBarTopSpace1ToolBarSeparator9;
-        private ToolStripButton mRedoButton;
+        private ToolStripSeparator mSeparator1;
         private ToolStripButton mUndoButton;
-        private ToolStripSeparator mSelectWordsToolBarSeparator1;
+        private ToolStripButton mRedoButton;
+        private ToolStripSeparator mSeparator2;
         private ToolStripButton mInsertUrlButton;
         private ToolStripDropDownButton mInsertSnippetButton;
         private ToolStripDropDownButton mInsertUrlButton2;
         private ToolStripDropDownButton mInsertImageButton;
-        private ToolStripButton mInsertTimeButton2;
-        private ToolStripDropDownButton mUpFgBckTopSpyaceToolBar;
-        private ToolStripButton mCopyButton2;
+        private ToolStripButton mDeleteButton;
+        private ToolStripDropDownButton mSpecialCharButton;
+        private ToolStripButton mKeyboardButton;
         private ToolStrip mTopToolBar;
         private ToolStripButton mBoldButton;
         private ToolStripButton mItalicButton;
         private ToolStripButton mUnderlineButton;
         private ToolStripButton mStrikeButton;
-        private ToolStripSeparator mUpStyleToolBarSpace2ToolBarSeparator1;
+        private ToolStripSeparator mSeparator3;
         private ToolStripButton mRemoveFormatButton;
         private ToolStripButton mSuperScriptButton;
         private ToolStripButton mSubScriptButton;
@@ -155,11 +155,10 @@ namespace LiveSupport {
 
         private void SpecialCharMenuItem_Click(object sender, EventArgs e) {
             ToolStripMenuItem item = (ToolStripMenuItem)sender;
-            string h = (string)item.Tag;
-            InsertHTML(h);
+            InsertHTML((string)item.Tag);
         }
 
-        private void mUpFgBckTopSpyaceToolBar_DropDownOpening(object sender, EventArgs e) {
+        private void mSpecialCharButton_DropDownOpening(object sender, EventArgs e) {
         }
 
         private void ClearButton_Click(object sender, EventArgs e) {
@@ -194,12 +193,12 @@ namespace LiveSupport {
         }
 
         /// <summary>
-        /// Runs on every keyup, not only when the document finishes loading. It checks the text
+        /// Runs on every keyup. It checks the text
         /// just before the caret for a known shortcut and replaces it in place.
         /// </summary>
-        private void HtmlControl_DocumentComplete(object sender, EventArgs e) {
-            string range;
-            int i;
+        private void HtmlBox_KeyUp(object sender, EventArgs e) {
+            string suffix;
+            int index;
             IHTMLTxtRange docSelection = mBrowser.Document.selection.createRange() as IHTMLTxtRange;
             if(docSelection == null) {
                 // A selected picture or control gives a control range: there is no text before a caret.
@@ -213,14 +212,14 @@ namespace LiveSupport {
             // Near the start of the document, move and moveEnd stop at the boundary, so the probe
             // can hold fewer than 6 characters.
             qRange.moveEnd("character", 6);
-            if(SuffixLookup.SuffixTable.TryMatchSuffix(qRange.text, out range, out i)) {
+            if(SuffixLookup.SuffixTable.TryMatchSuffix(qRange.text, out suffix, out index)) {
                 // A fresh copy of the caret range is taken so that only the matched suffix, sized
                 // by its own length, gets selected and replaced, not the whole 6-character probe.
                 qRange = docSelection.duplicate();
-                qRange.move("character", -range.Length);
-                qRange.moveEnd("character", range.Length);
+                qRange.move("character", -suffix.Length);
+                qRange.moveEnd("character", suffix.Length);
                 qRange.select();
-                qRange.pasteHTML("<a target=\"_blank\" href=\"" + range + "\">" + i + "</a>");
+                qRange.pasteHTML("<a target=\"_blank\" href=\"" + suffix + "\">" + index + "</a>");
             }
             // Raised after every keyup whether or not a shortcut matched, so overrides see each
             // keystroke as a content change.
@@ -231,26 +230,24 @@ namespace LiveSupport {
         /// Builds the editable document once the control loads. This is skipped in the designer,
         /// where no live document or config is available.
         /// </summary>
-        private void HtmlControl_Load(object sender, EventArgs e) {
+        private void HtmlBox_Load(object sender, EventArgs e) {
             if(MyUtility.IsDesignMode(this)) {
                 return;
             }
             // InsertImageMenus is read from app settings. Entries may be separated by '|' or ','.
             // Empty entries are dropped, so "a||b," gives two items.
             string imageNames = ConfigurationManager.AppSettings["InsertImageMenus"];
-            string image;
             if(!string.IsNullOrEmpty(imageNames)) {
                 string[] images = imageNames.Split(new char[] { '|', ',' }, StringSplitOptions.RemoveEmptyEntries);
                 for(int i = 0; i < images.Length; i++) {
-                    image = images[i];
+                    string image = images[i];
                     ToolStripMenuItem item = new ToolStripMenuItem();
                     item.Text = image;
                     item.Tag = image;
-                    ToolStripMenuItem menuItem = item;
                     // Each configured entry is inserted as raw HTML through its Tag, so an entry
                     // may hold markup as well as a plain character.
-                    menuItem.Click += new EventHandler(this.SpecialCharMenuItem_Click);
-                    mUpFgBckTopSpyaceToolBar.DropDownItems.Add(menuItem);
+                    item.Click += new EventHandler(this.SpecialCharMenuItem_Click);
+                    mSpecialCharButton.DropDownItems.Add(item);
                 }
             }
             // The document must exist before it is cast and written, and every step below depends
@@ -272,10 +269,10 @@ namespace LiveSupport {
             this.mBrowser.Document.body.style.margin = "4px 4px 4px 4px";
             ((IHTMLElement3)((DispHTMLDocument)this.mBrowser.Document).body).contentEditable = "true";
             ((DispHTMLDocument)this.mBrowser.Document).attachEvent("onkeydown", new DelegateDispatcher(new EventHandler(this.HtmlBox_EnterKeyPressed), new Object[] { this, EventArgs.Empty }));
-            ((DispHTMLDocument)this.mBrowser.Document).attachEvent("onkeyup", new DelegateDispatcher(new EventHandler(this.HtmlControl_DocumentComplete), new Object[] { this, EventArgs.Empty }));
+            ((DispHTMLDocument)this.mBrowser.Document).attachEvent("onkeyup", new DelegateDispatcher(new EventHandler(this.HtmlBox_KeyUp), new Object[] { this, EventArgs.Empty }));
         }
 
-        private void insertImgsubmenuItem1_Click(object sender, EventArgs e) {
+        private void ImageMenuItem_Click(object sender, EventArgs e) {
             ToolStripMenuItem item = (ToolStripMenuItem)sender;
             this.InsertHTML("<img src=\"" + ((string)item.Tag) + "\">");
         }
@@ -292,10 +289,9 @@ namespace LiveSupport {
                 ToolStripMenuItem item = new ToolStripMenuItem();
                 item.Text = image;
                 item.Tag = image;
-                ToolStripMenuItem menuItem = item;
-                MyUtility.LoadImageForMenuItem(menuItem, image);
-                menuItem.Click += new EventHandler(this.insertImgsubmenuItem1_Click);
-                mInsertImageButton.DropDownItems.Add(menuItem);
+                MyUtility.LoadImageForMenuItem(item, image);
+                item.Click += new EventHandler(this.ImageMenuItem_Click);
+                mInsertImageButton.DropDownItems.Add(item);
             }
             // The organize entry is always added last, even when the list is empty.
             ToolStripMenuItem menu = new ToolStripMenuItem();
@@ -308,27 +304,27 @@ namespace LiveSupport {
 
         private void InitComponents() {
             this.mDownToolBar = new ToolStrip();
-            this.mCleanupButton = new ToolStripButton();
+            this.mCutButton = new ToolStripButton();
             this.mCopyButton = new ToolStripButton();
-            this.mInsertTableButton = new ToolStripButton();
+            this.mPasteButton = new ToolStripButton();
             this.mClearButton = new ToolStripButton();
-            this.mUpBarTopSpace1ToolBarSeparator9 = new ToolStripSeparator();
-            this.mRedoButton = new ToolStripButton();
+            this.mSeparator1 = new ToolStripSeparator();
             this.mUndoButton = new ToolStripButton();
-            this.mSelectWordsToolBarSeparator1 = new ToolStripSeparator();
+            this.mRedoButton = new ToolStripButton();
+            this.mSeparator2 = new ToolStripSeparator();
             this.mInsertUrlButton = new ToolStripButton();
             this.mInsertSnippetButton = new ToolStripDropDownButton();
             this.mInsertUrlButton2 = new ToolStripDropDownButton();
             this.mInsertImageButton = new ToolStripDropDownButton();
-            this.mInsertTimeButton2 = new ToolStripButton();
-            this.mUpFgBckTopSpyaceToolBar = new ToolStripDropDownButton();
-            this.mCopyButton2 = new ToolStripButton();
+            this.mDeleteButton = new ToolStripButton();
+            this.mSpecialCharButton = new ToolStripDropDownButton();
+            this.mKeyboardButton = new ToolStripButton();
             this.mTopToolBar = new ToolStrip();
             this.mBoldButton = new ToolStripButton();
             this.mItalicButton = new ToolStripButton();
             this.mUnderlineButton = new ToolStripButton();
             this.mStrikeButton = new ToolStripButton();
-            this.mUpStyleToolBarSpace2ToolBarSeparator1 = new ToolStripSeparator();
+            this.mSeparator3 = new ToolStripSeparator();
             this.mRemoveFormatButton = new ToolStripButton();
             this.mSuperScriptButton = new ToolStripButton();
             this.mSubScriptButton = new ToolStripButton();
@@ -342,14 +338,14 @@ namespace LiveSupport {
             base.SuspendLayout();
             this.mDownToolBar.BackColor = SystemColors.MenuBar;
             ToolStripItem[] itemArray1 = new ToolStripItem[12];
-            itemArray1[0] = this.mCleanupButton;
+            itemArray1[0] = this.mCutButton;
             itemArray1[1] = this.mCopyButton;
-            itemArray1[2] = this.mInsertTableButton;
+            itemArray1[2] = this.mPasteButton;
             itemArray1[3] = this.mClearButton;
-            itemArray1[4] = this.mUpBarTopSpace1ToolBarSeparator9;
-            itemArray1[5] = this.mRedoButton;
-            itemArray1[6] = this.mUndoButton;
-            itemArray1[7] = this.mSelectWordsToolBarSeparator1;
+            itemArray1[4] = this.mSeparator1;
+            itemArray1[5] = this.mUndoButton;
+            itemArray1[6] = this.mRedoButton;
+            itemArray1[7] = this.mSeparator2;
             itemArray1[8] = this.mInsertUrlButton;
             itemArray1[9] = this.mInsertSnippetButton;
             itemArray1[10] = this.mInsertUrlButton2;
@@ -363,13 +359,13 @@ namespace LiveSupport {
             this.mDownToolBar.Size = new Size(0x1fa, 0x19);
             this.mDownToolBar.TabIndex = 6;
             this.mDownToolBar.Text = "toolStrip1";
-            this.mCleanupButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
-            this.mCleanupButton.Image = Properties.Resources.cut;
-            this.mCleanupButton.ImageTransparentColor = Color.Magenta;
-            this.mCleanupButton.Name = "mCleanupButton";
-            this.mCleanupButton.Size = new Size(0x17, 0x16);
-            this.mCleanupButton.Text = "Cut";
-            this.mCleanupButton.Click += new EventHandler(this.CutButton_Click);
+            this.mCutButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
+            this.mCutButton.Image = Properties.Resources.cut;
+            this.mCutButton.ImageTransparentColor = Color.Magenta;
+            this.mCutButton.Name = "mCutButton";
+            this.mCutButton.Size = new Size(0x17, 0x16);
+            this.mCutButton.Text = "Cut";
+            this.mCutButton.Click += new EventHandler(this.CutButton_Click);
             this.mCopyButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
             this.mCopyButton.Image = Properties.Resources.copy;
             this.mCopyButton.ImageTransparentColor = Color.Magenta;
@@ -377,13 +373,13 @@ namespace LiveSupport {
             this.mCopyButton.Size = new Size(0x17, 0x16);
             this.mCopyButton.Text = "Copy";
             this.mCopyButton.Click += new EventHandler(this.CopyButton_Click);
-            this.mInsertTableButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
-            this.mInsertTableButton.Image = Properties.Resources.paste;
-            this.mInsertTableButton.ImageTransparentColor = Color.Magenta;
-            this.mInsertTableButton.Name = "mInsertTableButton";
-            this.mInsertTableButton.Size = new Size(0x17, 0x16);
-            this.mInsertTableButton.Text = "Paste";
-            this.mInsertTableButton.Click += new EventHandler(this.mCopyButton3_Click);
+            this.mPasteButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
+            this.mPasteButton.Image = Properties.Resources.paste;
+            this.mPasteButton.ImageTransparentColor = Color.Magenta;
+            this.mPasteButton.Name = "mPasteButton";
+            this.mPasteButton.Size = new Size(0x17, 0x16);
+            this.mPasteButton.Text = "Paste";
+            this.mPasteButton.Click += new EventHandler(this.mPasteButton_Click);
             this.mClearButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
             this.mClearButton.Image = Properties.Resources.cleanup;
             this.mClearButton.ImageTransparentColor = Color.Magenta;
@@ -391,24 +387,24 @@ namespace LiveSupport {
             this.mClearButton.Size = new Size(0x17, 0x16);
             this.mClearButton.Text = "Clear";
             this.mClearButton.Click += new EventHandler(this.ClearButton_Click);
-            this.mUpBarTopSpace1ToolBarSeparator9.Name = "mUpBarTopSpace1ToolBarSeparator9";
-            this.mUpBarTopSpace1ToolBarSeparator9.Size = new Size(6, 0x19);
-            this.mRedoButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
-            this.mRedoButton.Image = Properties.Resources.undo;
-            this.mRedoButton.ImageTransparentColor = Color.Magenta;
-            this.mRedoButton.Name = "mRedoButton";
-            this.mRedoButton.Size = new Size(0x17, 0x16);
-            this.mRedoButton.Text = "Undo";
-            this.mRedoButton.Click += new EventHandler(this.Undo_Click);
+            this.mSeparator1.Name = "mSeparator1";
+            this.mSeparator1.Size = new Size(6, 0x19);
             this.mUndoButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
-            this.mUndoButton.Image = Properties.Resources.redo;
+            this.mUndoButton.Image = Properties.Resources.undo;
             this.mUndoButton.ImageTransparentColor = Color.Magenta;
             this.mUndoButton.Name = "mUndoButton";
             this.mUndoButton.Size = new Size(0x17, 0x16);
-            this.mUndoButton.Text = "Redo";
-            this.mUndoButton.Click += new EventHandler(this.Redo_Click);
-            this.mSelectWordsToolBarSeparator1.Name = "mSelectWordsToolBarSeparator1";
-            this.mSelectWordsToolBarSeparator1.Size = new Size(6, 0x19);
+            this.mUndoButton.Text = "Undo";
+            this.mUndoButton.Click += new EventHandler(this.Undo_Click);
+            this.mRedoButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
+            this.mRedoButton.Image = Properties.Resources.redo;
+            this.mRedoButton.ImageTransparentColor = Color.Magenta;
+            this.mRedoButton.Name = "mRedoButton";
+            this.mRedoButton.Size = new Size(0x17, 0x16);
+            this.mRedoButton.Text = "Redo";
+            this.mRedoButton.Click += new EventHandler(this.Redo_Click);
+            this.mSeparator2.Name = "mSeparator2";
+            this.mSeparator2.Size = new Size(6, 0x19);
             this.mInsertUrlButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
             this.mInsertUrlButton.Image = Properties.Resources.link;
             this.mInsertUrlButton.ImageTransparentColor = Color.Magenta;
@@ -437,41 +433,41 @@ namespace LiveSupport {
             this.mInsertImageButton.Size = new Size(0x1d, 0x16);
             this.mInsertImageButton.Text = "Insert Image";
             this.mInsertImageButton.DropDownOpening += new EventHandler(this.insertImgToolStripMenuItem_DropDownOpening);
-            this.mUpFgBckTopSpyaceToolBar.DisplayStyle = ToolStripItemDisplayStyle.Image;
-            this.mUpFgBckTopSpyaceToolBar.Image = Properties.Resources.specialchar;
-            this.mUpFgBckTopSpyaceToolBar.ImageTransparentColor = Color.Magenta;
-            this.mUpFgBckTopSpyaceToolBar.Name = "mUpFgBckTopSpyaceToolBar";
-            this.mUpFgBckTopSpyaceToolBar.Size = new Size(0x1d, 0x16);
-            this.mUpFgBckTopSpyaceToolBar.Text = "Insert Special Char";
-            this.mUpFgBckTopSpyaceToolBar.DropDownOpening += new EventHandler(this.mUpFgBckTopSpyaceToolBar_DropDownOpening);
-            this.mInsertTimeButton2.DisplayStyle = ToolStripItemDisplayStyle.Image;
-            this.mInsertTimeButton2.Image = Properties.Resources.delete;
-            this.mInsertTimeButton2.ImageTransparentColor = Color.Magenta;
-            this.mInsertTimeButton2.Name = "mInsertTimeButton2";
-            this.mInsertTimeButton2.Size = new Size(0x17, 0x16);
-            this.mInsertTimeButton2.Text = "Del";
-            this.mInsertTimeButton2.Click += new EventHandler(this.mInsertTimeButton2_Click);
-            this.mCopyButton2.DisplayStyle = ToolStripItemDisplayStyle.Image;
-            this.mCopyButton2.Image = Properties.Resources.keyboard;
-            this.mCopyButton2.ImageTransparentColor = Color.Magenta;
-            this.mCopyButton2.Name = "mCopyButton2";
-            this.mCopyButton2.Size = new Size(0x17, 0x16);
-            this.mCopyButton2.Text = "Keyboard";
-            this.mCopyButton2.Click += new EventHandler(this.mCopyButton2_Click);
+            this.mSpecialCharButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
+            this.mSpecialCharButton.Image = Properties.Resources.specialchar;
+            this.mSpecialCharButton.ImageTransparentColor = Color.Magenta;
+            this.mSpecialCharButton.Name = "mSpecialCharButton";
+            this.mSpecialCharButton.Size = new Size(0x1d, 0x16);
+            this.mSpecialCharButton.Text = "Insert Special Char";
+            this.mSpecialCharButton.DropDownOpening += new EventHandler(this.mSpecialCharButton_DropDownOpening);
+            this.mDeleteButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
+            this.mDeleteButton.Image = Properties.Resources.delete;
+            this.mDeleteButton.ImageTransparentColor = Color.Magenta;
+            this.mDeleteButton.Name = "mDeleteButton";
+            this.mDeleteButton.Size = new Size(0x17, 0x16);
+            this.mDeleteButton.Text = "Del";
+            this.mDeleteButton.Click += new EventHandler(this.mDeleteButton_Click);
+            this.mKeyboardButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
+            this.mKeyboardButton.Image = Properties.Resources.keyboard;
+            this.mKeyboardButton.ImageTransparentColor = Color.Magenta;
+            this.mKeyboardButton.Name = "mKeyboardButton";
+            this.mKeyboardButton.Size = new Size(0x17, 0x16);
+            this.mKeyboardButton.Text = "Keyboard";
+            this.mKeyboardButton.Click += new EventHandler(this.mKeyboardButton_Click);
             this.mTopToolBar.BackColor = SystemColors.MenuBar;
             ToolStripItem[] itemArray2 = new ToolStripItem[12];
             itemArray2[0] = this.mBoldButton;
             itemArray2[1] = this.mItalicButton;
             itemArray2[2] = this.mUnderlineButton;
             itemArray2[3] = this.mStrikeButton;
-            itemArray2[4] = this.mUpStyleToolBarSpace2ToolBarSeparator1;
+            itemArray2[4] = this.mSeparator3;
             itemArray2[5] = this.mRemoveFormatButton;
             itemArray2[6] = this.mSuperScriptButton;
             itemArray2[7] = this.mSubScriptButton;
             itemArray2[8] = this.mInsertDateTimeButton;
             itemArray2[9] = this.mInsertTimeButton;
-            itemArray2[10] = this.mUpFgBckTopSpyaceToolBar;
-            itemArray2[11] = this.mCopyButton2;
+            itemArray2[10] = this.mSpecialCharButton;
+            itemArray2[11] = this.mKeyboardButton;
             this.mTopToolBar.Items.AddRange(itemArray2);
             this.mTopToolBar.Location = new Point(0, 0x19);
             this.mTopToolBar.Name = "mTopToolBar";
@@ -508,8 +504,8 @@ namespace LiveSupport {
             this.mStrikeButton.Text = "Strikethrough";
             this.mStrikeButton.ToolTipText = "Strike through";
             this.mStrikeButton.Click += new EventHandler(this.mStrikeButton_Click);
-            this.mUpStyleToolBarSpace2ToolBarSeparator1.Name = "mUpStyleToolBarSpace2ToolBarSeparator1";
-            this.mUpStyleToolBarSpace2ToolBarSeparator1.Size = new Size(6, 0x19);
+            this.mSeparator3.Name = "mSeparator3";
+            this.mSeparator3.Size = new Size(6, 0x19);
             this.mRemoveFormatButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
             this.mRemoveFormatButton.Image = Properties.Resources.removeformat;
             this.mRemoveFormatButton.ImageTransparentColor = Color.Magenta;
@@ -558,7 +554,7 @@ namespace LiveSupport {
             base.Controls.Add(this.mDownToolBar);
             base.Name = "HtmlBox";
             base.Size = new Size(0x1fa, 0x4b);
-            base.Load += new EventHandler(this.HtmlControl_Load);
+            base.Load += new EventHandler(this.HtmlBox_Load);
             this.mDownToolBar.ResumeLayout(false);
             this.mDownToolBar.PerformLayout();
             this.mTopToolBar.ResumeLayout(false);
@@ -567,7 +563,7 @@ namespace LiveSupport {
             base.PerformLayout();
         }
 
-        private void mCopyButton2_Click(object sender, EventArgs e) {
+        private void mKeyboardButton_Click(object sender, EventArgs e) {
             using(KeyboardForm f = new KeyboardForm()) {
                 if(DialogResult.OK == f.ShowDialog(this)) {
                     // Text from the on-screen keyboard is encoded before insertion, so characters
@@ -577,7 +573,7 @@ namespace LiveSupport {
             }
         }
 
-        private void mCopyButton3_Click(object sender, EventArgs e) {
+        private void mPasteButton_Click(object sender, EventArgs e) {
             mBrowser.Document.execCommand("Paste", true, null);
         }
 
@@ -631,7 +627,7 @@ namespace LiveSupport {
             InsertHTML(DateTime.Now.ToShortTimeString());
         }
 
-        private void mInsertTimeButton2_Click(object sender, EventArgs e) {
+        private void mDeleteButton_Click(object sender, EventArgs e) {
             mBrowser.Document.execCommand("Delete", true, null);
         }
 
@@ -648,7 +644,6 @@ namespace LiveSupport {
         /// back onto the HTML through the handlers below.
         /// </summary>
         public bool ShowSpellCheck(bool showform) {
-            bool flag;
             // The handlers are removed before being added again, so repeated calls keep exactly
             // one subscription and do not apply each correction twice.
             mSpell.DeletedWord -= new Spelling.DeletedWordEventHandler(this.Spell_DeletedWord);
@@ -658,19 +653,14 @@ namespace LiveSupport {
             mSpell.Text = this.TextContent;
             mSpell.SuggestionForm.TopMost = true;
             // ShowDialog is only written when it differs from the requested mode.
-            if(mSpell.ShowDialog == showform) {
-                flag = true;
-            } else {
-                flag = false;
-            }
-            if(!flag) {
+            if(mSpell.ShowDialog != showform) {
                 mSpell.ShowDialog = showform;
             }
             // The value returned is the negation of SpellCheck's result.
             return !mSpell.SpellCheck();
         }
 
-        private void insertLinkToolStripMenuItem_Click(object sender, EventArgs e) {
+        private void SnippetMenuItem_Click(object sender, EventArgs e) {
             ToolStripMenuItem item = (ToolStripMenuItem)sender;
             string html = SnippetsForm.GetSnippetHtml((string)item.Tag);
             if(!string.IsNullOrEmpty(html)) {
@@ -692,9 +682,8 @@ namespace LiveSupport {
                 item.Tag = name;
                 item.ToolTipText = SnippetsForm.GetSnippetHtml(name);
                 item.Image = Properties.Resources.smallnote;
-                ToolStripMenuItem menuItem = item;
-                menuItem.Click += new EventHandler(this.insertLinkToolStripMenuItem_Click);
-                mInsertSnippetButton.DropDownItems.Add(menuItem);
+                item.Click += new EventHandler(this.SnippetMenuItem_Click);
+                mInsertSnippetButton.DropDownItems.Add(item);
             }
             ToolStripMenuItem menu = new ToolStripMenuItem();
             menu.Text = "&organize";
@@ -763,8 +752,7 @@ namespace LiveSupport {
 
         private void UrlMenuItem_Click(object sender, EventArgs e) {
             ToolStripMenuItem item = (ToolStripMenuItem)sender;
-            string id = (string)item.Tag;
-            AddLinkToHTML(id);
+            AddLinkToHTML((string)item.Tag);
         }
 
         private void insertLinkToolStripMenuItem_DropDownOpening(object sender, EventArgs e) {
@@ -784,9 +772,8 @@ namespace LiveSupport {
                 }
                 item.Image = Properties.Resources.smalllink;
                 item.Tag = url;
-                ToolStripMenuItem menuItem = item;
-                menuItem.Click += new EventHandler(this.UrlMenuItem_Click);
-                mInsertUrlButton2.DropDownItems.Add(menuItem);
+                item.Click += new EventHandler(this.UrlMenuItem_Click);
+                mInsertUrlButton2.DropDownItems.Add(item);
             }
             ToolStripMenuItem menu = new ToolStripMenuItem();
             menu.Text = "&organize";

@@ -243,11 +243,11 @@ namespace LiveSupport.Tests
                 },
                 Transcript(() => id, "客服小王: first line\r\nsecond line"),
                 () => Editor(channel).Text == "" && ShowsLine(channel, "客服小王", "first line" + Environment.NewLine + "second line"),
-                () => { Ui.Click(channel, "mnuClear"); return true; },
+                () => { Ui.Click(channel, "btnSend"); return true; },
                 () =>
                 {
                     Editor(channel).SelectedText = "third";
-                    Ui.Click(channel, "mnuClear");
+                    Ui.Click(channel, "btnSend");
                     return true;
                 },
                 Until(() => "/visitor/read?id=" + id, a => a.Contains("客服小王: third") && a.Split('\n').Count(l => l.Contains(" 客服小王: ")) == 2),
@@ -446,9 +446,9 @@ namespace LiveSupport.Tests
                     return true;
                 },
                 () => box.HTMLContent == "<b>hello</b> world",
-                press("mRedoButton"),
-                () => box.HTMLContent == "hello world",
                 press("mUndoButton"),
+                () => box.HTMLContent == "hello world",
+                press("mRedoButton"),
                 () => box.HTMLContent == "<b>hello</b> world",
                 () =>
                 {
@@ -462,12 +462,12 @@ namespace LiveSupport.Tests
                 () => box.HTMLContent == "<b>hello</b> <i><u><strike><sup><sub>world</sub></sup></strike></u></i>",
                 press("mRemoveFormatButton"),
                 () => box.HTMLContent == "hello world" && editor.Text == "hello world",
-                () => { editor.Select(0, 6); Ui.Click(box, "mCleanupButton"); return true; },
+                () => { editor.Select(0, 6); Ui.Click(box, "mCutButton"); return true; },
                 () => editor.Text == "world",
-                () => { editor.Select(5, 0); Ui.Click(box, "mInsertTableButton"); return true; },
+                () => { editor.Select(5, 0); Ui.Click(box, "mPasteButton"); return true; },
                 () => editor.Text == "worldhello ",
                 () => { editor.Select(0, 5); Ui.Click(box, "mCopyButton"); return true; },
-                () => { editor.Select(editor.TextLength, 0); Ui.Click(box, "mInsertTableButton"); return true; },
+                () => { editor.Select(editor.TextLength, 0); Ui.Click(box, "mPasteButton"); return true; },
                 () => editor.Text == "worldhello world",
                 press("mClearButton"),
                 () => editor.Text == "",
@@ -477,7 +477,7 @@ namespace LiveSupport.Tests
                 press("mClearButton"),
                 () =>
                 {
-                    ToolStripDropDownButton special = Ui.Field<ToolStripDropDownButton>(box, "mUpFgBckTopSpyaceToolBar");
+                    ToolStripDropDownButton special = Ui.Field<ToolStripDropDownButton>(box, "mSpecialCharButton");
                     Assert.Equal(new[] { "©", "®", "™" }, special.DropDownItems.Cast<ToolStripItem>().Select(i => i.Text));
                     Ui.Later(() => special.DropDownItems[0].PerformClick());
                     Ui.Click(box, "mInsertUrlButton");

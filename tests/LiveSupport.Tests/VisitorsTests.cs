@@ -143,7 +143,7 @@ namespace LiveSupport.Tests
 
         private static TreeView Tree()
         {
-            return Ui.Field<TreeView>(Main<MyAgentTree>(), "countryStateCityPicker");
+            return Ui.Field<TreeView>(Main<MyAgentTree>(), "agentTreeView");
         }
 
         private static TreeNode Node(string kind, string attribute, string value)
@@ -285,7 +285,7 @@ namespace LiveSupport.Tests
                 () => Is(idb, "Accepted", "agent2") && QueueRow(b) == null,
                 () => { idc = Join(c, 2); Ask(idc); return true; },
                 () => QueueRow(c) != null,
-                () => { Select(QueueRow(c)); Ui.Click(queue, "btnAcceptSendVisitor"); return true; },
+                () => { Select(QueueRow(c)); Ui.Click(queue, "btnShowVisitorInfo"); return true; },
                 () =>
                 {
                     CustomerDetailsForm details = Ui.Find<CustomerDetailsForm>();
@@ -352,14 +352,14 @@ namespace LiveSupport.Tests
                 () =>
                 {
                     Ui.Field<TextBox>(list, "VisitorList_Filter").Text = "";
-                    Ui.Field<ComboBox>(list, "SortOperator").SelectedItem = "售后服务";
+                    Ui.Field<ComboBox>(list, "DepartmentFilter").SelectedItem = "售后服务";
                     Ui.Click(list, "ImgFilterButton");
                     return true;
                 },
                 () => Shown(list).Contains(b) && !Shown(list).Contains(a),
                 () =>
                 {
-                    Ui.Field<ComboBox>(list, "SortOperator").SelectedIndex = 0;
+                    Ui.Field<ComboBox>(list, "DepartmentFilter").SelectedIndex = 0;
                     Ui.Click(list, "ImgFilterButton");
                     StandIn.Get("/visitor/leave?id=" + idb);
                     return true;
@@ -378,7 +378,7 @@ namespace LiveSupport.Tests
                 () =>
                 {
                     RightClickRow(list, ida);
-                    Assert.Equal(new[] { true, true, false, false }, new[] { "打开用户资料ToolStripMenuItem1", "通过ToolStripMenuItem", "accessServerDenyToolStripMenuItem", "监视ToolStripMenuItem" }.Select(i => Enabled(list, i)));
+                    Assert.Equal(new[] { true, true, false, false }, new[] { "打开用户资料ToolStripMenuItem1", "通过ToolStripMenuItem", "acceptToolStripMenuItem", "监视ToolStripMenuItem" }.Select(i => Enabled(list, i)));
                     Ui.Click(list, "通过ToolStripMenuItem");
                     return true;
                 },
@@ -391,7 +391,7 @@ namespace LiveSupport.Tests
                     CapAt(1);
                     RightClickRow(list, idc);
                     Assert.False(Enabled(list, "通过ToolStripMenuItem"));
-                    Ui.Click(list, "accessServerDenyToolStripMenuItem");
+                    Ui.Click(list, "acceptToolStripMenuItem");
                     return true;
                 },
                 () => Is(idc, "Accepted", "admin"),
@@ -411,7 +411,7 @@ namespace LiveSupport.Tests
                 {
                     RightClickRow(list, idd);
                     Assert.True(Enabled(list, "监视ToolStripMenuItem") && Enabled(list, "高级访问ToolStripMenuItem"));
-                    Assert.False(Enabled(list, "accessServerDenyToolStripMenuItem"));
+                    Assert.False(Enabled(list, "acceptToolStripMenuItem"));
                     Ui.Click(list, "监视ToolStripMenuItem");
                     return true;
                 },
@@ -438,7 +438,7 @@ namespace LiveSupport.Tests
                 {
                     list = Main<MyCustomerList>();
                     if (list == null) return false;
-                    region = Ui.Field<ComboBox>(list, "SortEngine");
+                    region = Ui.Field<ComboBox>(list, "RegionFilter");
                     ida = Join(a, 1, "&ip=198.51.100.7");
                     idb = Join(b, 1, "&ip=203.0.113.9");
                     idc = Join(c, 1, "&ip=192.0.2.1");

@@ -31,7 +31,7 @@ namespace LiveSupport
         private Label label_p_userPushText;
         private Label label_p_userPushURL;
         private Label label_p_weight;
-        private int oldT;
+        private int shownMode;
         private NumericUpDown numE;
         private TabControl tabcontrol;
         private TabPage tabPage_p_connection;
@@ -50,7 +50,7 @@ namespace LiveSupport
             AutoInviteItem = "自动邀请";
             InvalidUrl =
                 "提示：【{0}】 \r\n不是网页地址，请 修改成网页地址。\r\n如果确定是网页地址，请刷新网页或检出网络设置！";
-            this.oldT = -1;
+            this.shownMode = -1;
             this.oldProperties = new NameValueCollection();
             InitializeComponent();
             Localizer.Instance.Register(this);
@@ -68,8 +68,8 @@ namespace LiveSupport
         {
             string txt = this.txt_p_homeURL.Text.Trim();
             string baseURL = txt;
-            // The home URL is made absolute only for the reachability check; the saved value at
-            // line 91 is the trimmed text as typed.
+            // The home URL is made absolute only for the reachability check; the saved value below
+            // is the trimmed text as typed.
             if (!(txt.ToLower().StartsWith("http://") || txt.ToLower().StartsWith("https://")))
             {
                 if (txt.StartsWith("/"))
@@ -100,11 +100,11 @@ namespace LiveSupport
                                                this.cb_p_showMessageStarted.Checked.ToString());
             MyApp.AppClient.SetPrivateProperty("p_responseAlertPanelVisible",
                                                this.cb_p_responseAlertPanelVisible.Checked.ToString());
-            if (this.oldT == 0)
+            if (this.shownMode == 0)
             {
                 this.SetNewProperty("AppClient.AcceptMode.");
             }
-            if (this.oldT == 1)
+            if (this.shownMode == 1)
             {
                 this.SetNewProperty("AppClient.InviteMode.");
             }
@@ -125,11 +125,11 @@ namespace LiveSupport
         /// exception, such as DNS failure, an HTTP error status or a bad URI, counts as not a web
         /// page.
         /// </summary>
-        private static bool IsWeb(string Url)
+        private static bool IsWeb(string url)
         {
             try
             {
-                using (WebResponse response = WebRequest.Create(Url).GetResponse())
+                using (WebResponse response = WebRequest.Create(url).GetResponse())
                 {
                     using (response.GetResponseStream())
                     {
@@ -144,28 +144,27 @@ namespace LiveSupport
         }
 
         /// <summary>
-        /// This is wired to the mode combo box, not the tab control. oldT is the mode whose values
-        /// are still in the controls, so they must be saved under its prefix before oldT changes
-        /// and the new mode is loaded.
+        /// shownMode is the mode whose values are still in the controls, so they must be saved under
+        /// its prefix before shownMode changes and the new mode is loaded.
         /// </summary>
-        private void tabControl1_SelectedIndexChanged(object sender, EventArgs e)
+        private void comTariffType_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (this.oldT == 0)
+            if (this.shownMode == 0)
             {
                 this.SetNewProperty("AppClient.AcceptMode.");
             }
-            if (this.oldT == 1)
+            if (this.shownMode == 1)
             {
                 this.SetNewProperty("AppClient.InviteMode.");
             }
-            // oldT starts at -1, so the first selection made in Load saves nothing and only loads
+            // shownMode starts at -1, so the first selection made in Load saves nothing and only loads
             // the accept mode.
-            this.oldT = this.comTariffType.SelectedIndex;
-            if (this.oldT == 0)
+            this.shownMode = this.comTariffType.SelectedIndex;
+            if (this.shownMode == 0)
             {
                 this.InitSettings("AppClient.AcceptMode.");
             }
-            if (this.oldT == 1)
+            if (this.shownMode == 1)
             {
                 this.InitSettings("AppClient.InviteMode.");
             }
@@ -393,10 +392,7 @@ namespace LiveSupport
             this.label_p_weight.Text = "接单权重:";
             this.label_p_weight.TextAlign = ContentAlignment.MiddleLeft;
             this.numE.Location = new Point(8, 0x33);
-            NumericUpDown upDown = this.numE;
-            int[] bits = new int[4];
-            bits[0] = 0x3e8;
-            upDown.Maximum = new Decimal(bits);
+            this.numE.Maximum = new decimal(new int[] { 1000, 0, 0, 0 });
             this.numE.Name = "numE";
             this.numE.Size = new Size(120, 0x15);
             this.numE.TabIndex = 6;
@@ -413,7 +409,7 @@ namespace LiveSupport
             this.comTariffType.Name = "comTariffType";
             this.comTariffType.Size = new Size(406, 20);
             this.comTariffType.TabIndex = 0;
-            this.comTariffType.SelectedIndexChanged += new EventHandler(this.tabControl1_SelectedIndexChanged);
+            this.comTariffType.SelectedIndexChanged += new EventHandler(this.comTariffType_SelectedIndexChanged);
             base.ClientSize = new Size(450, 0x215);
             base.Controls.Add(this.tabcontrol);
             base.Controls.Add(this.btnOk);

@@ -386,7 +386,7 @@ namespace LiveSupport
 				this.platformTextBox.Text = this.customer.Platform;
 				this.browserTextBox.Text = this.customer.Browser;
 				this.cultureTextBox.Text = this.customer.Culture;
-				if (this.customer.IPAddress == global::AppResources.ResourceStrings.iwWmcP5Z8(44044))
+				if (this.customer.IPAddress == global::AppResources.ResourceStrings.GetString(44044))
 				{
 					this.ipAddressTextBox.Text = "";
 				}
@@ -403,7 +403,7 @@ namespace LiveSupport
 				this.customDataTextBox.Text = this.customer.CustomData;
 				this.questionTextBox.Text = this.customer.Question;
 				global::System.TimeSpan timeSpan = MyApp.GetServerNow() - this.customer.BeginTime;
-				this.durationTextBox.Text = timeSpan.Hours.ToString(global::AppResources.ResourceStrings.iwWmcP5Z8(44062)) + "h " + timeSpan.Minutes.ToString(global::AppResources.ResourceStrings.iwWmcP5Z8(44076)) + "m " + timeSpan.Seconds.ToString(global::AppResources.ResourceStrings.iwWmcP5Z8(44090));
+				this.durationTextBox.Text = timeSpan.Hours.ToString(global::AppResources.ResourceStrings.GetString(44062)) + "h " + timeSpan.Minutes.ToString(global::AppResources.ResourceStrings.GetString(44076)) + "m " + timeSpan.Seconds.ToString(global::AppResources.ResourceStrings.GetString(44090));
 			}
 			if (this.session != null)
 			{
@@ -414,7 +414,7 @@ namespace LiveSupport
 				this.platformTextBox.Text = this.session.Platform;
 				this.browserTextBox.Text = this.session.Browser;
 				this.cultureTextBox.Text = this.session.Culture;
-				if (this.session.IPAddress == global::AppResources.ResourceStrings.iwWmcP5Z8(44098))
+				if (this.session.IPAddress == global::AppResources.ResourceStrings.GetString(44098))
 				{
 					this.ipAddressTextBox.Text = "";
 				}
@@ -431,15 +431,15 @@ namespace LiveSupport
 					global::System.Xml.XmlDocument xmlDocument = new global::System.Xml.XmlDocument();
 					xmlDocument.XmlResolver = null;
 					xmlDocument.LoadXml(this.session.SessionData);
-					this.customDataTextBox.Text = xmlDocument.DocumentElement.GetAttribute(global::AppResources.ResourceStrings.iwWmcP5Z8(44128));
-					this.questionTextBox.Text = xmlDocument.DocumentElement.GetAttribute(global::AppResources.ResourceStrings.iwWmcP5Z8(44152));
+					this.customDataTextBox.Text = xmlDocument.DocumentElement.GetAttribute(global::AppResources.ResourceStrings.GetString(44128));
+					this.questionTextBox.Text = xmlDocument.DocumentElement.GetAttribute(global::AppResources.ResourceStrings.GetString(44152));
 				}
 			}
 		}
 
 		private void CustomerInfo_Disposed(object sender, global::System.EventArgs e)
 		{
-			MyApp.AppClient.DetachChatEvent(global::AppResources.ResourceStrings.iwWmcP5Z8(44172), new ChatEventHandler(this.OnChatEvent));
+			MyApp.AppClient.DetachChatEvent(global::AppResources.ResourceStrings.GetString(44172), new ChatEventHandler(this.OnChatEvent));
 		}
 	}
 }

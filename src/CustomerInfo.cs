@@ -68,7 +68,7 @@ namespace LiveSupport
 			// the Disposed handler undoes the hook.
 			if (!base.DesignMode)
 			{
-				MyApp.AppClient.AttachChatEvent(AppResources.ResourceStrings.iwWmcP5Z8(42558), new ChatEventHandler(this.OnChatEvent));
+				MyApp.AppClient.AttachChatEvent(AppResources.ResourceStrings.GetString(42558), new ChatEventHandler(this.OnChatEvent));
 				base.Disposed += new EventHandler(this.CustomerInfo_Disposed);
 				this.UpdateDisplay();
 			}
@@ -87,7 +87,7 @@ namespace LiveSupport
 		{
 			// Events are ignored until a customer is set, and records for other visitors never
 			// replace the shown one.
-			if (eventName == AppResources.ResourceStrings.iwWmcP5Z8(42578) && this.customer != null)
+			if (eventName == AppResources.ResourceStrings.GetString(42578) && this.customer != null)
 			{
 				ChatCustomer chatCustomer = eventData as ChatCustomer;
 				if (chatCustomer != null && chatCustomer.UserId == this.customer.UserId)

@@ -79,7 +79,7 @@ namespace LiveSupport
         {
             this.SuspendLayout();
             this.BackColor = Color.Transparent;
-            this.Name = AppResources.ResourceStrings.iwWmcP5Z8(48586);
+            this.Name = AppResources.ResourceStrings.GetString(48586);
             this.Size = new Size(337, 234);
             this.Load += new EventHandler(this.EmotionPanel_Load);
             this.ResumeLayout(false);

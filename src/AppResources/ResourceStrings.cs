@@ -15,10 +15,5 @@ namespace AppResources
         {
             return Get(n);
         }
-
-        public static string iwWmcP5Z8(int n)
-        {
-            return Get(n);
-        }
     }
 }

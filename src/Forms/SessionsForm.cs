@@ -62,7 +62,7 @@ namespace LiveSupport.Forms
         public SessionsForm()
         {
             agents = new Dictionary<string, SessionsForm.DropDownItem>();
-            confirmCaption = AppResources.ResourceStrings.iwWmcP5Z8(52922);
+            confirmCaption = AppResources.ResourceStrings.GetString(52922);
             departments = new Dictionary<string, SessionsForm.DropDownItem>();
             this.InitializeComponent();
             Localizer.Instance.Register(this);
@@ -70,10 +70,10 @@ namespace LiveSupport.Forms
 
         private void btFindClosed_Click(object sender, EventArgs e)
         {
-            if (MyApp.Confirm(this, AppResources.ResourceStrings.iwWmcP5Z8(53060), this.confirmCaption))
+            if (MyApp.Confirm(this, AppResources.ResourceStrings.GetString(53060), this.confirmCaption))
             {
-                string beginDate = this.dpBegin.Value.ToString(AppResources.ResourceStrings.iwWmcP5Z8(53076));
-                string endDate = this.dpEnd.Value.ToString(AppResources.ResourceStrings.iwWmcP5Z8(53100));
+                string beginDate = this.dpBegin.Value.ToString(AppResources.ResourceStrings.GetString(53076));
+                string endDate = this.dpEnd.Value.ToString(AppResources.ResourceStrings.GetString(53100));
                 // Both combos need a selected item, and the placeholder item's Id is null. A null
                 // id is passed on as part of the filter.
                 string agentId = ((SessionsForm.DropDownItem)this.cbAgent.SelectedItem).Id;
@@ -82,9 +82,9 @@ namespace LiveSupport.Forms
                 string location = this.tbLocation.Text.Trim();
                 string ipAddress = this.tbIpAddress.Text.Trim();
                 string clientName = this.tbClientName.Text.Trim();
-                MyApp.AppClient.PushCTSMessage(AppResources.ResourceStrings.iwWmcP5Z8(53124), null, new string[9]
+                MyApp.AppClient.PushCTSMessage(AppResources.ResourceStrings.GetString(53124), null, new string[9]
       {
-        AppResources.ResourceStrings.iwWmcP5Z8(53158),
+        AppResources.ResourceStrings.GetString(53158),
         beginDate,
         endDate,
         agentId,
@@ -110,11 +110,11 @@ namespace LiveSupport.Forms
 
         private void AppClient_AllEvent(string source, string action, object data, object extra1, object extra2)
         {
-            if (source == AppResources.ResourceStrings.iwWmcP5Z8(53200))
+            if (source == AppResources.ResourceStrings.GetString(53200))
             {
-                if (action == AppResources.ResourceStrings.iwWmcP5Z8(53228))
+                if (action == AppResources.ResourceStrings.GetString(53228))
                     this.lvFreeSessions.Items.Clear();
-                if (action == AppResources.ResourceStrings.iwWmcP5Z8(53242))
+                if (action == AppResources.ResourceStrings.GetString(53242))
                 {
                     SupportSession supportSession = (SupportSession)data;
                     ListViewItem listViewItem = new ListViewItem();
@@ -128,39 +128,39 @@ namespace LiveSupport.Forms
                     listViewItem.SubItems[2].Text = supportSession.BeginTime.ToLongDateString();
                     // Whole hours (days included), then the Minutes and Seconds components.
                     TimeSpan timeSpan = supportSession.ActiveTime - supportSession.BeginTime;
-                    listViewItem.SubItems[3].Text = ((int)timeSpan.TotalHours).ToString(AppResources.ResourceStrings.iwWmcP5Z8(53252)) + AppResources.ResourceStrings.iwWmcP5Z8(53260) + timeSpan.Minutes.ToString(AppResources.ResourceStrings.iwWmcP5Z8(53266)) + AppResources.ResourceStrings.iwWmcP5Z8(53274) + timeSpan.Seconds.ToString(AppResources.ResourceStrings.iwWmcP5Z8(53280));
+                    listViewItem.SubItems[3].Text = ((int)timeSpan.TotalHours).ToString(AppResources.ResourceStrings.GetString(53252)) + AppResources.ResourceStrings.GetString(53260) + timeSpan.Minutes.ToString(AppResources.ResourceStrings.GetString(53266)) + AppResources.ResourceStrings.GetString(53274) + timeSpan.Seconds.ToString(AppResources.ResourceStrings.GetString(53280));
                     listViewItem.SubItems[4].Text = supportSession.AgentRating.ToString();
                     // Inserting at index 0 keeps the newest session first.
                     this.lvFreeSessions.Items.Insert(0, listViewItem);
                 }
             }
-            if (source == AppResources.ResourceStrings.iwWmcP5Z8(53288))
+            if (source == AppResources.ResourceStrings.GetString(53288))
             {
-                if (action == AppResources.ResourceStrings.iwWmcP5Z8(53320))
+                if (action == AppResources.ResourceStrings.GetString(53320))
                     this.ResetSessionDetail();
-                if (action == AppResources.ResourceStrings.iwWmcP5Z8(53334))
+                if (action == AppResources.ResourceStrings.GetString(53334))
                 {
                     ChatMessage chatMessage = (ChatMessage)data;
                     // Each row goes in at index 1 so the header stays at row 0 and the newest
                     // message appears at the top.
                     HTMLTableRow messageRow = (HTMLTableRow)this.messageTable.insertRow(1);
-                    messageRow.style.backgroundColor = AppResources.ResourceStrings.iwWmcP5Z8(53344);
+                    messageRow.style.backgroundColor = AppResources.ResourceStrings.GetString(53344);
                     // The cells must be added in this order to line up with the three header
                     // columns built in ResetSessionDetail.
                     this.currentCell = (HTMLTableCell)messageRow.insertCell(-1);
-                    this.currentCell.innerText = chatMessage.ClientTime.ToString(AppResources.ResourceStrings.iwWmcP5Z8(53358));
+                    this.currentCell.innerText = chatMessage.ClientTime.ToString(AppResources.ResourceStrings.GetString(53358));
                     this.currentCell = (HTMLTableCell)messageRow.insertCell(-1);
                     this.currentCell.innerText = chatMessage.Sender != null ? chatMessage.Sender.DisplayName : "";
                     this.currentCell = (HTMLTableCell)messageRow.insertCell(-1);
                     this.currentCell.innerHTML = ((IHTMLWindow6)this.detailWindow).toStaticHTML(chatMessage.Html ?? "");
                 }
             }
-            if (source == AppResources.ResourceStrings.iwWmcP5Z8(53372) && action == AppResources.ResourceStrings.iwWmcP5Z8(53394))
+            if (source == AppResources.ResourceStrings.GetString(53372) && action == AppResources.ResourceStrings.GetString(53394))
             {
                 string[] strArray = (string[])data;
                 // The first element selects the kind of reply. Element 1 must equal a session id
                 // and element 2 must hold customer XML.
-                if (strArray[0] == AppResources.ResourceStrings.iwWmcP5Z8(53428))
+                if (strArray[0] == AppResources.ResourceStrings.GetString(53428))
                 {
                     foreach (ListViewItem listViewItem in this.lvFreeSessions.SelectedItems)
                     {
@@ -176,7 +176,7 @@ namespace LiveSupport.Forms
                             // tooltip is cleared, so a previous client's notes do not linger.
                             if (customerData.Note.Count == 0)
                             {
-                                this.bt4Note.Text = AppResources.ResourceStrings.iwWmcP5Z8(53454);
+                                this.bt4Note.Text = AppResources.ResourceStrings.GetString(53454);
                                 this.bt4Note.ToolTipText = "";
                             }
                             else
@@ -193,7 +193,7 @@ namespace LiveSupport.Forms
                                 // The tooltip lists every note in row order. The outer Trim drops
                                 // the separator after the last one.
                                 foreach (CustomerData.NoteRow noteRow in customerData.Note.Rows)
-                                    stringBuilder.Append(noteRow.NoteText).Append(AppResources.ResourceStrings.iwWmcP5Z8(53470));
+                                    stringBuilder.Append(noteRow.NoteText).Append(AppResources.ResourceStrings.GetString(53470));
                                 this.bt4Note.ToolTipText = stringBuilder.ToString().Trim();
                             }
                         }
@@ -470,8 +470,8 @@ namespace LiveSupport.Forms
             this.Controls.Add(this.gbFreeSessions);
             this.Controls.Add(this.gbSessionOption);
             this.Controls.Add(this.gbFilter);
-            this.Icon = (Icon)componentResourceManager.GetObject(AppResources.ResourceStrings.iwWmcP5Z8(54418));
-            this.Name = AppResources.ResourceStrings.iwWmcP5Z8(54442);
+            this.Icon = (Icon)componentResourceManager.GetObject(AppResources.ResourceStrings.GetString(54418));
+            this.Name = AppResources.ResourceStrings.GetString(54442);
             this.Padding = new Padding(4);
             this.Text = "咨询中心";
             this.Load += new EventHandler(this.SessionsForm_Load);
@@ -499,34 +499,34 @@ namespace LiveSupport.Forms
             this.detailDocument = this.wbSessionDetail.Document;
             // The new element is appended under the first element found with this tag, and its
             // attribute is set to MyApp.BaseUrl.
-            IHTMLDOMNode parentNode = (IHTMLDOMNode)this.detailDocument.getElementsByTagName(AppResources.ResourceStrings.iwWmcP5Z8(54498)).item(0, 0);
-            IHTMLElement element = this.detailDocument.createElement(AppResources.ResourceStrings.iwWmcP5Z8(54510));
-            element.setAttribute(AppResources.ResourceStrings.iwWmcP5Z8(54522), MyApp.BaseUrl, 0);
+            IHTMLDOMNode parentNode = (IHTMLDOMNode)this.detailDocument.getElementsByTagName(AppResources.ResourceStrings.GetString(54498)).item(0, 0);
+            IHTMLElement element = this.detailDocument.createElement(AppResources.ResourceStrings.GetString(54510));
+            element.setAttribute(AppResources.ResourceStrings.GetString(54522), MyApp.BaseUrl, 0);
             parentNode.appendChild((IHTMLDOMNode)element);
             this.detailWindow = (HTMLWindow2)this.detailDocument.parentWindow;
             this.detailBody = (HTMLBody)this.detailDocument.body;
-            this.detailBody.style.margin = AppResources.ResourceStrings.iwWmcP5Z8(54534);
-            this.detailBody.style.padding = AppResources.ResourceStrings.iwWmcP5Z8(54544);
-            this.detailBody.style.border = AppResources.ResourceStrings.iwWmcP5Z8(54554);
-            this.detailBody.style.overflow = AppResources.ResourceStrings.iwWmcP5Z8(54564);
-            this.messageTable = (HTMLTable)this.detailDocument.createElement(AppResources.ResourceStrings.iwWmcP5Z8(54576));
+            this.detailBody.style.margin = AppResources.ResourceStrings.GetString(54534);
+            this.detailBody.style.padding = AppResources.ResourceStrings.GetString(54544);
+            this.detailBody.style.border = AppResources.ResourceStrings.GetString(54554);
+            this.detailBody.style.overflow = AppResources.ResourceStrings.GetString(54564);
+            this.messageTable = (HTMLTable)this.detailDocument.createElement(AppResources.ResourceStrings.GetString(54576));
             this.messageTable.cellSpacing = 1;
             this.messageTable.cellPadding = 2;
-            this.messageTable.style.fontSize = AppResources.ResourceStrings.iwWmcP5Z8(54590);
-            this.messageTable.style.width = AppResources.ResourceStrings.iwWmcP5Z8(54600);
-            this.messageTable.style.backgroundColor = AppResources.ResourceStrings.iwWmcP5Z8(54612);
+            this.messageTable.style.fontSize = AppResources.ResourceStrings.GetString(54590);
+            this.messageTable.style.width = AppResources.ResourceStrings.GetString(54600);
+            this.messageTable.style.backgroundColor = AppResources.ResourceStrings.GetString(54612);
             // The header row is row 0, and message rows are inserted below it at index 1.
             this.headerRow = (HTMLTableRow)this.messageTable.insertRow(-1);
             this.currentCell = (HTMLTableCell)this.headerRow.insertCell(-1);
-            this.currentCell.innerText = AppResources.ResourceStrings.iwWmcP5Z8(54630);
-            this.currentCell.style.width = AppResources.ResourceStrings.iwWmcP5Z8(54642);
+            this.currentCell.innerText = AppResources.ResourceStrings.GetString(54630);
+            this.currentCell.style.width = AppResources.ResourceStrings.GetString(54642);
             this.currentCell = (HTMLTableCell)this.headerRow.insertCell(-1);
-            this.currentCell.innerText = AppResources.ResourceStrings.iwWmcP5Z8(54654);
-            this.currentCell.style.width = AppResources.ResourceStrings.iwWmcP5Z8(54666);
+            this.currentCell.innerText = AppResources.ResourceStrings.GetString(54654);
+            this.currentCell.style.width = AppResources.ResourceStrings.GetString(54666);
             this.currentCell = (HTMLTableCell)this.headerRow.insertCell(-1);
-            this.currentCell.innerText = AppResources.ResourceStrings.iwWmcP5Z8(54678);
-            this.currentCell.style.width = AppResources.ResourceStrings.iwWmcP5Z8(54696);
-            this.currentCell.innerHTML = this.currentCell.innerHTML + AppResources.ResourceStrings.iwWmcP5Z8(54710);
+            this.currentCell.innerText = AppResources.ResourceStrings.GetString(54678);
+            this.currentCell.style.width = AppResources.ResourceStrings.GetString(54696);
+            this.currentCell.innerHTML = this.currentCell.innerHTML + AppResources.ResourceStrings.GetString(54710);
             this.detailBody.appendChild((IHTMLDOMNode)this.messageTable);
         }
 
@@ -547,9 +547,9 @@ namespace LiveSupport.Forms
                 // The message history is requested first, and the client-data request follows. The
                 // reply to that request updates the note button.
                 MyApp.AppClient.LoadSessionMessages(tag.SessionId);
-                MyApp.AppClient.PushCTSMessage(AppResources.ResourceStrings.iwWmcP5Z8(54942), null, new string[2]
+                MyApp.AppClient.PushCTSMessage(AppResources.ResourceStrings.GetString(54942), null, new string[2]
                 {
-          AppResources.ResourceStrings.iwWmcP5Z8(54976),
+          AppResources.ResourceStrings.GetString(54976),
           tag.SessionId.ToString()
                 });
                 StringBuilder stringBuilder = new StringBuilder();
@@ -562,12 +562,12 @@ namespace LiveSupport.Forms
                 string departmentName = tag.DepartmentId.ToString();
                 if (this.departments.TryGetValue(departmentName, out foundItem))
                     departmentName = foundItem.Name;
-                stringBuilder.Append(AppResources.ResourceStrings.iwWmcP5Z8(55010)).Append(agentName).Append(AppResources.ResourceStrings.iwWmcP5Z8(55024));
-                stringBuilder.Append(AppResources.ResourceStrings.iwWmcP5Z8(55032)).Append(departmentName).Append(AppResources.ResourceStrings.iwWmcP5Z8(55044));
-                stringBuilder.Append(AppResources.ResourceStrings.iwWmcP5Z8(55052)).Append(tag.Email).Append(AppResources.ResourceStrings.iwWmcP5Z8(55072));
-                stringBuilder.Append(AppResources.ResourceStrings.iwWmcP5Z8(55080) + tag.Culture + AppResources.ResourceStrings.iwWmcP5Z8(55094));
-                stringBuilder.Append(AppResources.ResourceStrings.iwWmcP5Z8(55102) + tag.Browser + AppResources.ResourceStrings.iwWmcP5Z8(55118));
-                stringBuilder.Append(AppResources.ResourceStrings.iwWmcP5Z8(55126) + tag.Platform + AppResources.ResourceStrings.iwWmcP5Z8(55140));
+                stringBuilder.Append(AppResources.ResourceStrings.GetString(55010)).Append(agentName).Append(AppResources.ResourceStrings.GetString(55024));
+                stringBuilder.Append(AppResources.ResourceStrings.GetString(55032)).Append(departmentName).Append(AppResources.ResourceStrings.GetString(55044));
+                stringBuilder.Append(AppResources.ResourceStrings.GetString(55052)).Append(tag.Email).Append(AppResources.ResourceStrings.GetString(55072));
+                stringBuilder.Append(AppResources.ResourceStrings.GetString(55080) + tag.Culture + AppResources.ResourceStrings.GetString(55094));
+                stringBuilder.Append(AppResources.ResourceStrings.GetString(55102) + tag.Browser + AppResources.ResourceStrings.GetString(55118));
+                stringBuilder.Append(AppResources.ResourceStrings.GetString(55126) + tag.Platform + AppResources.ResourceStrings.GetString(55140));
                 this.tbInfo.Text = stringBuilder.ToString();
             }
         }
@@ -582,7 +582,7 @@ namespace LiveSupport.Forms
                 using (SendMailForm sendMailForm = new SendMailForm())
                 {
                     sendMailForm.SendTo = tag.Email;
-                    sendMailForm.Subject = AppResources.ResourceStrings.iwWmcP5Z8(55148) + tag.DisplayName;
+                    sendMailForm.Subject = AppResources.ResourceStrings.GetString(55148) + tag.DisplayName;
                     sendMailForm.ShowDialog(this);
                 }
             }
@@ -603,8 +603,8 @@ namespace LiveSupport.Forms
 
         private void btFind_Click(object sender, EventArgs e)
         {
-            string beginDate = this.dpBegin.Value.ToString(AppResources.ResourceStrings.iwWmcP5Z8(55158));
-            string endDate = this.dpEnd.Value.ToString(AppResources.ResourceStrings.iwWmcP5Z8(55182));
+            string beginDate = this.dpBegin.Value.ToString(AppResources.ResourceStrings.GetString(55158));
+            string endDate = this.dpEnd.Value.ToString(AppResources.ResourceStrings.GetString(55182));
             // This reads the same filter fields, in the same order, as btFindClosed_Click. The two
             // argument arrays must keep the same layout.
             string agentId = ((SessionsForm.DropDownItem)this.cbAgent.SelectedItem).Id;
@@ -613,9 +613,9 @@ namespace LiveSupport.Forms
             string location = this.tbLocation.Text.Trim();
             string ipAddress = this.tbIpAddress.Text.Trim();
             string clientName = this.tbClientName.Text.Trim();
-            MyApp.AppClient.PushCTSMessage(AppResources.ResourceStrings.iwWmcP5Z8(55206), null, new string[9]
+            MyApp.AppClient.PushCTSMessage(AppResources.ResourceStrings.GetString(55206), null, new string[9]
       {
-        AppResources.ResourceStrings.iwWmcP5Z8(55240),
+        AppResources.ResourceStrings.GetString(55240),
         beginDate,
         endDate,
         agentId,
@@ -639,26 +639,26 @@ namespace LiveSupport.Forms
             XmlDocument xmlDocument = new XmlDocument();
             // Agents and departments are both read from the same department XML.
             xmlDocument.LoadXml(MyApp.AppClient.LastDepartmentXml);
-            foreach (XmlElement xmlElement in xmlDocument.SelectNodes(AppResources.ResourceStrings.iwWmcP5Z8(55282)))
+            foreach (XmlElement xmlElement in xmlDocument.SelectNodes(AppResources.ResourceStrings.GetString(55282)))
             {
                 SessionsForm.DropDownItem dropDownItem1 = new SessionsForm.DropDownItem();
-                dropDownItem1.Id = xmlElement.GetAttribute(AppResources.ResourceStrings.iwWmcP5Z8(55300));
-                dropDownItem1.Name = xmlElement.GetAttribute(AppResources.ResourceStrings.iwWmcP5Z8(55316));
+                dropDownItem1.Id = xmlElement.GetAttribute(AppResources.ResourceStrings.GetString(55300));
+                dropDownItem1.Name = xmlElement.GetAttribute(AppResources.ResourceStrings.GetString(55316));
                 // The indexer overwrites entries rather than throwing, so for a duplicate id the
                 // last entry wins.
                 this.agents[dropDownItem1.Id] = dropDownItem1;
             }
-            foreach (XmlElement xmlElement in xmlDocument.SelectNodes(AppResources.ResourceStrings.iwWmcP5Z8(55328)))
+            foreach (XmlElement xmlElement in xmlDocument.SelectNodes(AppResources.ResourceStrings.GetString(55328)))
             {
                 SessionsForm.DropDownItem dropDownItem1 = new SessionsForm.DropDownItem();
-                dropDownItem1.Id = xmlElement.GetAttribute(AppResources.ResourceStrings.iwWmcP5Z8(55356));
-                dropDownItem1.Name = xmlElement.GetAttribute(AppResources.ResourceStrings.iwWmcP5Z8(55384));
+                dropDownItem1.Id = xmlElement.GetAttribute(AppResources.ResourceStrings.GetString(55356));
+                dropDownItem1.Name = xmlElement.GetAttribute(AppResources.ResourceStrings.GetString(55384));
                 this.departments[dropDownItem1.Id] = dropDownItem1;
             }
             // A single placeholder item with a null Id is shared by both combos as their first
             // entry, meaning "any".
             SessionsForm.DropDownItem dropDownItem = new SessionsForm.DropDownItem();
-            dropDownItem.Name = AppResources.ResourceStrings.iwWmcP5Z8(55396);
+            dropDownItem.Name = AppResources.ResourceStrings.GetString(55396);
             this.cbAgent.Items.Add(dropDownItem);
             foreach (SessionsForm.DropDownItem dropDownItem1 in this.agents.Values)
                 this.cbAgent.Items.Add(dropDownItem1);

@@ -76,7 +76,7 @@ namespace LiveSupport.Controls
             this.agentTreeView.ContextMenuStrip = this.departmentContextMenuStrip;
             this.agentTreeView.Dock = System.Windows.Forms.DockStyle.Fill;
             this.agentTreeView.Location = new System.Drawing.Point(0, 0);
-            this.agentTreeView.Name = "countryStateCityPicker";
+            this.agentTreeView.Name = "agentTreeView";
             treeNode1.Name = "节点3";
             treeNode1.Text = "好友";
             treeNode2.Name = "节点4";

@@ -442,30 +442,30 @@ namespace LiveSupport.Controls
             this.showWatch.UseVisualStyleBackColor = true;
             this.showWatch.CheckedChanged += new System.EventHandler(this.showWatch_CheckedChanged);
             // 
-            // SortOperator
+            // DepartmentFilter
             // 
             this.DepartmentFilter.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.DepartmentFilter.FormattingEnabled = true;
             this.DepartmentFilter.Location = new System.Drawing.Point(3, 3);
-            this.DepartmentFilter.Name = "SortOperator";
+            this.DepartmentFilter.Name = "DepartmentFilter";
             this.DepartmentFilter.Size = new System.Drawing.Size(79, 20);
             this.DepartmentFilter.TabIndex = 1;
             // 
-            // SortDepartment
+            // AgentFilter
             // 
             this.AgentFilter.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.AgentFilter.FormattingEnabled = true;
             this.AgentFilter.Location = new System.Drawing.Point(88, 3);
-            this.AgentFilter.Name = "SortDepartment";
+            this.AgentFilter.Name = "AgentFilter";
             this.AgentFilter.Size = new System.Drawing.Size(79, 20);
             this.AgentFilter.TabIndex = 2;
             // 
-            // SortEngine
+            // RegionFilter
             // 
             this.RegionFilter.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.RegionFilter.FormattingEnabled = true;
             this.RegionFilter.Location = new System.Drawing.Point(173, 3);
-            this.RegionFilter.Name = "SortEngine";
+            this.RegionFilter.Name = "RegionFilter";
             this.RegionFilter.Size = new System.Drawing.Size(79, 20);
             this.RegionFilter.TabIndex = 3;
             // 
@@ -981,7 +981,7 @@ namespace LiveSupport.Controls
             public MyCustomerList Parent;
             public HTMLTableRow SecondRow;
             public HTMLTableRow TableRow;
-            private HTMLTableCell UpdateTimeCell;
+            private HTMLTableCell CurrentCell;
 
             #region 项目是否匹配过滤器。匹配代表显示，反之隐藏。
             /// <summary>
@@ -1050,10 +1050,10 @@ namespace LiveSupport.Controls
 
             public void OnTimer()
             {
-                this.UpdateTimeCell = (HTMLTableCell)this.TableRow.cells.item(2, 0);
+                this.CurrentCell = (HTMLTableCell)this.TableRow.cells.item(2, 0);
                 // Shows the first 8 characters of the elapsed TimeSpan text, i.e. hh:mm:ss. For
                 // example, "01:02:03.4567890" becomes "01:02:03".
-                this.UpdateTimeCell.innerText = Convert.ToString((DateTime.Now - this.Customer.BeginTime)).Substring(0, 8);
+                this.CurrentCell.innerText = Convert.ToString((DateTime.Now - this.Customer.BeginTime)).Substring(0, 8);
             }
 
             public void Update()
@@ -1062,11 +1062,11 @@ namespace LiveSupport.Controls
                 // refreshed later, when UpdateVisible shows it again.
                 if (this.UpdateVisible())
                 {
-                    this.UpdateTimeCell = (HTMLTableCell)this.TableRow.cells.item(0, 0);
-                    this.UpdateTimeCell.innerText = this.Customer.DisplayName;
-                    this.UpdateTimeCell.title = this.Customer.UserId;
-                    this.UpdateTimeCell = (HTMLTableCell)this.TableRow.cells.item(1, 0);
-                    this.UpdateTimeCell.innerText = MyUtility.GetCustomerStatusText(this.Customer.Status);
+                    this.CurrentCell = (HTMLTableCell)this.TableRow.cells.item(0, 0);
+                    this.CurrentCell.innerText = this.Customer.DisplayName;
+                    this.CurrentCell.title = this.Customer.UserId;
+                    this.CurrentCell = (HTMLTableCell)this.TableRow.cells.item(1, 0);
+                    this.CurrentCell.innerText = MyUtility.GetCustomerStatusText(this.Customer.Status);
                     string fcolor = "";
                     string bcolor = "white";
                     switch (this.Customer.Status)
@@ -1093,48 +1093,48 @@ namespace LiveSupport.Controls
                     this.SecondRow.style.color = fcolor;
 
                     int i = 2;
-                    this.UpdateTimeCell = (HTMLTableCell)this.TableRow.cells.item(i, 0);
-                    this.UpdateTimeCell.innerText = Convert.ToString((DateTime.Now - this.Customer.BeginTime)).Substring(0, 8);
-                    this.UpdateTimeCell.title = this.Customer.ActiveTime.ToString("yyyy-MM-dd HH:mm:ss");
+                    this.CurrentCell = (HTMLTableCell)this.TableRow.cells.item(i, 0);
+                    this.CurrentCell.innerText = Convert.ToString((DateTime.Now - this.Customer.BeginTime)).Substring(0, 8);
+                    this.CurrentCell.title = this.Customer.ActiveTime.ToString("yyyy-MM-dd HH:mm:ss");
                     i++;
 
-                    this.UpdateTimeCell = (HTMLTableCell)this.TableRow.cells.item(i, 0);
+                    this.CurrentCell = (HTMLTableCell)this.TableRow.cells.item(i, 0);
                     if (string.IsNullOrEmpty(this.Customer.Department))
                     {
                         if (string.IsNullOrEmpty(this.Customer.AgentUserName))
                         {
-                            this.UpdateTimeCell.innerText = "";
+                            this.CurrentCell.innerText = "";
                         }
                         else
                         {
-                            this.UpdateTimeCell.innerText = this.Customer.AgentUserName;
+                            this.CurrentCell.innerText = this.Customer.AgentUserName;
                         }
                     }
                     else
                     {
                         if (string.IsNullOrEmpty(this.Customer.AgentUserName))
                         {
-                            this.UpdateTimeCell.innerText = this.Customer.Department;
+                            this.CurrentCell.innerText = this.Customer.Department;
                         }
                         else
                         {
-                            this.UpdateTimeCell.innerText = this.Customer.Department + "." + this.Customer.AgentUserName;
+                            this.CurrentCell.innerText = this.Customer.Department + "." + this.Customer.AgentUserName;
                         }
                     }
                     i++;
 
-                    this.UpdateTimeCell = (HTMLTableCell)this.TableRow.cells.item(i, 0);
-                    this.UpdateTimeCell.innerText = this.Customer.SessionCount.ToString();
-                    this.UpdateTimeCell.title = "";
+                    this.CurrentCell = (HTMLTableCell)this.TableRow.cells.item(i, 0);
+                    this.CurrentCell.innerText = this.Customer.SessionCount.ToString();
+                    this.CurrentCell.title = "";
                     i++;
 
-                    this.UpdateTimeCell = (HTMLTableCell)this.TableRow.cells.item(i, 0);
-                    this.UpdateTimeCell.innerText = this.Customer.IPAddress;
-                    this.UpdateTimeCell.title = "";
+                    this.CurrentCell = (HTMLTableCell)this.TableRow.cells.item(i, 0);
+                    this.CurrentCell.innerText = this.Customer.IPAddress;
+                    this.CurrentCell.title = "";
                     i++;
-                    this.UpdateTimeCell = (HTMLTableCell)this.TableRow.cells.item(i, 0);
-                    this.UpdateTimeCell.innerHTML = "";
-                    this.UpdateTimeCell.title = "";
+                    this.CurrentCell = (HTMLTableCell)this.TableRow.cells.item(i, 0);
+                    this.CurrentCell.innerHTML = "";
+                    this.CurrentCell.title = "";
                     i++;
                     IPInfo info = new IPInfo(this.Customer.IPAddress);
                     // The location cell is cleared first and filled in by the IP lookup callback.
@@ -1144,22 +1144,22 @@ namespace LiveSupport.Controls
                     {
                         try
                         {
-                            this.UpdateTimeCell = (HTMLTableCell)this.TableRow.cells.item(5, 0);
-                            this.UpdateTimeCell.title = this.Customer.IPAddress + "\r\n" + info.Country + "\t" + info.City;
-                            this.UpdateTimeCell = (HTMLTableCell)this.TableRow.cells.item(6, 0);
-                            this.UpdateTimeCell.innerText = info.CountryAndCity;
+                            this.CurrentCell = (HTMLTableCell)this.TableRow.cells.item(5, 0);
+                            this.CurrentCell.title = this.Customer.IPAddress + "\r\n" + info.Country + "\t" + info.City;
+                            this.CurrentCell = (HTMLTableCell)this.TableRow.cells.item(6, 0);
+                            this.CurrentCell.innerText = info.CountryAndCity;
                         }
                         catch { }
                     });
 
-                    this.UpdateTimeCell = (HTMLTableCell)this.TableRow.cells.item(i, 0);
-                    this.UpdateTimeCell.innerText = this.Customer.Platform + "\t" + this.Customer.Browser + "\t" + this.Customer.Culture.ToLower();
+                    this.CurrentCell = (HTMLTableCell)this.TableRow.cells.item(i, 0);
+                    this.CurrentCell.innerText = this.Customer.Platform + "\t" + this.Customer.Browser + "\t" + this.Customer.Culture.ToLower();
                     i++;
-                    this.UpdateTimeCell = (HTMLTableCell)this.TableRow.cells.item(i, 0);
-                    this.UpdateTimeCell.innerText = this.Hostname;
+                    this.CurrentCell = (HTMLTableCell)this.TableRow.cells.item(i, 0);
+                    this.CurrentCell.innerText = this.Hostname;
                     i++;
-                    this.UpdateTimeCell = (HTMLTableCell)this.TableRow.cells.item(i, 0);
-                    this.UpdateTimeCell.innerText = this.Keyword;
+                    this.CurrentCell = (HTMLTableCell)this.TableRow.cells.item(i, 0);
+                    this.CurrentCell.innerText = this.Keyword;
 
                     string tit = string.Format("{0}\r\n{1}", this.Customer.Url, this.Customer.Referrer);
                     // With the chatting box checked, the URL and referrer go into the main row's
@@ -1171,9 +1171,9 @@ namespace LiveSupport.Controls
                     else
                     {
                         this.TableRow.title = "";
-                        this.UpdateTimeCell = (HTMLTableCell)this.SecondRow.cells.item(1, 0);
-                        this.UpdateTimeCell.innerText = tit;
-                        this.UpdateTimeCell.colSpan = 9;
+                        this.CurrentCell = (HTMLTableCell)this.SecondRow.cells.item(1, 0);
+                        this.CurrentCell.innerText = tit;
+                        this.CurrentCell.colSpan = 9;
                     }
                 }
             }

@@ -445,7 +445,7 @@ namespace LiveSupport.Controls
 			this.btnShowVisitorInfo.ForeColor = System.Drawing.Color.White;
 			this.btnShowVisitorInfo.Image = global::LiveSupport.Properties.Resources.profile;
 			this.btnShowVisitorInfo.Location = new System.Drawing.Point(86, 34);
-			this.btnShowVisitorInfo.Name = "btnAcceptSendVisitor";
+			this.btnShowVisitorInfo.Name = "btnShowVisitorInfo";
 			this.btnShowVisitorInfo.Size = new System.Drawing.Size(72, 24);
 			this.btnShowVisitorInfo.TabIndex = 4;
 			this.btnShowVisitorInfo.Text = "详情";

@@ -932,7 +932,7 @@ namespace LiveSupport
             this.btnSend.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
             this.btnSend.ForeColor = System.Drawing.Color.White;
             this.btnSend.Location = new System.Drawing.Point(0, 53);
-            this.btnSend.Name = "mnuClear";
+            this.btnSend.Name = "btnSend";
             this.btnSend.Size = new System.Drawing.Size(110, 45);
             this.btnSend.TabIndex = 2;
             this.btnSend.Text = "Smile";

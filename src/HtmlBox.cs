@@ -17,7 +17,7 @@ namespace LiveSupport {
     /// </summary>
     public class HtmlBox: UserControl {
         private IContainer components;
-        private ToolStrip mDownToolBar;
+        private ToolStrip mTopToolBar;
         private ToolStripButton mCutButton;
         private ToolStripButton mCopyButton;
         private ToolStripButton mPasteButton;
@@ -33,7 +33,7 @@ namespace LiveSupport {
         private ToolStripButton mDeleteButton;
         private ToolStripDropDownButton mSpecialCharButton;
         private ToolStripButton mKeyboardButton;
-        private ToolStrip mTopToolBar;
+        private ToolStrip mBottomToolBar;
         private ToolStripButton mBoldButton;
         private ToolStripButton mItalicButton;
         private ToolStripButton mUnderlineButton;
@@ -54,7 +54,7 @@ namespace LiveSupport {
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public ToolStrip BottomToolStrip {
             get {
-                return mTopToolBar;
+                return mBottomToolBar;
             }
         }
 
@@ -86,7 +86,7 @@ namespace LiveSupport {
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public ToolStrip SecondToolBar {
             get {
-                return mTopToolBar;
+                return mBottomToolBar;
             }
         }
 
@@ -110,14 +110,14 @@ namespace LiveSupport {
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public ToolStrip ToolBar {
             get {
-                return mDownToolBar;
+                return mTopToolBar;
             }
         }
 
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden), Browsable(false)]
         public ToolStrip TopToolStrip {
             get {
-                return mDownToolBar;
+                return mTopToolBar;
             }
         }
 
@@ -135,7 +135,7 @@ namespace LiveSupport {
         }
 
         public void AddButton(ToolStripItem item) {
-            mTopToolBar.Items.Add(item);
+            mBottomToolBar.Items.Add(item);
         }
 
         /// <summary>
@@ -303,7 +303,7 @@ namespace LiveSupport {
         }
 
         private void InitComponents() {
-            this.mDownToolBar = new ToolStrip();
+            this.mTopToolBar = new ToolStrip();
             this.mCutButton = new ToolStripButton();
             this.mCopyButton = new ToolStripButton();
             this.mPasteButton = new ToolStripButton();
@@ -319,7 +319,7 @@ namespace LiveSupport {
             this.mDeleteButton = new ToolStripButton();
             this.mSpecialCharButton = new ToolStripDropDownButton();
             this.mKeyboardButton = new ToolStripButton();
-            this.mTopToolBar = new ToolStrip();
+            this.mBottomToolBar = new ToolStrip();
             this.mBoldButton = new ToolStripButton();
             this.mItalicButton = new ToolStripButton();
             this.mUnderlineButton = new ToolStripButton();
@@ -333,10 +333,10 @@ namespace LiveSupport {
             this.mBrowser = new HtmlControl();
             // Layout is suspended while the items are added and sized, then resumed once at the
             // end, to avoid relayout after each change.
-            this.mDownToolBar.SuspendLayout();
             this.mTopToolBar.SuspendLayout();
+            this.mBottomToolBar.SuspendLayout();
             base.SuspendLayout();
-            this.mDownToolBar.BackColor = SystemColors.MenuBar;
+            this.mTopToolBar.BackColor = SystemColors.MenuBar;
             ToolStripItem[] itemArray1 = new ToolStripItem[12];
             itemArray1[0] = this.mCutButton;
             itemArray1[1] = this.mCopyButton;
@@ -350,15 +350,15 @@ namespace LiveSupport {
             itemArray1[9] = this.mInsertSnippetButton;
             itemArray1[10] = this.mInsertUrlButton2;
             itemArray1[11] = this.mInsertImageButton;
-            this.mDownToolBar.Items.AddRange(itemArray1);
-            this.mDownToolBar.Location = new Point(0, 0);
-            this.mDownToolBar.Name = "mDownToolBar";
-            this.mDownToolBar.RenderMode = ToolStripRenderMode.Professional;
+            this.mTopToolBar.Items.AddRange(itemArray1);
+            this.mTopToolBar.Location = new Point(0, 0);
+            this.mTopToolBar.Name = "mTopToolBar";
+            this.mTopToolBar.RenderMode = ToolStripRenderMode.Professional;
             // Both tool strips are 25 pixels tall (0x19). The top strip sits at y=25 and the
             // browser at y=50, which matches the two bars stacked.
-            this.mDownToolBar.Size = new Size(0x1fa, 0x19);
-            this.mDownToolBar.TabIndex = 6;
-            this.mDownToolBar.Text = "toolStrip1";
+            this.mTopToolBar.Size = new Size(0x1fa, 0x19);
+            this.mTopToolBar.TabIndex = 6;
+            this.mTopToolBar.Text = "toolStrip1";
             this.mCutButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
             this.mCutButton.Image = Properties.Resources.cut;
             this.mCutButton.ImageTransparentColor = Color.Magenta;
@@ -454,7 +454,7 @@ namespace LiveSupport {
             this.mKeyboardButton.Size = new Size(0x17, 0x16);
             this.mKeyboardButton.Text = "Keyboard";
             this.mKeyboardButton.Click += new EventHandler(this.mKeyboardButton_Click);
-            this.mTopToolBar.BackColor = SystemColors.MenuBar;
+            this.mBottomToolBar.BackColor = SystemColors.MenuBar;
             ToolStripItem[] itemArray2 = new ToolStripItem[12];
             itemArray2[0] = this.mBoldButton;
             itemArray2[1] = this.mItalicButton;
@@ -468,13 +468,13 @@ namespace LiveSupport {
             itemArray2[9] = this.mInsertTimeButton;
             itemArray2[10] = this.mSpecialCharButton;
             itemArray2[11] = this.mKeyboardButton;
-            this.mTopToolBar.Items.AddRange(itemArray2);
-            this.mTopToolBar.Location = new Point(0, 0x19);
-            this.mTopToolBar.Name = "mTopToolBar";
-            this.mTopToolBar.RenderMode = ToolStripRenderMode.Professional;
-            this.mTopToolBar.Size = new Size(0x1fa, 0x19);
-            this.mTopToolBar.TabIndex = 7;
-            this.mTopToolBar.Text = "toolStrip2";
+            this.mBottomToolBar.Items.AddRange(itemArray2);
+            this.mBottomToolBar.Location = new Point(0, 0x19);
+            this.mBottomToolBar.Name = "mBottomToolBar";
+            this.mBottomToolBar.RenderMode = ToolStripRenderMode.Professional;
+            this.mBottomToolBar.Size = new Size(0x1fa, 0x19);
+            this.mBottomToolBar.TabIndex = 7;
+            this.mBottomToolBar.Text = "toolStrip2";
             this.mBoldButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
             this.mBoldButton.Image = Properties.Resources.bold;
             this.mBoldButton.ImageTransparentColor = Color.Magenta;
@@ -550,15 +550,15 @@ namespace LiveSupport {
             // added last sits at the very top, the other strip goes below it, and the Fill browser
             // takes the space left over.
             base.Controls.Add(this.mBrowser);
+            base.Controls.Add(this.mBottomToolBar);
             base.Controls.Add(this.mTopToolBar);
-            base.Controls.Add(this.mDownToolBar);
             base.Name = "HtmlBox";
             base.Size = new Size(0x1fa, 0x4b);
             base.Load += new EventHandler(this.HtmlBox_Load);
-            this.mDownToolBar.ResumeLayout(false);
-            this.mDownToolBar.PerformLayout();
             this.mTopToolBar.ResumeLayout(false);
             this.mTopToolBar.PerformLayout();
+            this.mBottomToolBar.ResumeLayout(false);
+            this.mBottomToolBar.PerformLayout();
             base.ResumeLayout(false);
             base.PerformLayout();
         }

@@ -17,14 +17,14 @@ namespace LiveSupport
 		static string _path;
 		private string _selectedImage;
 
-		private Button btnCancel;
+		private Button btnAdd;
 		private Button btnDelete;
 		private Button btnDown;
+		private Button btnImport;
 		private Button btnExport;
-		private Button btnHistory;
 		private Button btnOK;
 		private Button btnUp;
-		private Button btnUse;
+		private Button btnPreview;
 		private ColumnHeader cols;
 		private IContainer components;
 		public string DeleteMessage;
@@ -113,7 +113,7 @@ namespace LiveSupport
 				}
 			}
 		}
-		private void btnOK_Click(object sender, EventArgs e)
+		private void btnAdd_Click(object sender, EventArgs e)
 		{
 			if (CheckChanges())
 			{
@@ -142,7 +142,7 @@ namespace LiveSupport
 			// not pass the last item; the Down button is only enabled when it does not.
 			MoveUp(lstImages.SelectedIndices[0] + 1);
 		}
-		private void btnHistory_Click(object sender, EventArgs e)
+		private void btnExport_Click(object sender, EventArgs e)
 		{
 			if (!MyApp.AppClient.MyInfo.IsAdmin)
 			{
@@ -170,7 +170,7 @@ namespace LiveSupport
 				MyApp.AppClient.AllEvent -= new ChatEventHandler(this.AppClient_AllEvent);
 			};
 		}
-		private void btnOK2_Click(object sender, EventArgs e)
+		private void btnOK_Click(object sender, EventArgs e)
 		{
 			if (CheckChanges())
 			{
@@ -291,10 +291,10 @@ namespace LiveSupport
 			this.lstImages = new ListView();
 			this.cols = new ColumnHeader();
 			this.picPreview = new PictureBox();
-			this.btnUse = new Button();
-			this.btnCancel = new Button();
-			this.btnHistory = new Button();
+			this.btnPreview = new Button();
+			this.btnAdd = new Button();
 			this.btnExport = new Button();
+			this.btnImport = new Button();
 			((System.ComponentModel.ISupportInitialize)(this.picPreview)).BeginInit();
 			base.SuspendLayout();
 			this.btnOK.ForeColor = Color.Black;
@@ -304,15 +304,15 @@ namespace LiveSupport
 			this.btnOK.TabIndex = 20;
 			this.btnOK.Text = "OK";
 			this.btnOK.UseVisualStyleBackColor = true;
-			this.btnOK.Click += new EventHandler(this.btnOK2_Click);
-			this.btnUse.ForeColor = Color.Black;
-			this.btnUse.Location = new Point(0x31, 0x138);
-			this.btnUse.Name = "btnUse";
-			this.btnUse.Size = new Size(0x56, 0x15);
-			this.btnUse.TabIndex = 0x13;
-			this.btnUse.Text = "Preview";
-			this.btnUse.UseVisualStyleBackColor = true;
-			this.btnUse.Click += new EventHandler(this.btnPreview_Click);
+			this.btnOK.Click += new EventHandler(this.btnOK_Click);
+			this.btnPreview.ForeColor = Color.Black;
+			this.btnPreview.Location = new Point(0x31, 0x138);
+			this.btnPreview.Name = "btnPreview";
+			this.btnPreview.Size = new Size(0x56, 0x15);
+			this.btnPreview.TabIndex = 0x13;
+			this.btnPreview.Text = "Preview";
+			this.btnPreview.UseVisualStyleBackColor = true;
+			this.btnPreview.Click += new EventHandler(this.btnPreview_Click);
 			this.label1.AutoSize = true;
 			this.label1.Location = new Point(12, 0x121);
 			this.label1.Name = "label1";
@@ -376,44 +376,44 @@ namespace LiveSupport
 			this.picPreview.Size = new Size(0xf3, 0xca);
 			this.picPreview.TabIndex = 0x16;
 			this.picPreview.TabStop = false;
-			this.btnCancel.ForeColor = Color.Black;
-			this.btnCancel.Location = new Point(0x1f3, 0x11e);
-			this.btnCancel.Name = "btnCancel";
-			this.btnCancel.Size = new Size(0x4b, 0x15);
-			this.btnCancel.TabIndex = 0x11;
-			this.btnCancel.Text = "Add";
-			this.btnCancel.UseVisualStyleBackColor = true;
-			this.btnCancel.Click += new EventHandler(this.btnOK_Click);
-			this.btnHistory.ForeColor = Color.Black;
-			this.btnHistory.Image = Properties.Resources.up;
-			this.btnHistory.Location = new Point(0x1f3, 0xf8);
-			this.btnHistory.Name = "btnHistory";
-			this.btnHistory.Size = new Size(0x4b, 0x15);
-			this.btnHistory.TabIndex = 0x18;
-			this.btnHistory.Text = "Export";
-			this.btnHistory.TextImageRelation = TextImageRelation.ImageBeforeText;
-			this.btnHistory.UseVisualStyleBackColor = true;
-			this.btnHistory.Visible = false;
-			this.btnHistory.Click += new EventHandler(this.btnHistory_Click);
+			this.btnAdd.ForeColor = Color.Black;
+			this.btnAdd.Location = new Point(0x1f3, 0x11e);
+			this.btnAdd.Name = "btnAdd";
+			this.btnAdd.Size = new Size(0x4b, 0x15);
+			this.btnAdd.TabIndex = 0x11;
+			this.btnAdd.Text = "Add";
+			this.btnAdd.UseVisualStyleBackColor = true;
+			this.btnAdd.Click += new EventHandler(this.btnAdd_Click);
 			this.btnExport.ForeColor = Color.Black;
-			this.btnExport.Image = Properties.Resources.down;
-			this.btnExport.Location = new Point(0x1a2, 0xf8);
+			this.btnExport.Image = Properties.Resources.up;
+			this.btnExport.Location = new Point(0x1f3, 0xf8);
 			this.btnExport.Name = "btnExport";
 			this.btnExport.Size = new Size(0x4b, 0x15);
-			this.btnExport.TabIndex = 0x17;
-			this.btnExport.Text = "Import";
+			this.btnExport.TabIndex = 0x18;
+			this.btnExport.Text = "Export";
 			this.btnExport.TextImageRelation = TextImageRelation.ImageBeforeText;
 			this.btnExport.UseVisualStyleBackColor = true;
 			this.btnExport.Visible = false;
-			this.btnExport.Click += new EventHandler(this.btnImport_Click);
+			this.btnExport.Click += new EventHandler(this.btnExport_Click);
+			this.btnImport.ForeColor = Color.Black;
+			this.btnImport.Image = Properties.Resources.down;
+			this.btnImport.Location = new Point(0x1a2, 0xf8);
+			this.btnImport.Name = "btnImport";
+			this.btnImport.Size = new Size(0x4b, 0x15);
+			this.btnImport.TabIndex = 0x17;
+			this.btnImport.Text = "Import";
+			this.btnImport.TextImageRelation = TextImageRelation.ImageBeforeText;
+			this.btnImport.UseVisualStyleBackColor = true;
+			this.btnImport.Visible = false;
+			this.btnImport.Click += new EventHandler(this.btnImport_Click);
 			base.AutoScaleDimensions = new SizeF(6f, 12f);
 			base.AutoScaleMode = AutoScaleMode.Font;
 			base.ClientSize = new Size(0x251, 0x16c);
-			base.Controls.Add(this.btnHistory);
 			base.Controls.Add(this.btnExport);
+			base.Controls.Add(this.btnImport);
 			base.Controls.Add(this.btnOK);
-			base.Controls.Add(this.btnUse);
-			base.Controls.Add(this.btnCancel);
+			base.Controls.Add(this.btnPreview);
+			base.Controls.Add(this.btnAdd);
 			base.Controls.Add(this.picPreview);
 			base.Controls.Add(this.label1);
 			base.Controls.Add(this.txtUrl);

@@ -321,10 +321,10 @@ namespace LiveSupport.Tests
                 {
                     Ui.Field<TextBox>(form, "txtUrl").Text = image;
                     // "Preview" shows the typed address; the button beside the address adds it.
-                    Ui.Field<Button>(form, "btnUse").PerformClick();
+                    Ui.Field<Button>(form, "btnPreview").PerformClick();
                     Assert.Equal(image, Ui.Field<PictureBox>(form, "picPreview").ImageLocation);
                     Assert.DoesNotContain(image, ImagesForm.GetImages());
-                    Ui.Field<Button>(form, "btnCancel").PerformClick();
+                    Ui.Field<Button>(form, "btnAdd").PerformClick();
                     Assert.Contains(image, ImagesForm.GetImages());
                     Assert.Contains(Ui.Field<ListView>(form, "lstImages").Items.Cast<ListViewItem>(), i => i.Text == image);
                     Assert.True(form.Visible);
@@ -786,9 +786,9 @@ namespace LiveSupport.Tests
                 // Image addresses: empty, not http://, too short.
                 () => { Ui.Click(Menu, "cannedImgToolStripMenuItem"); return true; },
                 Visible<ImagesForm>(f => images = f),
-                () => { Ui.Field<TextBox>(images, "txtUrl").Text = ""; Ui.Click(images, "btnCancel"); return true; },
+                () => { Ui.Field<TextBox>(images, "txtUrl").Text = ""; Ui.Click(images, "btnAdd"); return true; },
                 AnswerBox(seen.Add, DialogResult.OK),
-                () => { Ui.Field<TextBox>(images, "txtUrl").Text = "ftp://a/b/c.png"; Ui.Click(images, "btnCancel"); return true; },
+                () => { Ui.Field<TextBox>(images, "txtUrl").Text = "ftp://a/b/c.png"; Ui.Click(images, "btnAdd"); return true; },
                 AnswerBox(seen.Add, DialogResult.OK),
                 () => { Ui.Field<TextBox>(images, "txtUrl").Text = "http://a.png"; Ui.Click(images, "btnOK"); return true; },
                 AnswerBox(seen.Add, DialogResult.OK),

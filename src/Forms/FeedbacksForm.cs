@@ -27,7 +27,7 @@ namespace LiveSupport.Forms {
 		private System.Windows.Forms.TextBox txtContent;
 		private System.Windows.Forms.TextBox txtComment;
 		private System.Windows.Forms.ToolStrip toolStrip1;
-        private System.Windows.Forms.ToolStripButton btnReply;
+        private System.Windows.Forms.ToolStripButton btnReadAll;
         private System.Windows.Forms.ToolStripButton btnMail;
         private System.Windows.Forms.ToolStripButton btnRefresh;
         private System.Windows.Forms.ToolStripButton btnDelAll;
@@ -139,7 +139,7 @@ namespace LiveSupport.Forms {
 			this.toolStrip1 = new System.Windows.Forms.ToolStrip();
 			this.btnRefresh = new System.Windows.Forms.ToolStripButton();
 			this.btnMail = new System.Windows.Forms.ToolStripButton();
-			this.btnReply = new System.Windows.Forms.ToolStripButton();
+			this.btnReadAll = new System.Windows.Forms.ToolStripButton();
 			this.btnDelAll = new System.Windows.Forms.ToolStripButton();
 			this.pnContent = new System.Windows.Forms.Panel();
 			this.btnDel = new System.Windows.Forms.Button();
@@ -201,7 +201,7 @@ namespace LiveSupport.Forms {
 			this.toolStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.btnRefresh,
             this.btnMail,
-            this.btnReply,
+            this.btnReadAll,
             this.btnDelAll});
 			this.toolStrip1.Location = new System.Drawing.Point(0, 0);
 			this.toolStrip1.Name = "toolStrip1";
@@ -228,14 +228,14 @@ namespace LiveSupport.Forms {
 			this.btnMail.Text = "To Mail";
 			this.btnMail.Click += new System.EventHandler(this.btnMail_Click);
 			// 
-			// btnReply
+			// btnReadAll
 			// 
-			this.btnReply.Image = global::LiveSupport.Properties.Resources.note;
-			this.btnReply.ImageTransparentColor = System.Drawing.Color.Magenta;
-			this.btnReply.Name = "btnReply";
-			this.btnReply.Size = new System.Drawing.Size(76, 22);
-			this.btnReply.Text = "Read All";
-			this.btnReply.Click += new System.EventHandler(this.btnReadAll_Click);
+			this.btnReadAll.Image = global::LiveSupport.Properties.Resources.note;
+			this.btnReadAll.ImageTransparentColor = System.Drawing.Color.Magenta;
+			this.btnReadAll.Name = "btnReadAll";
+			this.btnReadAll.Size = new System.Drawing.Size(76, 22);
+			this.btnReadAll.Text = "Read All";
+			this.btnReadAll.Click += new System.EventHandler(this.btnReadAll_Click);
 			// 
 			// btnDelAll
 			// 

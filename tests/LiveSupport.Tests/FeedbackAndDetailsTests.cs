@@ -92,7 +92,7 @@ namespace LiveSupport.Tests
                 },
                 () => Row(form, title).SubItems[4].Text == "管理员: we will call",
                 // Read All, with no row selected: the unread one is marked read, the reply stays.
-                () => { Row(form, title).Selected = false; Ui.Click(form, "btnReply"); return true; },
+                () => { Row(form, title).Selected = false; Ui.Click(form, "btnReadAll"); return true; },
                 () => Ui.MessageBoxText() == form.AreYouSureReadAll,
                 () => { Ui.AnswerMessageBox(DialogResult.OK); return true; },
                 () => Unread() == 0 && Row(form, later).SubItems[4].Text == "管理员: ",

@@ -166,11 +166,11 @@ namespace LiveSupport
       // has run, the flag suppresses the dialog.
       if (!e.Cancel && !HandledByWndProcAsWell && ProcessOnClosing)
       {
-        using (CloseDialog CloseDialog = new CloseDialog())
+        using (CloseDialog dialog = new CloseDialog())
         {
-          CloseDialog.ShowDialog(this);
+          dialog.ShowDialog(this);
 
-          if (CloseDialog.ExitApplication)
+          if (dialog.ExitApplication)
           {
             HandledByWndProcAsWell = true;
           }
@@ -180,7 +180,7 @@ namespace LiveSupport
             // dialog chose hide.
             e.Cancel = true;
 
-            if (CloseDialog.HideApplication)
+            if (dialog.HideApplication)
             {
               HideToNotifyIcon();
               MyApp.ShowBalloonInfo(NotifyTitle, RunBackgroundMessage);

@@ -580,8 +580,7 @@ namespace LiveSupport
             // Trailing slashes are trimmed on both the site URL and the combined URL, so each join
             // has exactly one "/" before ServiceFileName. SiteUrl itself is not updated here.
             url = url.TrimEnd('/', '\\') + "/";
-            String src;
-            src = (url + webUrl).TrimEnd('/', '\\') + "/";
+            String src = (url + webUrl).TrimEnd('/', '\\') + "/";
             service.Url = src + ServiceFileName;
             nUrl = src;
         }

@@ -4,7 +4,7 @@ using System.Reflection;
 namespace App.Descriptors
 {
 	/// <summary>
-	/// Exposes a private field of the object wrapped by an ArrayHolder as a grid property; the
+	/// Exposes a public field of the object wrapped by an ArrayHolder as a grid property; the
 	/// component passed in must be an ArrayHolder.
 	/// </summary>
 	internal class FieldPropertyDescriptor : Descriptors.ReflectedPropertyDescriptor

@@ -83,11 +83,11 @@ namespace LiveSupport
 			base.Dispose(disposing);
 		}
 
-		private void OnChatEvent(string eventName, string eventSource, object eventData, object arg2, object arg3)
+		private void OnChatEvent(string type, string name, object eventData, object arg2, object arg3)
 		{
 			// Events are ignored until a customer is set, and records for other visitors never
 			// replace the shown one.
-			if (eventName == AppResources.ResourceStrings.GetString(42578) && this.customer != null)
+			if (type == AppResources.ResourceStrings.GetString(42578) && this.customer != null)
 			{
 				ChatCustomer chatCustomer = eventData as ChatCustomer;
 				if (chatCustomer != null && chatCustomer.UserId == this.customer.UserId)

@@ -19,7 +19,7 @@ namespace LiveSupport
         private CheckBox cb_p_showMessageConnect;
         private CheckBox cb_p_showMessageStarted;
         private CheckBox cb_p_userPushEnabled;
-        private ComboBox comTariffType;
+        private ComboBox comAutoMode;
         private IContainer components;
         private HtmlBox htmlBox;
         public string InvalidUrl;
@@ -32,7 +32,7 @@ namespace LiveSupport
         private Label label_p_userPushURL;
         private Label label_p_weight;
         private int shownMode;
-        private NumericUpDown numE;
+        private NumericUpDown numElapsedSeconds;
         private TabControl tabcontrol;
         private TabPage tabPage_p_connection;
         private TabPage tabPage_p_property_lang;
@@ -147,7 +147,7 @@ namespace LiveSupport
         /// shownMode is the mode whose values are still in the controls, so they must be saved under
         /// its prefix before shownMode changes and the new mode is loaded.
         /// </summary>
-        private void comTariffType_SelectedIndexChanged(object sender, EventArgs e)
+        private void comAutoMode_SelectedIndexChanged(object sender, EventArgs e)
         {
             if (this.shownMode == 0)
             {
@@ -159,7 +159,7 @@ namespace LiveSupport
             }
             // shownMode starts at -1, so the first selection made in Load saves nothing and only loads
             // the accept mode.
-            this.shownMode = this.comTariffType.SelectedIndex;
+            this.shownMode = this.comAutoMode.SelectedIndex;
             if (this.shownMode == 0)
             {
                 this.InitSettings("AppClient.AcceptMode.");
@@ -206,13 +206,13 @@ namespace LiveSupport
             this.txt_p_title = new TextBox();
             this.label_p_title = new Label();
             this.label_p_weight = new Label();
-            this.numE = new NumericUpDown();
+            this.numElapsedSeconds = new NumericUpDown();
             this.label_p_userPushDelay = new Label();
-            this.comTariffType = new ComboBox();
+            this.comAutoMode = new ComboBox();
             this.tabcontrol.SuspendLayout();
             this.tabPage_p_settings.SuspendLayout();
             this.tabPage_p_connection.SuspendLayout();
-            ((ISupportInitialize) (this.numE)).BeginInit();
+            ((ISupportInitialize) (this.numElapsedSeconds)).BeginInit();
             base.SuspendLayout();
             this.label_p_userPushHtml.ForeColor = Color.Black;
             this.label_p_userPushHtml.Location = new Point(3, 87);
@@ -327,9 +327,9 @@ namespace LiveSupport
             this.tabPage_p_connection.Controls.Add(this.txt_p_title);
             this.tabPage_p_connection.Controls.Add(this.label_p_title);
             this.tabPage_p_connection.Controls.Add(this.label_p_weight);
-            this.tabPage_p_connection.Controls.Add(this.numE);
+            this.tabPage_p_connection.Controls.Add(this.numElapsedSeconds);
             this.tabPage_p_connection.Controls.Add(this.label_p_userPushDelay);
-            this.tabPage_p_connection.Controls.Add(this.comTariffType);
+            this.tabPage_p_connection.Controls.Add(this.comAutoMode);
             this.tabPage_p_connection.Location = new Point(4, 0x16);
             this.tabPage_p_connection.Name = "tabPage_p_connection";
             this.tabPage_p_connection.Padding = new Padding(3);
@@ -391,11 +391,11 @@ namespace LiveSupport
             this.label_p_weight.TabIndex = 7;
             this.label_p_weight.Text = "接单权重:";
             this.label_p_weight.TextAlign = ContentAlignment.MiddleLeft;
-            this.numE.Location = new Point(8, 0x33);
-            this.numE.Maximum = new decimal(new int[] { 1000, 0, 0, 0 });
-            this.numE.Name = "numE";
-            this.numE.Size = new Size(120, 0x15);
-            this.numE.TabIndex = 6;
+            this.numElapsedSeconds.Location = new Point(8, 0x33);
+            this.numElapsedSeconds.Maximum = new decimal(new int[] { 1000, 0, 0, 0 });
+            this.numElapsedSeconds.Name = "numElapsedSeconds";
+            this.numElapsedSeconds.Size = new Size(120, 0x15);
+            this.numElapsedSeconds.TabIndex = 6;
             this.label_p_userPushDelay.ForeColor = Color.Black;
             this.label_p_userPushDelay.Location = new Point(6, 0x1d);
             this.label_p_userPushDelay.Name = "label_p_userPushDelay";
@@ -403,13 +403,13 @@ namespace LiveSupport
             this.label_p_userPushDelay.TabIndex = 5;
             this.label_p_userPushDelay.Text = "弹出间隔:";
             this.label_p_userPushDelay.TextAlign = ContentAlignment.MiddleLeft;
-            this.comTariffType.DropDownStyle = ComboBoxStyle.DropDownList;
-            this.comTariffType.FormattingEnabled = true;
-            this.comTariffType.Location = new Point(6, 6);
-            this.comTariffType.Name = "comTariffType";
-            this.comTariffType.Size = new Size(406, 20);
-            this.comTariffType.TabIndex = 0;
-            this.comTariffType.SelectedIndexChanged += new EventHandler(this.comTariffType_SelectedIndexChanged);
+            this.comAutoMode.DropDownStyle = ComboBoxStyle.DropDownList;
+            this.comAutoMode.FormattingEnabled = true;
+            this.comAutoMode.Location = new Point(6, 6);
+            this.comAutoMode.Name = "comAutoMode";
+            this.comAutoMode.Size = new Size(406, 20);
+            this.comAutoMode.TabIndex = 0;
+            this.comAutoMode.SelectedIndexChanged += new EventHandler(this.comAutoMode_SelectedIndexChanged);
             base.ClientSize = new Size(450, 0x215);
             base.Controls.Add(this.tabcontrol);
             base.Controls.Add(this.btnOk);
@@ -425,7 +425,7 @@ namespace LiveSupport
             this.tabPage_p_settings.PerformLayout();
             this.tabPage_p_connection.ResumeLayout(false);
             this.tabPage_p_connection.PerformLayout();
-            ((ISupportInitialize) (this.numE)).EndInit();
+            ((ISupportInitialize) (this.numElapsedSeconds)).EndInit();
             base.ResumeLayout(false);
         }
 
@@ -441,8 +441,8 @@ namespace LiveSupport
                 // A missing interval shows as 0, which leaves the queue's timed rule off.
                 str = "0";
             }
-            // This throws on non-numeric text, and on values outside numE's range of 0 to 1000.
-            this.numE.Value = int.Parse(str);
+            // This throws on non-numeric text, and on values outside numElapsedSeconds's range of 0 to 1000.
+            this.numElapsedSeconds.Value = int.Parse(str);
             this.txt_p_title.Text = this.oldProperties[key + "TextMatch"];
             this.txt_p_userPushText.Text = this.oldProperties[key + "UserPushText"];
             this.txt_p_userPushURL.Text = this.oldProperties[key + "UrlMatch"];
@@ -463,10 +463,10 @@ namespace LiveSupport
             this.cb_p_showMessageStarted.Checked = "True".Equals(MyApp.AppClient.MyInfo.PrivateProperties["p_showMessageStarted"]);
             // This works on a copy, so mode edits reach the agent only when OK is pressed.
             this.oldProperties = new NameValueCollection(MyApp.AppClient.MyInfo.PrivateProperties);
-            this.comTariffType.Items.Add(this.AutoAcceptItem);
-            this.comTariffType.Items.Add(this.AutoInviteItem);
+            this.comAutoMode.Items.Add(this.AutoAcceptItem);
+            this.comAutoMode.Items.Add(this.AutoInviteItem);
             // Setting the index raises SelectedIndexChanged, which fills the mode fields.
-            this.comTariffType.SelectedIndex = 0;
+            this.comAutoMode.SelectedIndex = 0;
             // Mode settings are editable only by administrators; a hidden TabPage still shows its
             // tab, so the page is removed.
             if (!MyApp.AppClient.MyInfo.IsAdmin)
@@ -478,8 +478,8 @@ namespace LiveSupport
 
         private void SetNewProperty(string key)
         {
-            // The interval is in whole seconds, because numE has no decimal places.
-            this.oldProperties[key + "ElapsedSeconds"] = Convert.ToInt32(this.numE.Value).ToString();
+            // The interval is in whole seconds, because numElapsedSeconds has no decimal places.
+            this.oldProperties[key + "ElapsedSeconds"] = Convert.ToInt32(this.numElapsedSeconds.Value).ToString();
             this.oldProperties[key + "TextMatch"] = this.txt_p_title.Text;
             this.oldProperties[key + "UserPushText"] = this.txt_p_userPushText.Text;
             this.oldProperties[key + "UrlMatch"] = this.txt_p_userPushURL.Text;

@@ -147,8 +147,8 @@ namespace LiveSupport.Tests
                 () =>
                 {
                     Assert.Contains(Ui.Field<TabPage>(form, "tabPage_p_connection"), Ui.Field<TabControl>(form, "tabcontrol").TabPages.Cast<TabPage>());
-                    ComboBox mode = Ui.Field<ComboBox>(form, "comTariffType");
-                    NumericUpDown seconds = Ui.Field<NumericUpDown>(form, "numE");
+                    ComboBox mode = Ui.Field<ComboBox>(form, "comAutoMode");
+                    NumericUpDown seconds = Ui.Field<NumericUpDown>(form, "numElapsedSeconds");
                     Assert.Equal(new object[] { form.AutoAcceptItem, form.AutoInviteItem }, mode.Items.Cast<object>());
                     Assert.Equal(0, mode.SelectedIndex);
                     seconds.Value = 30;

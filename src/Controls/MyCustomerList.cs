@@ -270,7 +270,7 @@ namespace LiveSupport.Controls
             this.acceptToolStripMenuItem,
             this.监视ToolStripMenuItem,
             this.高级访问ToolStripMenuItem});
-            this.VisitorList_RightMenu.Name = "ContextMenuStrip_Crosshair";
+            this.VisitorList_RightMenu.Name = "VisitorList_RightMenu";
             this.VisitorList_RightMenu.RenderMode = System.Windows.Forms.ToolStripRenderMode.Professional;
             this.VisitorList_RightMenu.Size = new System.Drawing.Size(125, 114);
             this.VisitorList_RightMenu.Opening += new System.ComponentModel.CancelEventHandler(this.VisitorList_RightMenu_Opening);

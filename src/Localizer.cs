@@ -161,21 +161,14 @@ namespace LiveSupport
             {
                 return value;
             }
-            if (type.IsEnum)
-            {
-                // Enum.Parse throws on unknown names; like the other types, such a value comes
-                // back null.
-                try
-                {
-                    return Enum.Parse(type, value);
-                }
-                catch
-                {
-                    return null;
-                }
-            }
             try
             {
+                if (type.IsEnum)
+                {
+                    // Enum.Parse throws on unknown names; like the other types, such a value comes
+                    // back null.
+                    return Enum.Parse(type, value);
+                }
                 result = Convert.ChangeType(value, type);
             }
             catch
